@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.IsolatedStorage;
+using Microsoft.Phone.Scheduler;
+using System.Xml.Serialization;
+using Microsoft.Phone.Shell;
+
+namespace LiveTilesUpdateAgent
+{
+    public static class PeriodicAgent
+    {
+        public static void UpdateMasterTile()
+        {
+            // Stays empty if the cache file holds an empty list, in which case the master tile is
+            // left unchanged.
+            List<TileInfo> newsTileInfoList = new List<TileInfo>();
+
+            // read last cached tile infos
+            try
+            {
+                using (IsolatedStorageFile isolatedStorage = IsolatedStorageFile.GetUserStoreForApplication())
+                {
+                    using (IsolatedStorageFileStream rawStream = isolatedStorage.OpenFile(BackgroundAgentsInfo.TileCacheInfoFileName, FileMode.Open))
+                    {
+                        XmlSerializer serializer = new XmlSerializer(typeof(List<TileInfo>));
+                        newsTileInfoList = (List<TileInfo>)serializer.Deserialize(rawStream);
+                    }
+                }
+            }
+            catch (IsolatedStorageException)
+            {
+                // A missing or unreadable cache leaves the tile as it is instead of clearing it.
+                return;
+            }
+
+            // update master tile
+            UpdateMasterTile(newsTileInfoList);
+        }
+
+        public static void UpdateMasterTile(List<TileInfo> tileInfoList)
+        {
+            // Get the application's main tile on the Start screen
+            ShellTile masterTile = GetMasterTile();
+            if (masterTile == null)
+            {
+                return;
+            }
+
+            foreach (TileInfo tileInfo in tileInfoList)
+            {
+                // Only the entry dated today is used; cached entries for other days are ignored,
+                // and the first match wins.
+                if (tileInfo.Date == DateTime.Now.Date)
+                {
+                    masterTile.Update(tileInfo.CreateShellTileData());
+                    break;
+                }
+            }
+        }
+
+        public static ShellTile GetMasterTile()
+        {
+            ShellTile masterTile = null;
+
+            foreach (ShellTile shellTile in ShellTile.ActiveTiles)
+            {
+                string navigationUriToCheck = shellTile.NavigationUri.ToString();
+                // The main tile is the one whose navigation URI is the app root; secondary tiles
+                // carry other URIs.
+                if (navigationUriToCheck == "/")
+                {
+                    masterTile = shellTile;
+                    break;
+                }
+            }
+            // Null when no root tile is found, which callers treat as nothing to update.
+            return masterTile;
+        }
+
+        public static void RemoveCurrentAgent()
+        {
+            var task = ScheduledActionService.Find(BackgroundAgentsInfo.PeriodicTaskName) as PeriodicTask;
+            // Remove is called only after Find confirms a periodic task of that name exists.
+            if (task != null)
+            {
+                ScheduledActionService.Remove(BackgroundAgentsInfo.PeriodicTaskName);
+            }
+        }
+
+        internal static void UpdateSecondaryTiles()
+        {
+            foreach (ShellTile shellTile in ShellTile.ActiveTiles)
+            {
+                string navigationUri = shellTile.NavigationUri.ToString();
+                // Only tiles whose URI contains "DueDate" are checked; all other pinned tiles are
+                // skipped.
+                if (navigationUri.Contains("DueDate"))
+                {
+                    DateTime dueDate = GetDueDateFromTileUri(navigationUri);
+                    // Compares calendar days only, so a tile due today is not yet overdue.
+                    if (dueDate.Date < DateTime.Now.Date)
+                    {
+                        UpdateTileToShowOverdueImage(shellTile);
+                    }
+                }
+            }
+        }
+
+        private static void UpdateTileToShowOverdueImage(ShellTile tile)
+        {
+        }
+
+        private static DateTime GetDueDateFromTileUri(string tileUri)
+        {
+            // Always returns a date two days ahead, so the overdue branch above is never taken.
+            return DateTime.Now.AddDays(2);
+        }
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+using System.Linq;
+using System.Windows;
+using Microsoft.Phone.Shell;
+using Telerik.WindowsPhone.Tasks.Models3;
+
+namespace Telerik.WindowsPhone.Tasks
+{
+    public class LiveTileHelper
+    {
+        public LiveTileHelper() { }
+        public ILiveTilePublisher Publisher { get; set; }
+
+        public ShellTile GetTile()
+        {
+            foreach (ShellTile tile in ShellTile.ActiveTiles)
+            {
+                // A tile belongs to the publisher when its navigation URI contains
+                // TileIdentificator; the first match wins.
+                if (tile.NavigationUri.ToString().Contains(Publisher.TileIdentificator))
+                {
+                    return tile;
+                }
+            }
+
+            return null;
+        }
+
+        public void CreateTile()
+        {
+            // An existing tile is removed first, since a second tile with the same URI cannot be
+            // created.
+            if (Publisher.GetTile() != null)
+            {
+                DeleteTile();
+            }
+
+            ShellTile.Create(Publisher.TileUri, Publisher.CreateTileData());
+        }
+
+        public void DeleteTile()
+        {
+            ShellTile tile = Publisher.GetTile();
+
+            if (tile != null)
+            {
+                // Publisher data is cleared before the tile itself is deleted.
+                Publisher.DeleteTileData();
+                tile.Delete();
+            }
+        }
+
+        /// <summary>
+        /// Returns false, changing nothing, when no matching tile is pinned.
+        /// </summary>
+        public bool UpdateTile()
+        {
+            ShellTile tile = GetTile();
+
+            if (tile != null)
+            {
+                tile.Update(Publisher.CreateTileData());
+
+                return true;
+            }
+
+            return false;
+        }
+    }
+}

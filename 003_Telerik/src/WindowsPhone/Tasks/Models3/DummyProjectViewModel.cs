@@ -1,0 +1,16 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+
+namespace Telerik.WindowsPhone.Tasks.Models3
+{
+    /// <summary>
+    /// Plain name and id pair with no change notification.
+    /// </summary>
+    public class DummyProjectViewModel
+    {
+        public string Name { get; set; }
+        public int Id { get; set; }
+    }
+}

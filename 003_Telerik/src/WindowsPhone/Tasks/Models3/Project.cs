@@ -1,0 +1,468 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Ink;
+using System.Windows.Input;
+using System.Windows.Media.Animation;
+using System.Windows.Shapes;
+using Wintellect.Sterling.Database;
+using Wintellect.Sterling.Indexes;
+using Microsoft.Phone.Shell;
+using System.Windows.Media.Imaging;
+using Telerik.WindowsPhone.Tasks.Views;
+using Telerik.WindowsPhone.Tasks;
+using Telerik.Windows.Controls;
+
+namespace Telerik.WindowsPhone.Tasks.Models3
+{
+    /// <summary>
+    /// A project stored in Sterling that also publishes a reminder and can have a pinned
+    /// start-screen tile, both refreshed from its save and delete paths.
+    /// </summary>
+    public class Project : ReminderPublisher, ILiveTilePublisher
+    {
+        private int statusId;
+        private string notes;
+        LiveTileHelper liveTileHelper;
+
+        public Project()
+        {
+            this.liveTileHelper = new LiveTileHelper() { Publisher = this };
+        }
+
+        public override string ReminderIdentificator
+        {
+            get
+            {
+                // This string is also the tile identificator and the prefix of both tile image
+                // file names, so changing it loses track of existing reminders, tiles and images.
+                return "TelerikTasks_Project_" + this.Id;
+            }
+        }
+
+        /// <summary>
+        /// Reads DueDate.Value, so this is only usable when a due date is set.
+        /// </summary>
+        public override string ReminderContent { get { return "You have a project due at " + this.DueDate.Value.ToShortDateString() + ", " + this.DueDate.Value.ToShortTimeString(); } }
+
+        public int StatusId
+        {
+            get
+            {
+                return this.statusId;
+            }
+            set
+            {
+                if (value != this.statusId)
+                {
+                    this.statusId = value;
+                    this.OnPropertyChanged("StatusId");
+                }
+            }
+        }
+
+        public string Notes
+        {
+            get
+            {
+                return this.notes;
+            }
+            set
+            {
+                if (value != this.notes)
+                {
+                    this.notes = value;
+                    this.OnPropertyChanged("Notes");
+                }
+            }
+        }
+
+        public Uri TileUri
+        {
+            get
+            {
+                // Unlike NavigationUri, this adds the tile identificator, e.g. Id 5 gives
+                // "/Views/ViewProject.xaml?ProjectId=5&ident=TelerikTasks_Project_5".
+                return new Uri("/Views/ViewProject.xaml?ProjectId=" + this.Id + "&ident=" + this.TileIdentificator, UriKind.Relative);
+            }
+        }
+
+        public string TileIdentificator
+        {
+            get { return this.ReminderIdentificator; }
+        }
+
+        public override Uri NavigationUri
+        {
+            get
+            {
+                return new Uri("/Views/ViewProject.xaml?ProjectId=" + this.Id, UriKind.Relative);
+            }
+        }
+
+        private string ActiveTileImageFileName
+        {
+            get
+            {
+                return this.TileIdentificator + "_active.jpg";
+            }
+        }
+
+        private string OverdueTileImageFileName
+        {
+            get
+            {
+                return this.TileIdentificator + "_overdue.jpg";
+            }
+        }
+
+        /// <summary>
+        /// The "none" entry is the fallback selection when no project key equals selectedProjectId.
+        /// After sorting by name it is placed alphabetically, not necessarily first.
+        /// </summary>
+        public static void PopulateProjectsPicker(RadListPicker picker, int selectedProjectId)
+        {
+            List<DummyProjectViewModel> projectsList = new List<DummyProjectViewModel>();
+
+            DummyProjectViewModel noneProjectViewModel = new DummyProjectViewModel() { Name = Strings.NoneProjectName, Id = ApplicationHelpers.NONEPROJECT_ID };
+            projectsList.Add(noneProjectViewModel);
+            DummyProjectViewModel selectedItem = noneProjectViewModel;
+
+            foreach (var i in SterlingService.Current.CurrentDatabase.Query<Project, string, int>("Project_Name"))
+            {
+                DummyProjectViewModel vm = new DummyProjectViewModel()
+                {
+                    Name = i.Index,
+                    Id = i.Key
+                };
+
+                projectsList.Add(vm);
+                if (i.Key == selectedProjectId)
+                {
+                    selectedItem = vm;
+                }
+            }
+
+            picker.ItemsSource = projectsList.OrderBy<DummyProjectViewModel, string>(projectModel => projectModel.Name);
+            picker.SelectedItem = selectedItem;
+        }
+
+        /// <summary>
+        /// Returns lazy values ordered by key descending, so a project is loaded only when its
+        /// Value is read.
+        /// </summary>
+        public static IEnumerable<System.Lazy<Project>> GetProjectsByStatus(int statusId)
+        {
+            return from k in SterlingService.Current.CurrentDatabase.Query<Project, int, int>("Project_Status")
+                   where k.Index == statusId
+                   orderby k.Key descending
+                   select k.LazyValue;
+        }
+
+        public static Project GetById(int projectId)
+        {
+            return SterlingService.Current.CurrentDatabase.Load<Project>(projectId);
+        }
+
+        public override void MarkAsDeleted()
+        {   
+            base.MarkAsDeleted();
+        }
+
+        public override void Delete()
+        {
+            base.Delete();
+            SterlingService.Current.CurrentDatabase.Delete(this);
+            SterlingService.Current.CurrentDatabase.Flush();
+            this.UpdateDependentResources(true);
+        }
+
+        public void Delete(bool deleteTasks)
+        {
+            // With deleteTasks false, tasks are moved to the "none" project and each is saved on
+            // its own. With deleteTasks true, each task is deleted and then the whole batch is
+            // passed to Task.DeleteAsync, which gets an empty list otherwise.
+            IEnumerable<Task> tasks = from k in SterlingService.Current.CurrentDatabase.Query<Task, int, bool, int>("Task_ProjectId_IsCompleted")
+                                      where k.Index.Item1 == this.Id
+                                      select k.LazyValue.Value;
+
+            List<Task> syncTasks = new List<Task>();
+            foreach (Task t in tasks)
+            {
+                if (deleteTasks)
+                {
+                    syncTasks.Add(t);
+                    t.Delete(true);
+                }
+                else
+                {
+                    t.ProjectId = ApplicationHelpers.NONEPROJECT_ID;
+                    t.Save();
+                }
+            }
+
+            Task.DeleteAsync(syncTasks);
+
+            this.Delete();
+        }
+
+        public void MarkAsCompleted(bool completeTasks)
+        {
+            // Only tasks whose index says not completed are completed here. They are handed to
+            // Task.SaveAsync as one batch.
+            this.StatusId = ApplicationHelpers.PROJECT_STATUS_COMPLETED_ID;
+
+            if (completeTasks)
+            {
+                IEnumerable<Task> tasks = from k in SterlingService.Current.CurrentDatabase.Query<Task, int, bool, int>("Task_ProjectId_IsCompleted")
+                                          where k.Index.Item1 == this.Id && !k.Index.Item2
+                                          orderby k.Key descending
+                                          select k.LazyValue.Value;
+                List<Task> syncTasks = new List<Task>();
+                foreach (Task t in tasks)
+                {
+                    syncTasks.Add(t);
+                    t.SetCompleted(true, true);
+                }
+
+                Task.SaveAsync(syncTasks);
+            }
+
+            // The tile is unpinned only when settings exist and ask for it. Saving last means the
+            // flush and the reminder update see the completed status.
+            ApplicationSettings settings = ApplicationSettings.GetSettings();
+            if (settings != null)
+            {
+                if (settings.UnpinTileOnCompletion)
+                {
+                    this.DeleteTile();
+                }
+            }
+
+            this.Save();
+        }
+
+        public string ComposeExportToEmail()
+        {
+            String datetime = "Tasks for project: " + this.Name + "\n";
+
+            if (DueDate != null)
+            {
+                datetime += DueDate.Value.ToShortDateString() + ";";
+            }
+            else
+            {
+                datetime += "No Due Date;";
+            }
+            if (!String.IsNullOrEmpty(Notes))
+            {
+                datetime += "\nNotes:[" + Notes + "];";
+            }
+            datetime += "\nCompleted:[" + (IsCompleted ? "Yes" : "No") + "];";
+
+            var tasks = this.GetActiveTasks();
+            foreach (var task in tasks)
+            {
+                datetime += "\n******************\n";
+                datetime += task.LazyValue.Value.ComposeExportToEmail() + "\n";
+            }
+            return datetime;
+        }
+
+        /// <summary>
+        /// Saves every project without flushing, flushes once for the whole batch, and only then
+        /// refreshes tiles and reminders.
+        /// </summary>
+        public static void SaveAsync(List<Project> projectList)
+        {
+            foreach (Project p in projectList)
+            {
+                p.Save(true);
+            }
+            SterlingService.Current.CurrentDatabase.Flush();
+            foreach (Project p in projectList)
+            {
+                p.UpdateDependentResources(false);
+            }
+        }
+
+        public override void Save()
+        {
+            this.Save(false);
+        }
+
+        /// <summary>
+        /// isAsync true skips the flush and the tile and reminder update, so the caller must do
+        /// both, as SaveAsync does.
+        /// </summary>
+        public void Save(bool isAsync)
+        {      
+            base.Save();
+            SterlingService.Current.CurrentDatabase.Save(this);
+            if (!isAsync)
+            {
+                SterlingService.Current.CurrentDatabase.Flush();
+                this.UpdateDependentResources(false);
+            }
+        }
+
+        public IEnumerable<TableIndex<Task, Tuple<int, bool>, int>> GetAllTasks()
+        {
+            return from k in SterlingService.Current.CurrentDatabase.Query<Task, int, bool, int>("Task_ProjectId_IsCompleted")
+                   where k.Index.Item1 == this.Id
+                   orderby k.Key
+                   select k;
+        }
+
+        public IEnumerable<TableIndex<Task, Tuple<int, bool>, int>> GetActiveTasks()
+        {
+            return from k in SterlingService.Current.CurrentDatabase.Query<Task, int, bool, int>("Task_ProjectId_IsCompleted")
+                   where k.Index.Item1 == this.Id
+                   where !k.Index.Item2
+                   orderby k.Key
+                   select k;
+        }
+
+        public StandardTileData CreateTileData()
+        {
+            this.UpdateTileImages();
+            // Compared with midnight today, so a project due earlier today still shows the active
+            // image. No due date also counts as active.
+            string imageFileName = this.DueDate != null ?
+                            (this.DueDate.Value >= DateTime.Now.Date ? ActiveTileImageFileName : OverdueTileImageFileName) :
+                            ActiveTileImageFileName;
+
+            StandardTileData tileData = new StandardTileData()
+            {
+                BackgroundImage = new Uri("isostore:/" + ApplicationHelpers.TILES_FOLDER + "/" + imageFileName, UriKind.Absolute)
+            };
+
+            return tileData;
+        }
+
+        /// <summary>
+        /// Both images are rendered on each call so the tile can switch between active and overdue.
+        /// Measure and Arrange at the 173x173 tile size lay out the controls before WriteableBitmap
+        /// renders them outside the visual tree.
+        /// </summary>
+        private void UpdateTileImages()
+        {
+            ProjectTile pt = new ProjectTile() { Project = this };
+            pt.VerticalAlignment = VerticalAlignment.Bottom;
+            pt.Create();
+            pt.Measure(new Size(173, 173));
+            pt.Arrange(new Rect(0, 0, 173, 173));
+
+            ProjectTile pto = new ProjectTile() { Project = this };
+            pto.GenerateOverdue = true;
+            pto.Create();
+            pto.Measure(new Size(173, 173));
+            pto.Arrange(new Rect(0, 0, 173, 173));
+
+            WriteableBitmap bmp = new WriteableBitmap(pt, null);
+            this.SaveSecondaryTileImage(bmp);
+
+            WriteableBitmap bmpOverdue = new WriteableBitmap(pto, null);
+            this.SaveSecondaryOverdueTileImage(bmpOverdue);
+        }
+
+        internal void SaveSecondaryTileImage(WriteableBitmap wb)
+        {
+            string a = ApplicationHelpers.TILES_FOLDER + "/" + this.ActiveTileImageFileName;
+            using (var f = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                using (var str = f.OpenFile(a, System.IO.FileMode.OpenOrCreate))
+                {
+                    // Orientation 0, quality 100.
+                    wb.SaveJpeg(str, wb.PixelWidth, wb.PixelHeight, 0, 100);
+                }
+            }
+        }
+
+        internal void SaveSecondaryOverdueTileImage(WriteableBitmap wb)
+        {
+            string a = ApplicationHelpers.TILES_FOLDER + "/" + this.OverdueTileImageFileName;
+            using (var f = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                using (var str = f.OpenFile(a, System.IO.FileMode.OpenOrCreate))
+                {
+                    wb.SaveJpeg(str, wb.PixelWidth, wb.PixelHeight, 0, 100);
+                }
+            }
+        }
+
+        public bool UpdateTile()
+        {
+            return this.liveTileHelper.UpdateTile();
+        }
+
+        public ShellTile GetTile()
+        {
+            return this.liveTileHelper.GetTile();
+        }
+
+        public void DeleteTile()
+        {
+            this.liveTileHelper.DeleteTile();
+        }
+
+        public void DeleteTileData()
+        {
+            // The images stay while a tile is still pinned, because the tile's background points
+            // at them.
+            if (this.GetTile() != null)
+            {
+                return;
+            }
+
+            string secondaryImageUri = System.IO.Path.Combine(ApplicationHelpers.TILES_FOLDER, this.ActiveTileImageFileName);
+            string secondaryOverdueImageUri = System.IO.Path.Combine(ApplicationHelpers.TILES_FOLDER, this.OverdueTileImageFileName);
+
+            DeleteAsset(secondaryImageUri);
+            DeleteAsset(secondaryOverdueImageUri);
+        }
+
+        public void CreateTile()
+        {
+            this.liveTileHelper.CreateTile();
+        }
+
+        /// <summary>
+        /// When deleting, the tile and the reminder are removed. Otherwise the tile is refreshed
+        /// only if it is pinned, and the reminder is always updated.
+        /// </summary>
+        private void UpdateDependentResources(bool isDeleting)
+        {
+            if (!isDeleting)
+            {
+                ShellTile liveTile = this.GetTile();
+                if (liveTile != null)
+                {
+                    this.UpdateTile();
+                }
+
+                UpdateReminder();
+            }
+            else
+            {
+                this.DeleteTile();
+                DeleteReminder();
+            }
+        }
+
+        /// <summary>
+        /// Task changes only refresh a pinned tile. The reminder is left as it is.
+        /// </summary>
+        internal void OnTaskUpdate(bool isDeleting)
+        {
+            ShellTile myTile = this.GetTile();
+            if (myTile != null)
+            {
+                this.UpdateTile();
+            }
+        }
+    }
+}

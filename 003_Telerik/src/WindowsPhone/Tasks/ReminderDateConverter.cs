@@ -1,0 +1,75 @@
+using System;
+using System.Windows.Data;
+using System.Linq;
+using Telerik.WindowsPhone.Tasks.Models3;
+
+namespace Telerik.WindowsPhone.Tasks
+{
+    /// <summary>
+    /// Accepts either a Task or a nullable DateTime.
+    /// </summary>
+    public class ReminderDateConverter : IValueConverter
+    {
+        #region IValueConverter Members
+
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            DateTime? taskDate;
+
+            if(value is Task)
+            {
+                var task = (Task)value;
+
+                taskDate = task.ReminderDate;
+            }
+            else
+            {
+                taskDate = (DateTime?)value;
+            }
+
+            // A null value or a task with no reminder shows the no-reminder text.
+            if (!taskDate.HasValue)
+            {
+                return Strings.NoReminderDateTaskDetailsText;
+            }
+
+            var returnedString = string.Empty;
+
+            // Calendar dates are compared against the device's local date, so only today and
+            // tomorrow get words.
+            if (taskDate.Value.Date == DateTime.Now.Date)
+            {
+                returnedString = Strings.TodayTextTaskDueDateDetails;
+            }
+            else if (taskDate.Value.Date == DateTime.Now.Date.AddDays(1))
+            {
+                returnedString = Strings.TomorrowTextTaskDueDateDetails;
+            }
+            else
+            {
+                returnedString = taskDate.Value.ToShortDateString();
+            }
+
+            // Flags are matched by substring, so a parameter such as "UpperCase,DateOnly" applies
+            // both. Upper-casing happens before the time is appended.
+            if(parameter != null && parameter.ToString().Contains("UpperCase"))
+            {
+                returnedString = returnedString.ToUpperInvariant();
+            }
+
+            if(parameter != null && parameter.ToString().Contains("DateOnly"))
+            {
+                return returnedString;
+            }
+
+            return returnedString += ", " + taskDate.Value.ToShortTimeString();
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+
+        #endregion        
+    }
+}
