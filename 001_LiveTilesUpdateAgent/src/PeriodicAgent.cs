@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.IsolatedStorage;
 using Microsoft.Phone.Scheduler;
@@ -109,12 +110,33 @@ namespace LiveTilesUpdateAgent
 
         private static void UpdateTileToShowOverdueImage(ShellTile tile)
         {
+            // The app saves each task tile's overdue image beside its active one, named after the
+            // tile's ident= value.
+            string ident = GetQueryValue(tile.NavigationUri.ToString(), "ident");
+            tile.Update(new StandardTileData
+            {
+                BackgroundImage = new Uri("isostore:/Shared/ShellContent/" + ident + "_overdue.jpg", UriKind.Absolute)
+            });
         }
 
         private static DateTime GetDueDateFromTileUri(string tileUri)
         {
-            // Always returns a date two days ahead, so the overdue branch above is never taken.
-            return DateTime.Now.AddDays(2);
+            // The app writes DueDate= in the culture-free form yyyy-MM-dd.
+            return DateTime.ParseExact(GetQueryValue(tileUri, "DueDate"), "yyyy-MM-dd", CultureInfo.InvariantCulture);
+        }
+
+        private static string GetQueryValue(string uri, string name)
+        {
+            string query = uri.Substring(uri.IndexOf('?') + 1);
+            foreach (string pair in query.Split('&'))
+            {
+                if (pair.StartsWith(name + "="))
+                {
+                    return Uri.UnescapeDataString(pair.Substring(name.Length + 1));
+                }
+            }
+
+            return null;
         }
     }
 }
