@@ -36,7 +36,8 @@ namespace Microsoft.Phone.Scheduler
         public DateTime ExpirationTime { get; set; }
 
         /// <summary>
-        /// Gets or sets whether the user lets the action run (the phone's settings can turn it off).
+        /// Gets whether the user lets the action run; setting it stands in for the phone's settings
+        /// page, where the user turns background tasks off (for the device and tests).
         /// </summary>
         public bool IsEnabled { get; set; }
 
