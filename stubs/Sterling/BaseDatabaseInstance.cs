@@ -64,6 +64,7 @@ namespace Wintellect.Sterling.Database
     public abstract class BaseDatabaseInstance : ISterlingDatabaseInstance
     {
         private readonly Dictionary<Type, ITableDefinition> tables = new Dictionary<Type, ITableDefinition>();
+        private readonly HashSet<ITableDefinition> readTables = new HashSet<ITableDefinition>();
         private IsolatedStorageFile store;
 
         /// <summary>
@@ -121,6 +122,12 @@ namespace Wintellect.Sterling.Database
             this.store.CreateDirectory(this.Name);
             foreach (ITableDefinition table in this.tables.Values)
             {
+                if (!this.readTables.Contains(table))
+                {
+                    // A table never used since the database was opened is as it was stored.
+                    continue;
+                }
+
                 object[] records = (object[])Array.CreateInstance(table.TableType, table.Records.Count);
                 table.Records.Values.CopyTo(records, 0);
                 using (Stream stream = this.store.OpenFile(this.GetPath(table), FileMode.Create))
@@ -179,7 +186,8 @@ namespace Wintellect.Sterling.Database
         }
 
         /// <summary>
-        /// Registers the tables and reads the records that were flushed to storage before.
+        /// Registers the tables. Their flushed records are read on first use, as Sterling reads a
+        /// record only when it is loaded: a model's constructor may itself use the database.
         /// </summary>
         internal void Open(IsolatedStorageFile store)
         {
@@ -187,16 +195,6 @@ namespace Wintellect.Sterling.Database
             foreach (ITableDefinition table in this.RegisterTables())
             {
                 this.tables[table.TableType] = table;
-                if (store.FileExists(this.GetPath(table)))
-                {
-                    using (Stream stream = store.OpenFile(this.GetPath(table), FileMode.Open))
-                    {
-                        foreach (object record in (object[])JsonSerializer.Deserialize(stream, table.TableType.MakeArrayType(), SterlingSerializer.Options))
-                        {
-                            table.Records[table.FetchKey(record)] = record;
-                        }
-                    }
-                }
             }
         }
 
@@ -206,6 +204,17 @@ namespace Wintellect.Sterling.Database
             if (!this.tables.TryGetValue(type, out table))
             {
                 throw new InvalidOperationException("The database " + this.Name + " has no table of " + type.FullName + ".");
+            }
+
+            if (this.readTables.Add(table) && this.store.FileExists(this.GetPath(table)))
+            {
+                using (Stream stream = this.store.OpenFile(this.GetPath(table), FileMode.Open))
+                {
+                    foreach (object record in (object[])JsonSerializer.Deserialize(stream, table.TableType.MakeArrayType(), SterlingSerializer.Options))
+                    {
+                        table.Records[table.FetchKey(record)] = record;
+                    }
+                }
             }
 
             return table;

@@ -3,17 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
-using System.Windows.Ink;
 using System.Windows.Input;
-using System.Windows.Media.Animation;
 using System.ServiceModel;
-using System.Net.Browser;
 using Telerik.WindowsPhone.Tasks;
 using Wintellect.Sterling.Indexes;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Primitives;
 using Wintellect.Sterling.Database;
+using Task = Telerik.WindowsPhone.Tasks.Models3.Task;
 
 
 namespace Telerik.Tasks

@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
-using System.Windows.Ink;
 using System.Windows.Input;
-using System.Windows.Media.Animation;
-using Telerik.Data.Objects.PropertyChanged;
+using Task = Telerik.WindowsPhone.Tasks.Models3.Task;
 using Telerik.WindowsPhone.Tasks;
 
 namespace Telerik.Tasks

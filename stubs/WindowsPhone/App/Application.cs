@@ -24,6 +24,13 @@ namespace System.Windows
             this.Host = new SilverlightHost();
             this.ApplicationLifetimeObjects = new List<object>();
             this.resources.MergedDictionaries.Add(ThemeResources());
+
+            // The phone makes each app's Shared/ShellContent folder, where tile images go, when it
+            // installs the app.
+            using (System.IO.IsolatedStorage.IsolatedStorageFile store = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                store.CreateDirectory("Shared/ShellContent");
+            }
         }
 
         public event EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException;

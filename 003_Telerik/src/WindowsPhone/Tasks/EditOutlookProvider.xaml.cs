@@ -94,6 +94,30 @@ namespace Telerik.WindowsPhone.Tasks
             }
         }
 
+        /// <summary>
+        /// Builds the sign-in bar on the first call and returns the same bar afterwards.
+        /// </summary>
+        private IApplicationBar GetDefaultApplicationBar()
+        {
+            if (this.defaultApplicationBar == null)
+            {
+                this.defaultApplicationBar = new ApplicationBar();
+
+                this.signInButton = new ApplicationBarIconButton(new Uri("/Images/ApplicationBarIcons/check.png", UriKind.Relative)) { Text = Strings.SignInAppButtonText };
+                this.signInButton.Click += this.signInButton_Click;
+                this.defaultApplicationBar.Buttons.Add(this.signInButton);
+
+                var cancelButton = new ApplicationBarIconButton(new Uri("/Images/ApplicationBarIcons/cancel.png", UriKind.Relative)) { Text = Strings.CancelAppButtonText };
+                cancelButton.Click += this.CancelButton_Click;
+                this.defaultApplicationBar.Buttons.Add(cancelButton);
+
+                this.defaultApplicationBar.MenuItems.Add(ApplicationHelpers.CreateSettingsMenuItem());
+                this.defaultApplicationBar.MenuItems.Add(ApplicationHelpers.CreateFeedbackMenuItem());
+            }
+
+            return this.defaultApplicationBar;
+        }
+
         private void NavigateToNextPage()
         {
             if (this.NavigationService.CanGoBack)

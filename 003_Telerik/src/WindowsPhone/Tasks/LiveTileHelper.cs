@@ -15,9 +15,9 @@ namespace Telerik.WindowsPhone.Tasks
         {
             foreach (ShellTile tile in ShellTile.ActiveTiles)
             {
-                // A tile belongs to the publisher when its navigation URI contains
-                // TileIdentificator; the first match wins.
-                if (tile.NavigationUri.ToString().Contains(Publisher.TileIdentificator))
+                // A tile belongs to the publisher when its navigation URI ends with its ident=
+                // TileIdentificator, so that task 1 does not take the tile of task 12.
+                if (tile.NavigationUri.ToString().EndsWith("ident=" + Publisher.TileIdentificator))
                 {
                     return tile;
                 }

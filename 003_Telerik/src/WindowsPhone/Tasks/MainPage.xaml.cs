@@ -4,9 +4,7 @@ using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
 using System.Windows.Media;
-using System.Windows.Media.Animation;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Marketplace;
 using Microsoft.Phone.Shell;
@@ -236,6 +234,26 @@ namespace Telerik.WindowsPhone.Tasks
             {
                 this.ApplicationBar = this.GetDefaultApplicationBar();
             }
+        }
+
+        /// <summary>
+        /// Builds the home page bar on the first call and returns the same bar afterwards.
+        /// </summary>
+        private IApplicationBar GetDefaultApplicationBar()
+        {
+            if (this.defaultApplicationBar == null)
+            {
+                this.defaultApplicationBar = new ApplicationBar();
+
+                var syncButton = new ApplicationBarIconButton(new Uri("/Images/ApplicationBarIcons/sync.png", UriKind.Relative)) { Text = Strings.SynchronizeAppButtonText };
+                syncButton.Click += this.SynchronizeButton_Click;
+                this.defaultApplicationBar.Buttons.Add(syncButton);
+
+                this.defaultApplicationBar.MenuItems.Add(ApplicationHelpers.CreateSettingsMenuItem());
+                this.defaultApplicationBar.MenuItems.Add(ApplicationHelpers.CreateFeedbackMenuItem());
+            }
+
+            return this.defaultApplicationBar;
         }
 
         private void PopulateButton_Click(object sender, EventArgs e)

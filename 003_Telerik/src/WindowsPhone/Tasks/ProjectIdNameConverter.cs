@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Data;
-using Telerik.Tasks;
 using Telerik.WindowsPhone.Tasks.Models3;
 
 namespace Telerik.WindowsPhone.Tasks

@@ -3,7 +3,6 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Data;
-using System.Windows.Media.Animation;
 using Telerik.WindowsPhone.Tasks.Models3;
 
 namespace Telerik.WindowsPhone.Tasks {

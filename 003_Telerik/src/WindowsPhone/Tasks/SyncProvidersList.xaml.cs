@@ -2,17 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media;
-using System.Windows.Media.Animation;
 using Microsoft.Phone.Controls;
 using Telerik.WindowsPhone.Tasks.Models3;
 using System.Windows.Navigation;
 using Microsoft.Phone.Shell;
 using Telerik.Windows.Controls;
 using System.Collections;
-using Telerik.WindowsPhone.Tasks.Helpers;
 
 namespace Telerik.WindowsPhone.Tasks
 {
@@ -94,6 +91,30 @@ namespace Telerik.WindowsPhone.Tasks
             // if none exists.
             if (ApplicationBar == null)
                 ApplicationBar = this.GetDefaultApplicationBar();
+        }
+
+        /// <summary>
+        /// Builds the accounts bar on the first call and returns the same bar afterwards.
+        /// </summary>
+        private IApplicationBar GetDefaultApplicationBar()
+        {
+            if (this.defaultApplicationBar == null)
+            {
+                this.defaultApplicationBar = new ApplicationBar();
+
+                var syncButton = new ApplicationBarIconButton(new Uri("/Images/ApplicationBarIcons/sync.png", UriKind.Relative)) { Text = Strings.SynchronizeAppButtonText };
+                syncButton.Click += this.Synchronize_Click;
+                this.defaultApplicationBar.Buttons.Add(syncButton);
+
+                var deleteButton = new ApplicationBarIconButton(new Uri("/Images/ApplicationBarIcons/delete.png", UriKind.Relative)) { Text = Strings.DeleteAppButtonText };
+                deleteButton.Click += this.Delete_Click;
+                this.defaultApplicationBar.Buttons.Add(deleteButton);
+
+                this.defaultApplicationBar.MenuItems.Add(ApplicationHelpers.CreateSettingsMenuItem());
+                this.defaultApplicationBar.MenuItems.Add(ApplicationHelpers.CreateFeedbackMenuItem());
+            }
+
+            return this.defaultApplicationBar;
         }
 
         void PopulateProviders()

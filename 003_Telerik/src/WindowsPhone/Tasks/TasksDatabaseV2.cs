@@ -4,6 +4,9 @@ using Wintellect.Sterling;
 using Wintellect.Sterling.Database;
 using Wintellect.Sterling.Indexes;
 using Telerik.WindowsPhone.Tasks.Models2;
+using ApplicationSettings = Telerik.WindowsPhone.Tasks.Models3.ApplicationSettings;
+using Task = Telerik.WindowsPhone.Tasks.Models3.Task;
+using TaskCategory = Telerik.WindowsPhone.Tasks.Models3.TaskCategory;
 
 namespace Telerik.WindowsPhone.Tasks
 {

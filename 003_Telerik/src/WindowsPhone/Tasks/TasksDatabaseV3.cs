@@ -4,7 +4,6 @@ namespace Telerik.WindowsPhone.Tasks
     using System.Collections.Generic;
     using System.Security.Cryptography;
 
-    using Telerik.WindowsPhone.Tasks.Common;
     using Telerik.WindowsPhone.Tasks.Models3;
 
     using Wintellect.Sterling.Database;

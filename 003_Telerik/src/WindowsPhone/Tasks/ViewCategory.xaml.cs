@@ -99,6 +99,71 @@ namespace Telerik.WindowsPhone.Tasks
         }
 
         /// <summary>
+        /// Builds the bar shown outside check mode on the first call and returns the same bar
+        /// afterwards.
+        /// </summary>
+        private IApplicationBar GetDefaultApplicationBar()
+        {
+            if (this.defaultApplicationBar == null)
+            {
+                this.defaultApplicationBar = new ApplicationBar();
+
+                this.selectButton = new ApplicationBarIconButton(new Uri("/Images/ApplicationBarIcons/select.png", UriKind.Relative)) { Text = Strings.SelectAppBarButtonText };
+                this.selectButton.Click += this.SelectButton_Click;
+                this.defaultApplicationBar.Buttons.Add(this.selectButton);
+
+                var editButton = new ApplicationBarIconButton(new Uri("/Images/ApplicationBarIcons/edit.png", UriKind.Relative)) { Text = Strings.EditAppButtonText };
+                editButton.Click += this.EditButton_Click;
+                this.defaultApplicationBar.Buttons.Add(editButton);
+
+                var deleteCategoryButton = new ApplicationBarIconButton(new Uri("/Images/ApplicationBarIcons/delete.png", UriKind.Relative)) { Text = Strings.DeleteAppButtonText };
+                deleteCategoryButton.Click += this.DeleteCategoryButton_Click;
+                this.defaultApplicationBar.Buttons.Add(deleteCategoryButton);
+
+                var shareCategoryButton = new ApplicationBarIconButton(new Uri("/Images/ApplicationBarIcons/share.png", UriKind.Relative)) { Text = Strings.ShareViaEmailAppButtonText };
+                shareCategoryButton.Click += this.ShareButton_Click;
+                this.defaultApplicationBar.Buttons.Add(shareCategoryButton);
+
+                this.pinMenuItem = new ApplicationBarMenuItem(Strings.PinAppButtonText);
+                this.pinMenuItem.Click += this.PinMenuItem_Click;
+                this.defaultApplicationBar.MenuItems.Add(this.pinMenuItem);
+                this.defaultApplicationBar.MenuItems.Add(ApplicationHelpers.CreateSettingsMenuItem());
+                this.defaultApplicationBar.MenuItems.Add(ApplicationHelpers.CreateFeedbackMenuItem());
+            }
+
+            return this.defaultApplicationBar;
+        }
+
+        /// <summary>
+        /// Builds the bar shown in check mode, whose buttons act on the checked tasks, on the first
+        /// call and returns the same bar afterwards.
+        /// </summary>
+        private IApplicationBar GetSelectingApplicationBar()
+        {
+            if (this.selectingApplicationBar == null)
+            {
+                this.selectingApplicationBar = new ApplicationBar();
+
+                this.completeButton = new ApplicationBarIconButton(new Uri("/Images/ApplicationBarIcons/check.png", UriKind.Relative)) { Text = Strings.CompleteAppButtonText };
+                this.completeButton.Click += this.CompleteTaskButton_Click;
+                this.selectingApplicationBar.Buttons.Add(this.completeButton);
+
+                this.deleteButton = new ApplicationBarIconButton(new Uri("/Images/ApplicationBarIcons/delete.png", UriKind.Relative)) { Text = Strings.DeleteAppButtonText };
+                this.deleteButton.Click += this.DeleteTaskButton_Click;
+                this.selectingApplicationBar.Buttons.Add(this.deleteButton);
+
+                this.shareButton = new ApplicationBarIconButton(new Uri("/Images/ApplicationBarIcons/share.png", UriKind.Relative)) { Text = Strings.ShareViaEmailAppButtonText };
+                this.shareButton.Click += this.ShareTaskButton_Click;
+                this.selectingApplicationBar.Buttons.Add(this.shareButton);
+
+                this.selectingApplicationBar.MenuItems.Add(ApplicationHelpers.CreateSettingsMenuItem());
+                this.selectingApplicationBar.MenuItems.Add(ApplicationHelpers.CreateFeedbackMenuItem());
+            }
+
+            return this.selectingApplicationBar;
+        }
+
+        /// <summary>
         /// The selecting bar and the default bar have different buttons, so only the active bar's
         /// buttons are touched; both getters must have created their buttons first.
         /// </summary>
@@ -284,7 +349,7 @@ namespace Telerik.WindowsPhone.Tasks
                     return;
                 }
 
-                this.category.Delete(saveImmediately: true);
+                this.category.Delete(deleteTasks: true);
 
                 // The page shows a deleted category, so it leaves at once.
                 this.NavigateToNextPage();

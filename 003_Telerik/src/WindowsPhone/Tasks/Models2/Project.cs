@@ -6,10 +6,11 @@ using Wintellect.Sterling;
 using System.IO.IsolatedStorage;
 using System.IO;
 using System.Windows.Media.Imaging;
-using System.Windows.Resources;
 using System.Windows;
 using Microsoft.Phone.Shell;
 using Telerik.Windows.Controls;
+using ApplicationSettings = Telerik.WindowsPhone.Tasks.Models3.ApplicationSettings;
+using Task = Telerik.WindowsPhone.Tasks.Models3.Task;
 
 namespace Telerik.WindowsPhone.Tasks.Models2
 {
@@ -18,7 +19,7 @@ namespace Telerik.WindowsPhone.Tasks.Models2
     /// start-screen tile through LiveTileHelper, which calls back into this instance as the
     /// publisher.
     /// </summary>
-    public class Project : ReminderPublisher, ILiveTilePublisher
+    public class Project : ReminderPublisher, Models3.ILiveTilePublisher
     {
         private int statusId;
         private string notes;
@@ -121,7 +122,7 @@ namespace Telerik.WindowsPhone.Tasks.Models2
             List<DummyProjectViewModel> projects = new List<DummyProjectViewModel>();
             var defaultProject = new DummyProjectViewModel()
             {
-                Name = TasksV2.Resources.Strings.NoneProjectName,
+                Name = Strings.NoneProjectName,
                 Id = ApplicationHelpers.NONEPROJECT_ID
             };
             projects.Add(defaultProject);

@@ -3,8 +3,6 @@ namespace Telerik.WindowsPhone.Tasks.Models3
     using System.Collections.Generic;
     using System.Windows.Media;
 
-    using Telerik.WindowsPhone.Tasks.Common;
-
     /// <summary>
     /// Represent a color for category
     /// </summary>

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using Microsoft.Phone.Controls;
-using Microsoft.Phone.Info;
 using SynchronizationModels;
 using Telerik.WindowsPhone.Tasks.SynchronizationService;
 using Wintellect.Sterling.Serialization;
@@ -166,25 +165,25 @@ namespace Telerik.WindowsPhone.Tasks.Models3
             var message = string.Format(Strings.ProviderAuthorizationFailed + Strings.OutlookProviderExchangeSyncMessageFooter,errorMessage);
             switch (authorizationStatus)
             {
-                case AuthorizationStatus.Unauthorized:
+                case AuthorizationStatus.UserCredentialsInvalid:
                     message = Strings.OutlookProviderAuthorizationFailedMessage;
                     break;
-                case AuthorizationStatus.AutoDiscoverFailed:
+                case AuthorizationStatus.AutodiscoveryServiceNotFound:
                     message = Strings.OutlookProviderAutodiscoveryFailedMessage;
                     break;
                 case AuthorizationStatus.ServerUrlNotFound:
                     message = Strings.OutlookProviderServerUrlNotFoundMessage;
                     break;
-                case AuthorizationStatus.ServerTrustFailure:
+                case AuthorizationStatus.TrustFailure:
                     message = string.Format(Strings.OutlookProviderServerTrustFailureMessage + Strings.OutlookProviderExchangeSyncMessageFooter, errorMessage);
                     break;
                 case AuthorizationStatus.ServerAccessForbidden:
                     message = string.Format(Strings.OutlookProviderServerAccessForbiddenMessage + Strings.OutlookProviderExchangeSyncMessageFooter, errorMessage);
                     break;
-                case AuthorizationStatus.ServerHostNotFound:
+                case AuthorizationStatus.HostNotFound:
                     message = Strings.OutlookProviderServerHostNotFoundMessage;
                     break;
-                case AuthorizationStatus.ServiceUrlLimitExceeded:
+                case AuthorizationStatus.ServerMethodNotAllowed:
                     message = string.Format(Strings.OutlookProviderServerMethodNotAllowedMessage + Strings.OutlookProviderExchangeSyncMessageFooter, errorMessage);
                     break;
             }

@@ -36,19 +36,14 @@ namespace Telerik.WindowsPhone.Tasks.SynchronizationService {
         
         private System.Threading.SendOrPostCallback onCloseCompletedDelegate;
         
-        public TaskSyncronizationServiceClient() {
-        }
+        // .NET's WCF client reads no configuration file, so the endpoint is read from the
+        // ServiceReferences.ClientConfig that the app embeds.
+        private static readonly System.Xml.Linq.XElement ServiceModelConfig = System.Xml.Linq.XDocument.Load(typeof(TaskSyncronizationServiceClient).Assembly.GetManifestResourceStream("/ServiceReferences.ClientConfig")).Root.Element("system.serviceModel");
         
-        public TaskSyncronizationServiceClient(string endpointConfigurationName) : 
-                base(endpointConfigurationName) {
-        }
-        
-        public TaskSyncronizationServiceClient(string endpointConfigurationName, string remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
-        }
-        
-        public TaskSyncronizationServiceClient(string endpointConfigurationName, System.ServiceModel.EndpointAddress remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
+        public TaskSyncronizationServiceClient() : 
+                base(new System.ServiceModel.BasicHttpBinding() {
+                            MaxBufferSize = (int)ServiceModelConfig.Element("bindings").Element("basicHttpBinding").Element("binding").Attribute("maxBufferSize"),
+                            MaxReceivedMessageSize = (long)ServiceModelConfig.Element("bindings").Element("basicHttpBinding").Element("binding").Attribute("maxReceivedMessageSize")}, new System.ServiceModel.EndpointAddress((string)ServiceModelConfig.Element("client").Element("endpoint").Attribute("address"))) {
         }
         
         public TaskSyncronizationServiceClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 

@@ -4,9 +4,7 @@ namespace Telerik.WindowsPhone.Tasks.Views
     using System.Linq;
     using System.Windows;
     using System.Windows.Controls;
-    using System.Windows.Ink;
     using System.Windows.Media;
-    using System.Windows.Media.Animation;
     using Models3;
 
     public partial class CategoryTile : UserControl
