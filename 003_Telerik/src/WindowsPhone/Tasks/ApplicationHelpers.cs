@@ -235,7 +235,7 @@ namespace Telerik.WindowsPhone.Tasks
 
                     // Item2 of the index is IsCompleted, so only completed tasks older than the
                     // cutoff are selected.
-                    var completedTasks = SterlingService.Current.CurrentDatabase.Query<Task, DateTime, bool, int>("Task_CompletionDate_IsCompleted").Where(k => k.Index.Item1.Date < dateAfterTasksWillBeDeleted).Where(k => k.Index.Item2);
+                    var completedTasks = SterlingService.Current.CurrentDatabase.Query<Task, DateTime, bool, int>("Task_CompletionDate_IsCompleted").Where(k => k.Index.Item1.Date < dateAfterTasksWillBeDeleted.Date).Where(k => k.Index.Item2);
 
                     List<Task> parentTasks = new List<Task>();
 
