@@ -533,37 +533,50 @@ namespace WindowsPhone.Device
 
         /// <summary>
         /// Taps an element by name, else a bar button or menu item by text (the focus stays
-        /// where it is, as on the phone), else an element by its text. A tap inside a button
-        /// clicks the button.
+        /// where it is, as on the phone), else an element or a pivot header by its text; text
+        /// of the same case is looked for first. A tap inside a button clicks the button.
         /// </summary>
         private void Tap(PhoneApplicationPage page, string target)
         {
             UIElement element = FindByName(page, target);
-            if (element == null && page.ApplicationBar != null && page.ApplicationBar.IsVisible)
+            foreach (StringComparison comparison in new StringComparison[] { StringComparison.Ordinal, StringComparison.OrdinalIgnoreCase })
             {
-                foreach (ApplicationBarMenuItem item in this.BarItems(page))
+                if (element == null && page.ApplicationBar != null && page.ApplicationBar.IsVisible)
                 {
-                    if (string.Equals(item.Text, target, StringComparison.OrdinalIgnoreCase))
+                    foreach (ApplicationBarMenuItem item in this.BarItems(page))
                     {
-                        if (item.IsEnabled)
+                        if (string.Equals(item.Text, target, comparison))
                         {
-                            item.PerformClick();
-                        }
+                            if (item.IsEnabled)
+                            {
+                                item.PerformClick();
+                            }
 
-                        return;
+                            return;
+                        }
                     }
                 }
-            }
 
-            if (element == null)
-            {
-                element = Find(page, delegate(DependencyObject d) { return string.Equals(OwnText(d), target, StringComparison.OrdinalIgnoreCase); });
+                if (element == null)
+                {
+                    element = Find(page, delegate(DependencyObject d) { return string.Equals(d is PivotItem ? Convert.ToString(((PivotItem)d).Header) : OwnText(d), target, comparison); });
+                }
             }
 
             if (element == null)
             {
                 this.output.WriteLine("Nothing to tap: " + target);
                 return;
+            }
+
+            // A tap on a pivot item's header brings the item into view.
+            for (DependencyObject d = element.TreeParent; element is PivotItem && d != null; d = d.TreeParent)
+            {
+                if (d is Pivot)
+                {
+                    ((Pivot)d).SelectedItem = element;
+                    return;
+                }
             }
 
             for (DependencyObject d = element; d != null; d = d.TreeParent)
