@@ -250,7 +250,7 @@ namespace System.Windows
             if (!this.HasLocalValue(FrameworkElement.DataContextProperty))
             {
                 object newContext = this.GetValue(FrameworkElement.DataContextProperty);
-                if (!object.Equals(oldContext, newContext))
+                if (!IsSameValue(oldContext, newContext))
                 {
                     this.Changed(FrameworkElement.DataContextProperty, oldContext, newContext);
                 }
@@ -279,9 +279,18 @@ namespace System.Windows
         {
         }
 
+        /// <summary>
+        /// Values and strings are the same when equal, other objects only when they are one
+        /// object: a model that overrides Equals (by id) set anew is a change.
+        /// </summary>
+        private static bool IsSameValue(object oldValue, object newValue)
+        {
+            return object.ReferenceEquals(oldValue, newValue) || ((oldValue is ValueType || oldValue is string) && object.Equals(oldValue, newValue));
+        }
+
         private void Changed(DependencyProperty dp, object oldValue, object newValue)
         {
-            if (object.Equals(oldValue, newValue))
+            if (IsSameValue(oldValue, newValue))
             {
                 return;
             }
