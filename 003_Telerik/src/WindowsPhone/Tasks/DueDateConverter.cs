@@ -8,7 +8,7 @@ namespace Telerik.WindowsPhone.Tasks
 {
     /// <summary>
     /// Shows a Task or a nullable DateTime as due-date text. A completed task shows the completed
-    /// text whatever its due date is.
+    /// text with its completion date whatever its due date is.
     /// </summary>
     public class DueDateConverter : IValueConverter
     {
@@ -21,7 +21,7 @@ namespace Telerik.WindowsPhone.Tasks
             {
                 if (task.IsCompleted)
                 {
-                    string completedTask = Strings.CompletedTextTaskDetails;
+                    string completedTask = string.Format(Strings.CompletedTextTaskDetails, string.Format("{0:d}", task.CompletionDate));
                     if (parameter != null && parameter.ToString().Contains("UpperCase"))
                     {
                         completedTask = completedTask.ToUpperInvariant();
@@ -47,11 +47,11 @@ namespace Telerik.WindowsPhone.Tasks
             string result;
             if (dueTime.Value.Date == DateTime.Now.Date)
             {
-                result = Strings.TodayTextTaskDueDateDetails;
+                result = string.Format(Strings.TodayTextTaskDueDateDetails, Strings.TodayJumpListHeader);
             }
             else if (dueTime.Value.Date == DateTime.Now.Date.AddDays(1))
             {
-                result = Strings.TomorrowTextTaskDueDateDetails;
+                result = string.Format(Strings.TomorrowTextTaskDueDateDetails, Strings.TomorrowJumpListHeader);
             }
             else
             {
