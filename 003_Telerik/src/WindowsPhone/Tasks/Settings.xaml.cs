@@ -162,10 +162,9 @@ namespace Telerik.WindowsPhone.Tasks {
             settings.Save();
         }
 
-        /// <summary>
-        /// Left empty: this option is neither stored nor saved.
-        /// </summary>
         private void RePinNextTaskOccurrenceOnCompletion_CheckStateChanged(object sender, RoutedEventArgs e) {
+            settings.RePinNextTaskOccurrenceOnCompletion = RePinNextTaskOccurrenceOnCompletion.IsChecked.Value;
+            settings.Save();
         }
 
         private void AreCompletedTasksListedInProject_CheckStateChanged(object sender, RoutedEventArgs e) {
