@@ -39,11 +39,11 @@ namespace Telerik.WindowsPhone.Tasks
             // tomorrow get words.
             if (taskDate.Value.Date == DateTime.Now.Date)
             {
-                returnedString = Strings.TodayTextTaskDueDateDetails;
+                returnedString = string.Format(Strings.TodayTextTaskDueDateDetails, Strings.TodayJumpListHeader);
             }
             else if (taskDate.Value.Date == DateTime.Now.Date.AddDays(1))
             {
-                returnedString = Strings.TomorrowTextTaskDueDateDetails;
+                returnedString = string.Format(Strings.TomorrowTextTaskDueDateDetails, Strings.TomorrowJumpListHeader);
             }
             else
             {
