@@ -1,12 +1,16 @@
 using System;
 using System.IO;
 using System.IO.IsolatedStorage;
+using System.Reflection;
 using LiveTilesUpdateAgent;
 using Microsoft.Phone.Scheduler;
 using Microsoft.Phone.Shell;
 using Microsoft.Phone.Tasks;
+using SynchronizationModels;
 using Telerik.WindowsPhone.Tasks;
+using Telerik.WindowsPhone.Tasks.Models3;
 using WindowsPhone.Device;
+using Task = Telerik.WindowsPhone.Tasks.Models3.Task;
 
 namespace Tasks.Tests
 {
@@ -31,16 +35,17 @@ namespace Tasks.Tests
                 prepare();
             }
 
-            return Launch();
+            return Launch(string.Empty);
         }
 
         /// <summary>
-        /// Closes the running app and starts it again over the same store, as the next start does.
+        /// Closes the running app and starts it again over the same store, as the next start does;
+        /// the message boxes of the start take their answers from <paramref name="answers"/>.
         /// </summary>
-        public static Device Restart()
+        public static Device Restart(string answers = "")
         {
             Close();
-            return Launch();
+            return Launch(answers);
         }
 
         /// <summary>
@@ -63,14 +68,20 @@ namespace Tasks.Tests
             ShellTile.Reset();
             ScheduledActionService.Reset();
             LaunchedTasks.Items.Clear();
+
+            // A new phone is a new process: the ids handed out start again at 1.
+            foreach (Type model in new Type[] { typeof(Task), typeof(TaskCategory), typeof(Project), typeof(OutlookCloudTaskProvider), typeof(TaskMapper), typeof(DeletedTask) })
+            {
+                typeof(IdentityTrigger<>).MakeGenericType(model).GetField("idx", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 1);
+            }
         }
 
-        private static Device Launch()
+        private static Device Launch(string answers)
         {
             ScheduledActionService.AgentType = typeof(ScheduledAgent);
             App app = new App();
             Output = new StringWriter();
-            device = new Device(new StringReader(string.Empty), Output);
+            device = new Device(new StringReader(answers), Output);
             device.Launch(app.RootFrame, new Uri("/Views/MainPage.xaml", UriKind.Relative));
             return device;
         }
