@@ -1,6 +1,7 @@
 using System;
 using LiveTilesUpdateAgent;
 using Microsoft.Phone.Scheduler;
+using Microsoft.Xna.Framework.Media;
 using Telerik.WindowsPhone.Tasks;
 using WindowsPhone.Device;
 
@@ -12,14 +13,23 @@ namespace Phone
     /// </summary>
     public static class Program
     {
-        public static void Main()
+        /// <summary>
+        /// Arguments, as the phone starts the app: [START-URI [TOKEN PICTURE-FILE]], a pinned
+        /// tile's address, or the first page with the token of a picture shared to the app.
+        /// </summary>
+        public static void Main(string[] args)
         {
             // The manifest names the background agent; the scheduler runs it for the app's tasks.
             ScheduledActionService.AgentType = typeof(ScheduledAgent);
 
+            if (args.Length > 2)
+            {
+                MediaLibrary.AddPicture(args[1], args[2]);
+            }
+
             App app = new App();
             Device device = new Device(Console.In, Console.Out);
-            device.Launch(app.RootFrame, new Uri("/Views/MainPage.xaml", UriKind.Relative));
+            device.Launch(app.RootFrame, new Uri(args.Length > 0 ? args[0] : "/Views/MainPage.xaml", UriKind.Relative));
             device.Run(Console.In);
         }
     }

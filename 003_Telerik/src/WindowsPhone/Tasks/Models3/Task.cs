@@ -237,6 +237,8 @@ namespace Telerik.WindowsPhone.Tasks.Models3
         {
             base.MarkAsDeleted();
             this.DeleteTileImages();
+            // The picture that a task made from a shared photo keeps.
+            this.DeleteAsset(ApplicationHelpers.ASSETS_FOLDER + "/" + this.TileIdentificator + ".jpg");
         }
 
         /// <summary>
