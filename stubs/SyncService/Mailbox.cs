@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Text.Json;
 using SynchronizationModels;
 using SynchronizationModels.Outlook;
 using Telerik.WindowsPhone.Tasks.Models3;
@@ -24,12 +25,21 @@ namespace SyncService
         public List<ServerDeletedAsset> DeletedTasks { get; set; }
 
         /// <summary>
-        /// Gives a task added to the file by hand a server id and the dates that Outlook gives a new
-        /// task. Returns whether any task was changed.
+        /// The account's password on the server. A mailbox made on first sign-in has none and
+        /// takes any password; one written into the file refuses the others.
         /// </summary>
-        public bool StampNewTasks()
+        public string Password { get; set; }
+
+        /// <summary>
+        /// Stamps what was changed in the file by hand since the service last read or wrote it
+        /// (<paramref name="seen"/> is the mailbox as it was then): a new task gets a server id and
+        /// the dates that Outlook gives a new task, an edited task the time of the edit, a removed
+        /// task a tombstone. Returns whether anything was stamped.
+        /// </summary>
+        public bool StampHandChanges(Mailbox seen)
         {
             bool changed = false;
+            DateTime now = DateTime.Now;
             foreach (OutlookTask task in this.Tasks)
             {
                 if (string.IsNullOrEmpty(task.Id))
@@ -38,15 +48,32 @@ namespace SyncService
                     changed = true;
                 }
 
+                OutlookTask before = seen.Tasks.Find(t => t.Id == task.Id);
+                if (before != null && before.LastModifiedDate == task.LastModifiedDate && JsonSerializer.Serialize(before) != JsonSerializer.Serialize(task))
+                {
+                    task.LastModifiedDate = now;
+                    changed = true;
+                }
+
                 if (task.CreationDate == DateTime.MinValue)
                 {
-                    task.CreationDate = DateTime.Now;
+                    task.CreationDate = now;
                     changed = true;
                 }
 
                 if (task.LastModifiedDate < task.CreationDate)
                 {
                     task.LastModifiedDate = task.CreationDate;
+                    changed = true;
+                }
+            }
+
+            foreach (OutlookTask task in seen.Tasks)
+            {
+                // A task that had no id when last seen is there under the id it was given above.
+                if (!string.IsNullOrEmpty(task.Id) && !this.Tasks.Exists(t => t.Id == task.Id) && !this.DeletedTasks.Exists(d => d.Id == task.Id))
+                {
+                    this.DeletedTasks.Add(new ServerDeletedAsset { Id = task.Id, DeletionDate = now });
                     changed = true;
                 }
             }

@@ -2,8 +2,10 @@
 // endpoint (basicHttpBinding) for the app's generated TaskSyncronizationServiceClient, bound to the
 // address that the app's ServiceReferences.ClientConfig names, over one mailbox of tasks per account
 // (its e-mail address) kept in a JSON file. The file is read on each call and written after each
-// change, so tasks can be added or edited there "from Outlook" while the service runs: a task added
-// without an Id gets one, and an edit sets the task's LastModifiedDate to the time of the edit.
+// change, so tasks can be added, edited or removed there "from Outlook" while the service runs: a task
+// added without an Id gets one, an edit sets the task's LastModifiedDate to the time the service
+// sees it, a removal leaves a tombstone. A "Password" written into an account's mailbox makes the
+// service refuse the others.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,6 +15,7 @@ using System.Xml.Linq;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 using SoapCore;
 using SynchronizationModels.Outlook;
 using Telerik.WindowsPhone.Tasks.Models3;
@@ -36,15 +39,24 @@ namespace SyncService
             string configPath = args.Length > 1 ? args[1] : "003_Telerik/src/WindowsPhone/Tasks/ServiceReferences.ClientConfig";
             Uri address = new Uri((string)XDocument.Load(configPath).Descendants("endpoint").First().Attribute("address"));
 
+            Start(args[0], address).WaitForShutdown();
+            return 0;
+        }
+
+        /// <summary>
+        /// Starts the service at the address, over the mailbox file, and returns the running host.
+        /// </summary>
+        public static WebApplication Start(string mailboxPath, Uri address)
+        {
             WebApplicationBuilder builder = WebApplication.CreateBuilder();
             builder.WebHost.UseUrls(address.GetLeftPart(UriPartial.Authority));
             builder.Services.AddSoapCore();
-            builder.Services.AddSingleton<ITaskSyncronizationService>(new TaskSyncronizationService(args[0]));
+            builder.Services.AddSingleton<ITaskSyncronizationService>(new TaskSyncronizationService(mailboxPath));
             WebApplication app = builder.Build();
             // A WebApplication is also an endpoint route builder; the endpoint is plain middleware here.
             ((IApplicationBuilder)app).UseSoapEndpoint<ITaskSyncronizationService>(address.AbsolutePath, new SoapEncoderOptions(), SoapSerializer.DataContractSerializer);
-            app.Run();
-            return 0;
+            app.Start();
+            return app;
         }
     }
 
@@ -53,6 +65,9 @@ namespace SyncService
         private readonly object fileLock = new object();
         private readonly string mailboxPath;
         private Dictionary<string, Mailbox> mailboxes;
+
+        // The file as the service last read or wrote it, to tell what was changed in it by hand.
+        private string seenText;
 
         public TaskSyncronizationService(string mailboxPath)
         {
@@ -107,8 +122,9 @@ namespace SyncService
         }
 
         /// <summary>
-        /// Signs in to the account's mailbox, made empty on first use, and gives tasks added by hand
-        /// their ids. The mailbox is null when the connection info is incomplete.
+        /// Signs in to the account's mailbox, made empty on first use, and stamps what was changed
+        /// in the file by hand. The mailbox is null when the connection info is incomplete or the
+        /// password is not the mailbox's.
         /// </summary>
         private OutlookAuthorizationResult Authorize(OutlookConnectionInfo connectionInfo, out Mailbox mailbox)
         {
@@ -122,7 +138,11 @@ namespace SyncService
                 return result;
             }
 
-            this.mailboxes = new Dictionary<string, Mailbox>(File.Exists(this.mailboxPath) ? JsonSerializer.Deserialize<Dictionary<string, Mailbox>>(File.ReadAllText(this.mailboxPath)) : new Dictionary<string, Mailbox>(), StringComparer.OrdinalIgnoreCase);
+            string text = File.Exists(this.mailboxPath) ? File.ReadAllText(this.mailboxPath) : "{}";
+            Dictionary<string, Mailbox> seenMailboxes = Read(this.seenText != null ? this.seenText : text);
+            this.seenText = text;
+            this.mailboxes = Read(text);
+            Mailbox seen;
             bool isNew = !this.mailboxes.TryGetValue(connectionInfo.Email, out mailbox);
             if (isNew)
             {
@@ -130,9 +150,17 @@ namespace SyncService
                 this.mailboxes.Add(connectionInfo.Email, mailbox);
             }
 
-            if (mailbox.StampNewTasks() || isNew)
+            if (mailbox.StampHandChanges(seenMailboxes.TryGetValue(connectionInfo.Email, out seen) ? seen : new Mailbox()) || isNew)
             {
                 this.Save();
+            }
+
+            if (!string.IsNullOrEmpty(mailbox.Password) && mailbox.Password != connectionInfo.Password)
+            {
+                mailbox = null;
+                result.AuthorizationStatus = AuthorizationStatus.UserCredentialsInvalid;
+                result.ErrorMessage = "The user name or password is wrong.";
+                return result;
             }
 
             // Without a server address, autodiscovery finds the server from the e-mail's domain.
@@ -142,9 +170,15 @@ namespace SyncService
             return result;
         }
 
+        private static Dictionary<string, Mailbox> Read(string text)
+        {
+            return new Dictionary<string, Mailbox>(JsonSerializer.Deserialize<Dictionary<string, Mailbox>>(text), StringComparer.OrdinalIgnoreCase);
+        }
+
         private void Save()
         {
-            File.WriteAllText(this.mailboxPath, JsonSerializer.Serialize(this.mailboxes, new JsonSerializerOptions { WriteIndented = true }));
+            this.seenText = JsonSerializer.Serialize(this.mailboxes, new JsonSerializerOptions { WriteIndented = true });
+            File.WriteAllText(this.mailboxPath, this.seenText);
         }
     }
 }

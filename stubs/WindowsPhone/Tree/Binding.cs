@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Reflection;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Markup;
 
 namespace System.Windows.Data
@@ -101,8 +102,9 @@ namespace System.Windows.Data
 
         internal void OnTargetChanged()
         {
-            // A text box keeps its text to itself until it loses the focus, as on the phone.
-            if (!this.IsUpdatingTarget && !(this.target is TextBox && this.property == TextBox.TextProperty))
+            // A focused text box keeps its text to itself until it loses the focus, as on the
+            // phone; text set in code on a box without the focus goes back at once.
+            if (!this.IsUpdatingTarget && !(this.target is TextBox && this.property == TextBox.TextProperty && FocusManager.GetFocusedElement() == this.target))
             {
                 this.UpdateSource();
             }

@@ -54,12 +54,14 @@ namespace Telerik.WindowsPhone.Tasks
 
             this.PopulateProviders();
 
-            if (this.providerToSync != null)
+            // Only on arrival from the account page: coming back here from a page opened since
+            // must neither sync again nor drop the pages below.
+            if (this.providerToSync != null && navigationMode == NavigationMode.New)
             {
                 this.SynchronizeProviderInitially(this.providerToSync);
 
-                // Drops the two pages below this one from the back stack so that Back from here
-                // skips them. It runs only when the page was opened for an existing account.
+                // Drops the two pages below this one from the back stack (the account page and
+                // the list it was opened from), so that Back from here skips them.
                 for (int n = 0; n < 2; n++)
                     this.NavigationService.RemoveBackEntry();
             }

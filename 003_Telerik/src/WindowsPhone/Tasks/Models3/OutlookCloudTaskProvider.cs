@@ -301,7 +301,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
                     {
                         var newLocalTask = new Task();
                         this.UpdateLocalTaskFromRemoteTask(newLocalTask, newTask);
-                        newLocalTask.Save(true);
+                        newLocalTask.Save();
 
                         var masterIdMapper = new TaskMapper()
                         {
@@ -330,7 +330,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
                             if (localTask.LastModifiedDate <= modifiedTask.LastModifiedDate)
                             {
                                 UpdateLocalTaskFromRemoteTask(localTask, modifiedTask);
-                                localTask.Save(true);
+                                localTask.Save();
                                 masterIdMapper.LastSynchronizationDate = DateTime.Now;
                                 masterIdMapper.Save();
                             }

@@ -97,11 +97,11 @@ namespace Telerik.WindowsPhone.Tasks.Models3
                     SyncStarted(null, EventArgs.Empty);
                 }
 
-                // Handlers are attached after SyncChanges is called and are never detached, so
-                // every Sync adds another subscription to the same provider.
-                provider.SyncChanges();
+                // Handlers are attached before SyncChanges, which reports a call that fails to
+                // start at once. Each Sync loads a new provider instance, so they never add up.
                 provider.SyncCompleted += OnProviderSyncCompleted;
                 provider.SyncFailed += OnProviderSyncFailed;
+                provider.SyncChanges();
                 break;
             }
         }
