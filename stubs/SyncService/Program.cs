@@ -72,6 +72,7 @@ namespace SyncService
         public TaskSyncronizationService(string mailboxPath)
         {
             this.mailboxPath = mailboxPath;
+            this.seenText = File.Exists(mailboxPath) ? File.ReadAllText(mailboxPath) : null;
         }
 
         public OutlookAuthorizationResult Outlook_AuthorizeUser(OutlookConnectionInfo connectionInfo)
