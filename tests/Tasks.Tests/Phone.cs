@@ -90,6 +90,12 @@ namespace Tasks.Tests
         {
             if (device != null && !device.IsClosed)
             {
+                // A sync still under way ends first, so that its answer does not reach the next app.
+                for (int i = 0; i < 100 && SynchronizationManager.IsSyncInProgress; i++)
+                {
+                    device.Run("wait 0.2");
+                }
+
                 device.Run("quit");
             }
 
