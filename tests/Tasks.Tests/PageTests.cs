@@ -6,6 +6,7 @@ using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Windows;
 using Microsoft.Phone.Controls;
+using Microsoft.Phone.Shell;
 using Microsoft.Xna.Framework.Media;
 using Telerik.WindowsPhone.Tasks;
 using Telerik.WindowsPhone.Tasks.Models3;
@@ -73,8 +74,11 @@ namespace Tasks.Tests
 
             // The Photos "extras" menu opens the main page with the picture's token.
             ((PhoneApplicationFrame)Application.Current.RootVisual).Navigate(new Uri("/Views/MainPage.xaml?token=shared", UriKind.Relative));
-            Phone.Run("type TaskName Expense the receipt\npick CategoryPicker 0\ntap Save");
+            string screen = Phone.Run("type TaskName Expense the receipt\ntype DueDatePicker " + Day(0) + "\npick CategoryPicker 0\ntap Save");
 
+            // Saved, it ends on the home page, where it is listed and counted on the main tile.
+            Assert.Contains("== /Views/MainPage.xaml ==\n-- tasks --\nTODAY\n[list TodayTasks]\n  0: Expense the receipt | Due Today", screen.Replace("\r", string.Empty));
+            Assert.StartsWith("1 Today Tasks", ShellTile.ActiveTiles.First().Data.BackContent);
             Task task = Tasks().Single();
             Assert.Equal("Expense the receipt", task.Name);
             using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
@@ -91,8 +95,11 @@ namespace Tasks.Tests
         {
             Phone.Start();
 
-            string screen = Phone.Run("pick HomePivot 2\ntap Create New Project\ntype ProjectName Move house\ntap Save\nitem ActiveProjects 0\ntap Add a new task to this project\ntype TaskName Pack books\npick CategoryPicker 0\ntap Save");
-            Assert.Contains(" ==\nMove house\nNo due date.\nStatus:\nACTIVE\n1\nTASKS LEFT", screen.Replace("\r", string.Empty));
+            string screen = Phone.Run("pick HomePivot 2\ntap Create New Project\ntype ProjectName Move house\ntype DueDatePicker " + Day(3) + "\ntype ReminderDatePicker " + Day(2) + "\ntype ReminderTimePicker 09:30\ntap Save\nitem ActiveProjects 0\n"
+                + "tap Add a new task to this project\ntype TaskName Pack books\npick CategoryPicker 0\ntap Save\nreminders");
+            DateTime reminder = DateTime.Today.AddDays(2).AddHours(9.5);
+            Assert.Contains(" ==\nMove house\n" + DateTime.Today.AddDays(3).ToShortDateString() + "\nStatus:\nACTIVE\n1\nTASKS LEFT\nReminder:\n" + reminder.ToShortDateString() + ", " + reminder.ToShortTimeString(), screen.Replace("\r", string.Empty));
+            Assert.Contains("[Reminder] TelerikTasks_Project_1 at " + reminder + ": Move house", Phone.Output.ToString());
             Assert.Contains("0: Pack books", screen);
 
             screen = Phone.Run("tap Complete\nanswer yes");

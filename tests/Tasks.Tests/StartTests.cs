@@ -82,7 +82,7 @@ namespace Tasks.Tests
         }
 
         [Fact]
-        public void OlderDataIsMovedOnceAfterThePromptThenWhatsNewIsOffered()
+        public void OlderDataIsMovedOnceAfterThePromptAndShownOnTheHomePage()
         {
             Phone.Start();
             ISterlingDatabaseInstance v2 = SterlingService.Current.DatabaseV2;
@@ -90,11 +90,12 @@ namespace Tasks.Tests
             v2.Save(new Task { Id = 3, Name = "Water plants", CategoryId = 7, DueDate = DateTime.Now });
             v2.Flush();
 
-            Phone.Restart("answer ok\nanswer ok");
+            // Declining what's new stays on the home page, which shows the moved data.
+            Phone.Restart("answer ok\nanswer cancel");
 
             Assert.Contains("[message box] Database update is needed", Phone.Output.ToString());
-            Assert.Contains("== /Views/WhatIsNew.xaml ==", Phone.Run(string.Empty));
-            Assert.Contains("0: Water plants | Due Today", Phone.Run("back"));
+            Assert.Contains("[message box] Successfull database update.", Phone.Output.ToString());
+            Assert.Contains("0: Water plants | Due Today", Phone.Run(string.Empty));
             Assert.Contains("0: Garden | 1", Phone.Run("tap categories"));
             Phone.Restart();
             Assert.DoesNotContain("Database update", Phone.Output.ToString());

@@ -198,8 +198,14 @@ namespace Microsoft.Phone.Controls
             }
 
             page.OnNavigatedTo(e2);
-            page.OnLoadedTree();
-            this.OnTransitionCompleted();
+
+            // As in Silverlight, Loaded comes from the UI queue after the page is shown, so what
+            // OnNavigatedTo queued runs before it.
+            this.Dispatcher.BeginInvoke(delegate
+            {
+                page.OnLoadedTree();
+                this.OnTransitionCompleted();
+            });
         }
     }
 

@@ -75,6 +75,9 @@ namespace Telerik.WindowsPhone.Tasks
             this.ProjectName.Text = this.project.Name ?? string.Empty;
             this.ProjectNotes.Text = this.project.Notes ?? string.Empty;
             this.DueDatePicker.Value = this.project.DueDate;
+            this.ReminderDatePicker.Value = this.project.ReminderDate;
+            // A new reminder starts at the time of day chosen in the settings, as a task's does.
+            this.ReminderTimePicker.Value = this.project.ReminderDate ?? DateTime.Now.Date + ApplicationSettings.GetSettings().DefaultReminderTime;
             // The status ids are the positions in the list, as on the settings page.
             this.StatusPicker.ItemsSource = ApplicationHelpers.ProjectStatuses;
             this.StatusPicker.SelectedIndex = this.project.StatusId;
@@ -93,6 +96,8 @@ namespace Telerik.WindowsPhone.Tasks
             this.project.Name = this.ProjectName.Text;
             this.project.Notes = this.ProjectNotes.Text;
             this.project.DueDate = this.DueDatePicker.Value;
+            // The reminder's text tells the due date, so a project without one has no reminder.
+            this.project.ReminderDate = this.project.DueDate.HasValue ? EditTask.CombineDateAndTime(this.ReminderDatePicker.Value, this.ReminderTimePicker.Value) : null;
             this.project.StatusId = (this.StatusPicker.SelectedItem as ProjectStatus).Id;
             this.project.Save();
 

@@ -126,7 +126,7 @@ namespace Telerik.WindowsPhone.Tasks
                 this.SavePicture();
             }
 
-            this.NavigationService.GoBack();
+            this.Leave();
         }
 
         /// <summary>
@@ -152,7 +152,7 @@ namespace Telerik.WindowsPhone.Tasks
         /// The date picker gives the day and the time picker the time of day: without a day there
         /// is no date, and without a time the day starts at midnight.
         /// </summary>
-        static DateTime? CombineDateAndTime(DateTime? date, DateTime? time)
+        internal static DateTime? CombineDateAndTime(DateTime? date, DateTime? time)
         {
             if (!date.HasValue)
             {
@@ -164,7 +164,23 @@ namespace Telerik.WindowsPhone.Tasks
 
         void CancelButton_Click(object sender, EventArgs e)
         {
-            this.NavigationService.GoBack();
+            this.Leave();
+        }
+
+        /// <summary>
+        /// Goes back; opened from a photo it opens the home page instead, as the main page behind
+        /// it took the photo branch and never shows its panorama.
+        /// </summary>
+        void Leave()
+        {
+            if (this.NavigationContext.QueryString.ContainsKey("openFromPhoto"))
+            {
+                ApplicationHelpers.SafeNavigate(this.NavigationService, new Uri(@"/Views/MainPage.xaml", UriKind.Relative));
+            }
+            else
+            {
+                this.NavigationService.GoBack();
+            }
         }
     }
 }

@@ -167,7 +167,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
 
         /// <summary>
         /// Saves every task without flushing, flushes once for the whole batch, and only then
-        /// refreshes tiles and reminders.
+        /// refreshes tiles, reminders and the main tile's counts.
         /// </summary>
         public static void SaveAsync(List<Task> taskList)
         {
@@ -181,6 +181,8 @@ namespace Telerik.WindowsPhone.Tasks.Models3
             {
                 t.UpdateDependentResources(false);
             }
+
+            ApplicationHelpers.UpdateMasterTile();
         }
 
         /// <summary>
@@ -193,6 +195,8 @@ namespace Telerik.WindowsPhone.Tasks.Models3
             {
                 t.UpdateDependentResources(true);
             }
+
+            ApplicationHelpers.UpdateMasterTile();
         }
 
         public override void Save()
@@ -202,7 +206,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
 
         /// <summary>
         /// isAsync true skips the flush and the tile and reminder update, so the caller must do
-        /// both, as SaveAsync does.
+        /// both, as SaveAsync does. A saved change shows at once in the main tile's counts.
         /// </summary>
         public void Save(bool isAsync)
         {
@@ -212,6 +216,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
             {
                 SterlingService.Current.CurrentDatabase.Flush();
                 this.UpdateDependentResources(false);
+                ApplicationHelpers.UpdateMasterTile();
             }
         }
 
@@ -230,6 +235,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
             if (saveImmediately)
             {
                 this.UpdateDependentResources(true);
+                ApplicationHelpers.UpdateMasterTile();
             }
         }
 
