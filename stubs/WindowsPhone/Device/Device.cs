@@ -345,7 +345,7 @@ namespace WindowsPhone.Device
             ToggleButton toggle = d as ToggleButton;
             ItemsControl list = d as ItemsControl;
             RadDateTimePicker datePicker = d as RadDateTimePicker;
-            if (textBlock != null && textBlock.Text.Length > 0)
+            if (textBlock != null && !string.IsNullOrEmpty(textBlock.Text))
             {
                 screen.AppendLine(textBlock.Text);
             }
@@ -441,7 +441,8 @@ namespace WindowsPhone.Device
             ContentControl control = d as ContentControl;
             if (textBlock != null)
             {
-                return textBlock.Text;
+                // A text block bound to a null value shows nothing, as an empty one does.
+                return textBlock.Text == null ? string.Empty : textBlock.Text;
             }
 
             if (textBox != null)
