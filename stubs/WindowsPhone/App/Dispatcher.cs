@@ -18,16 +18,10 @@ namespace System.Windows.Threading
         private readonly Queue<Action> queue = new Queue<Action>();
         private readonly List<DispatcherTimer> timers = new List<DispatcherTimer>();
         private readonly SynchronizationContext context;
-        private Thread thread;
 
         internal Dispatcher()
         {
             this.context = new DispatcherSynchronizationContext(this);
-        }
-
-        public bool CheckAccess()
-        {
-            return Thread.CurrentThread == this.thread;
         }
 
         /// <summary>
@@ -48,7 +42,6 @@ namespace System.Windows.Threading
         /// </summary>
         internal void Run(TimeSpan time)
         {
-            this.thread = Thread.CurrentThread;
             SynchronizationContext.SetSynchronizationContext(this.context);
             DateTime end = DateTime.UtcNow + time;
             Action next;

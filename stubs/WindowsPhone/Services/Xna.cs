@@ -30,11 +30,6 @@ namespace Microsoft.Xna.Framework.Media
             this.filePath = filePath;
         }
 
-        public string Name
-        {
-            get { return Path.GetFileName(this.filePath); }
-        }
-
         public Stream GetImage()
         {
             return File.OpenRead(this.filePath);

@@ -181,22 +181,6 @@ namespace System.Windows
             this.SetValueCore(dp, value);
         }
 
-        public void ClearValue(DependencyProperty dp)
-        {
-            BindingExpression binding = this.GetBindingExpressionCore(dp);
-            if (binding != null)
-            {
-                this.bindings.Remove(dp);
-                binding.Detach();
-            }
-
-            object oldValue = this.GetValue(dp);
-            if (this.values.Remove(dp))
-            {
-                this.Changed(dp, oldValue, this.GetValue(dp));
-            }
-        }
-
         internal bool HasLocalValue(DependencyProperty dp)
         {
             return this.values.ContainsKey(dp);

@@ -131,14 +131,6 @@ namespace Telerik.Windows.Controls
 
         public CheckedItemsCollection CheckedItems { get; private set; }
 
-        /// <summary>
-        /// A finger taps the item's container.
-        /// </summary>
-        internal void PerformItemTap(object item)
-        {
-            ((UIElement)this.ContainerFromItem(item)).PerformTap();
-        }
-
         internal override DependencyObject GetContainerForItem()
         {
             return new RadDataBoundListBoxItem();
@@ -290,16 +282,6 @@ namespace Telerik.Windows.Controls
     public class RadContextMenu : ItemsControl
     {
         public static readonly DependencyProperty ContextMenuProperty = DependencyProperty.RegisterAttached("ContextMenu", typeof(RadContextMenu), typeof(RadContextMenu), null);
-
-        public static RadContextMenu GetContextMenu(DependencyObject element)
-        {
-            return (RadContextMenu)element.GetValue(ContextMenuProperty);
-        }
-
-        public static void SetContextMenu(DependencyObject element, RadContextMenu value)
-        {
-            element.SetValue(ContextMenuProperty, value);
-        }
     }
 
     public class RadContextMenuItem : ContentControl

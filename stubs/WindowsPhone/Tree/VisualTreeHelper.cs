@@ -15,10 +15,5 @@ namespace System.Windows.Media
         {
             return reference.GetChildren()[childIndex];
         }
-
-        public static DependencyObject GetParent(DependencyObject reference)
-        {
-            return reference.TreeParent;
-        }
     }
 }
