@@ -1,8 +1,12 @@
 // Part of the stand-in for the Windows Phone 7.1 SDK (Microsoft.Phone.Scheduler); not the real thing.
 // The phone's scheduler keeps the app's reminders and background tasks; RunAgents plays its part of
-// starting the background agent that the manifest names (AgentType).
+// starting the background agent that the manifest names (AgentType). As the phone keeps them when the
+// app closes, the actions are kept in a file in the user's profile, beside the ProtectedData key.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using System.Text.Json.Serialization;
 
 namespace Microsoft.Phone.Scheduler
 {
@@ -19,6 +23,8 @@ namespace Microsoft.Phone.Scheduler
     /// <summary>
     /// Something the phone's scheduler holds under a unique name.
     /// </summary>
+    [JsonDerivedType(typeof(Reminder), "Reminder")]
+    [JsonDerivedType(typeof(PeriodicTask), "PeriodicTask")]
     public abstract class ScheduledAction
     {
         protected ScheduledAction(string name)
@@ -141,6 +147,14 @@ namespace Microsoft.Phone.Scheduler
     {
         private static readonly List<ScheduledAction> actions = new List<ScheduledAction>();
 
+        static ScheduledActionService()
+        {
+            if (File.Exists(StoreFile))
+            {
+                actions.AddRange(JsonSerializer.Deserialize<List<ScheduledAction>>(File.ReadAllText(StoreFile)));
+            }
+        }
+
         /// <summary>
         /// Gets or sets the background agent class, which the app's manifest names on the phone
         /// (stand-in only: the start program sets it).
@@ -158,6 +172,7 @@ namespace Microsoft.Phone.Scheduler
             }
 
             actions.Add(action);
+            Save();
         }
 
         /// <summary>
@@ -185,6 +200,7 @@ namespace Microsoft.Phone.Scheduler
             }
 
             actions.Remove(action);
+            Save();
         }
 
         public static IEnumerable<T> GetActions<T>() where T : ScheduledAction
@@ -217,11 +233,27 @@ namespace Microsoft.Phone.Scheduler
         }
 
         /// <summary>
-        /// Forgets every action (stand-in only: for tests); AgentType stays as the manifest has it.
+        /// Forgets every action, the kept ones too (stand-in only: for tests); AgentType stays as the
+        /// manifest has it.
         /// </summary>
         public static void Reset()
         {
             actions.Clear();
+            File.Delete(StoreFile);
+        }
+
+        private static string StoreFile
+        {
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "WindowsPhoneStandIn", "scheduler.json"); }
+        }
+
+        /// <summary>
+        /// Writes the actions with their concrete types, so that a reminder comes back as a Reminder.
+        /// </summary>
+        private static void Save()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(StoreFile));
+            File.WriteAllText(StoreFile, JsonSerializer.Serialize(actions));
         }
     }
 }

@@ -1,7 +1,11 @@
 // Part of the stand-in for the Windows Phone 7.1 SDK (Microsoft.Phone.Shell tiles); not the real thing.
-// The Start screen is a list in memory: the app's main tile is always on it, secondary tiles come and go.
+// The Start screen is a list: the app's main tile is always on it, secondary tiles come and go. As
+// the phone keeps its Start screen when the app closes, the list is kept in a file in the user's
+// profile, beside the ProtectedData key.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
 
 namespace Microsoft.Phone.Shell
 {
@@ -38,7 +42,18 @@ namespace Microsoft.Phone.Shell
 
         static ShellTile()
         {
-            Reset();
+            if (!File.Exists(StoreFile))
+            {
+                Reset();
+                return;
+            }
+
+            foreach (KeyValuePair<Uri, StandardTileData> stored in JsonSerializer.Deserialize<List<KeyValuePair<Uri, StandardTileData>>>(File.ReadAllText(StoreFile)))
+            {
+                ShellTile tile = new ShellTile(stored.Key);
+                tile.Data = stored.Value;
+                tiles.Add(tile);
+            }
         }
 
         private ShellTile(Uri navigationUri)
@@ -78,6 +93,7 @@ namespace Microsoft.Phone.Shell
             ShellTile newTile = new ShellTile(navigationUri);
             newTile.Update(initialData);
             tiles.Add(newTile);
+            Save();
         }
 
         /// <summary>
@@ -93,6 +109,7 @@ namespace Microsoft.Phone.Shell
             StandardTileData standard = data as StandardTileData;
             if (standard == null)
             {
+                Save();
                 return;
             }
 
@@ -120,6 +137,8 @@ namespace Microsoft.Phone.Shell
             {
                 this.Data.BackBackgroundImage = standard.BackBackgroundImage;
             }
+
+            Save();
         }
 
         /// <summary>
@@ -133,15 +152,37 @@ namespace Microsoft.Phone.Shell
             }
 
             tiles.Remove(this);
+            Save();
         }
 
         /// <summary>
-        /// Leaves only a fresh main tile (stand-in only: for tests).
+        /// Leaves only a fresh main tile, and forgets the kept Start screen (stand-in only: for tests).
         /// </summary>
         public static void Reset()
         {
             tiles.Clear();
             tiles.Add(new ShellTile(new Uri("/", UriKind.Relative)));
+            File.Delete(StoreFile);
+        }
+
+        private static string StoreFile
+        {
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "WindowsPhoneStandIn", "tiles.json"); }
+        }
+
+        /// <summary>
+        /// Writes the tiles, the main tile first, with what each shows.
+        /// </summary>
+        private static void Save()
+        {
+            List<KeyValuePair<Uri, StandardTileData>> stored = new List<KeyValuePair<Uri, StandardTileData>>();
+            foreach (ShellTile tile in tiles)
+            {
+                stored.Add(new KeyValuePair<Uri, StandardTileData>(tile.NavigationUri, tile.Data));
+            }
+
+            Directory.CreateDirectory(Path.GetDirectoryName(StoreFile));
+            File.WriteAllText(StoreFile, JsonSerializer.Serialize(stored));
         }
     }
 }
