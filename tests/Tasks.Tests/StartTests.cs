@@ -82,6 +82,26 @@ namespace Tasks.Tests
         }
 
         [Fact]
+        public void TrialIsOfferedAfterThirtyOneDaysAndSyncIsRefusedWhileFreeRiding()
+        {
+            Phone.Start();
+            SetInstallation(30, 0);
+            Phone.Restart();
+            Assert.DoesNotContain("TRIAL_SERVER", Phone.Output.ToString());
+
+            SetInstallation(32, 0);
+            Phone.Restart();
+            Assert.Contains("[message box] Test message from the TRIAL_SERVER: When Tasks is in trial mode", Phone.Output.ToString());
+            string screen = Phone.Run("answer no checked\ntap Sync");
+            Assert.Contains("== /Views/MainPage.xaml ==", screen);
+            Assert.Contains("[message box] Test message from the TRIAL_SERVER: Looks like you did not need the other services.", screen);
+
+            // No with the box ticked stops the prompt.
+            Phone.Restart();
+            Assert.DoesNotContain("When Tasks is in trial mode", Phone.Output.ToString());
+        }
+
+        [Fact]
         public void OlderDataIsMovedOnceAfterThePromptThenWhatsNewIsOffered()
         {
             Phone.Start();

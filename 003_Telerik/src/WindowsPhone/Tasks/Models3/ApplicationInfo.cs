@@ -41,7 +41,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
 
         public bool IsTrialExpired
         {
-            get { return false; }
+            get { return DateTime.Now - this.ApplicationInstallationDate > this.trialTime; }
         }
 
         public bool AskForTrialAfterExpiration { get; set; }
