@@ -65,6 +65,9 @@ namespace Tasks.Tests
         public void RatingIsAskedOnceAfterFourteenDaysAndMoreThanTenStarts()
         {
             Phone.Start();
+
+            // The days are counted from the day the app was installed.
+            Assert.Equal(DateTime.Today, ApplicationInfo.GetApplicationInfo().ApplicationInstallationDate);
             SetInstallation(13, 20);
             Phone.Restart();
             Assert.DoesNotContain("rate this application", Phone.Output.ToString());

@@ -15,8 +15,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
 
         public ApplicationInfo()
         {
-            // Stored as tomorrow's date, one day past the real install day.
-            ApplicationInstallationDate = DateTime.Now.Date.AddDays(1);
+            ApplicationInstallationDate = DateTime.Now.Date;
             AskForTrialAfterExpiration = true;
             // Every list starts with the default sort from application settings, so
             // ApplicationSettings must be loadable before the first ApplicationInfo is created.
