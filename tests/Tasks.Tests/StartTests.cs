@@ -62,6 +62,25 @@ namespace Tasks.Tests
         }
 
         [Fact]
+        public void DeleteImmediatelyPurgesCompletedTasksAtTheStartAndManualKeepsThem()
+        {
+            Phone.Start();
+            Task done = SaveTask("Old bill", 1, -1, 1);
+            ApplicationSettings settings = ApplicationSettings.GetSettings();
+            settings.TimeToKeepCompletedTasks = TimeSpan.Zero;
+            settings.Save();
+            Phone.Restart();
+            Assert.Null(Task.GetById(done.Id));
+
+            done = SaveTask("Older bill", 1, -400, 400);
+            settings = ApplicationSettings.GetSettings();
+            settings.TimeToKeepCompletedTasks = TimeSpan.MaxValue;
+            settings.Save();
+            Phone.Restart();
+            Assert.NotNull(Task.GetById(done.Id));
+        }
+
+        [Fact]
         public void RatingIsAskedOnceAfterFourteenDaysAndMoreThanTenStarts()
         {
             Phone.Start();

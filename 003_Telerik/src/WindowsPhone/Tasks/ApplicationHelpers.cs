@@ -225,9 +225,9 @@ namespace Telerik.WindowsPhone.Tasks
             {
                 TimeSpan timeToKeepTasks = settings.TimeToKeepCompletedTasks;
 
-                // Zero and MaxValue are both treated as "never delete", so only a finite non-zero
-                // keep time purges anything.
-                if (timeToKeepTasks != TimeSpan.Zero && timeToKeepTasks != TimeSpan.MaxValue)
+                // MaxValue is manual deletion, so completed tasks are never purged; Zero ("delete
+                // immediately") purges every task completed before today.
+                if (timeToKeepTasks != TimeSpan.MaxValue)
                 {
                     // With a 7-day keep time on 20 March, tasks completed before 13 March are
                     // removed; the comparison uses the completion date without time.
