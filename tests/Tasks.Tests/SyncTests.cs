@@ -90,7 +90,7 @@ namespace Tasks.Tests
             Assert.Contains("[text box Domain] example.com", said);
 
             // The account is kept even so; signed in, then deleted, it is offered back.
-            said = Say("answer ok\ntype PasswordField secret\ntap Sync\nwait 3\ntap Delete\nanswer yes");
+            said = Say("answer ok\ntype PasswordField secret\ntap Sync\nwait 3\npick ProvidersList 0\ntap Delete\nanswer yes");
             Assert.Contains("[message box] Are you sure?", said);
             Assert.DoesNotContain("0: Outlook", Phone.Run(string.Empty));
             said = Say("tap Create a new synchronization service\ntype Email " + Email + "\ntype Username joe\ntype PasswordField secret\ntap Sync\nanswer ok\nwait 3");
@@ -101,6 +101,21 @@ namespace Tasks.Tests
             this.StopService();
             said = Say("tap Create a new synchronization service\ntype Email ann@example.com\ntype Username ann\ntype PasswordField secret\ntap Sync\nwait 3");
             Assert.Contains("[message box] Unable to connect to remote server?", said);
+        }
+
+        [Fact]
+        public void DeleteRemovesOnlyTheSelectedAccount()
+        {
+            Phone.Start();
+            OutlookCloudTaskProvider joe = AddAccount("secret");
+            OutlookCloudTaskProvider ann = AddAccount("secret");
+            ann.ConnectionInfo.Email = "ann@example.com";
+            ann.Save();
+
+            string said = Say("pick HomePivot 3\ntap sync accounts\npick ProvidersList 1\ntap Delete");
+            Assert.Contains("[message box] Are you sure?: You are about to delete Outlook. Are you sure", said);
+            Assert.Contains("[list ProvidersList]\n  0: Outlook | " + Email + "\n[button", Phone.Run("answer yes"));
+            Assert.False(OutlookCloudTaskProvider.GetById(joe.Id).IsDeleted);
         }
 
         [Fact]

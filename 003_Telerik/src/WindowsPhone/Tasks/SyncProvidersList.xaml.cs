@@ -173,32 +173,33 @@ namespace Telerik.WindowsPhone.Tasks
 
         private void Delete_Click(object sender, EventArgs e)
         {
-            RadMessageBox.Show(Strings.DeleteProviderMessageTitle, MessageBoxButtons.YesCancel, Strings.DeleteProviderMessage, null, false,
+            var provider = this.ProvidersList.SelectedItem as OutlookCloudTaskProvider;
+            // With no account selected there is none to name or delete.
+            if (provider == null)
+                return;
+
+            RadMessageBox.Show(Strings.DeleteProviderMessageTitle, MessageBoxButtons.YesCancel, string.Format(Strings.DeleteProviderMessage, provider.Name), null, false,
                 true, HorizontalAlignment.Stretch, VerticalAlignment.Top, result =>
                 {
                     if (result.Result == DialogResult.OK)
                     {
-                        DeleteProvider();
+                        DeleteProvider(provider);
                     }
                 });
         }
 
         private void RadContextMenuItem_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
-            DeleteProvider();
+            // The opened context menu takes the data of the item it was opened on.
+            DeleteProvider((sender as FrameworkElement).DataContext as OutlookCloudTaskProvider);
         }
 
         /// <summary>
-        /// Every active account is deleted, not only the one that was tapped or selected. The list
-        /// is then rebuilt from storage.
+        /// Only the given account is deleted. The list is then rebuilt from storage.
         /// </summary>
-        private void DeleteProvider()
+        private void DeleteProvider(OutlookCloudTaskProvider provider)
         {
-            var appointments = OutlookCloudTaskProvider.GetActiveProviders();
-            foreach (OutlookCloudTaskProvider p in appointments)
-            {
-                p.Delete();
-            }
+            provider.Delete();
             this.PopulateProviders();
         }
 
