@@ -119,6 +119,15 @@ namespace Tasks.Tests
             Assert.Contains("[tile] /Views/ViewProject.xaml?ProjectId=" + projectId + "&ident=TelerikTasks_Project_" + projectId + " ", output);
             Assert.Contains("[tile] /Views/ViewTask.xaml?TaskId=" + taskId + "&ident=TelerikTasks_Task_" + taskId + " ", output);
             Assert.Contains("[Reminder] TelerikTasks_Task_" + taskId + " at " + DateTime.Today.AddDays(1).AddMinutes(15) + ": Pack books", output);
+
+            // Completing the task unpins it, and the tile's images go with it.
+            string images = "Shared/ShellContent/TelerikTasks_Task_" + taskId + "*";
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                Assert.Equal(2, store.GetFileNames(images).Length);
+                Phone.Run("tap Complete");
+                Assert.Empty(store.GetFileNames(images));
+            }
         }
     }
 }

@@ -44,9 +44,9 @@ namespace Telerik.WindowsPhone.Tasks
 
             if (tile != null)
             {
-                // Publisher data is cleared before the tile itself is deleted.
-                Publisher.DeleteTileData();
+                // The tile goes first: each publisher keeps its images while its tile is pinned.
                 tile.Delete();
+                Publisher.DeleteTileData();
             }
         }
 
