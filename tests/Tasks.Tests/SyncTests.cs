@@ -122,9 +122,9 @@ namespace Tasks.Tests
         public void TasksAndDeletionsGoBothWaysAndLaterEditsWin()
         {
             Phone.Start();
-            this.WriteMailbox(new Mailbox { Tasks = { new OutlookTask { Name = "Call the plumber", CategoryName = "Home repairs", ReminderDate = DateTime.Now.AddDays(1) }, new OutlookTask { Name = "Buy stamps", CategoryName = string.Empty }, new OutlookTask { Name = "Post the letter" } } });
+            this.WriteMailbox(new Mailbox { Tasks = { new OutlookTask { Name = "Call the plumber", CategoryName = "Home repairs", ReminderDate = DateTime.Now.AddDays(1) }, new OutlookTask { Name = "Buy stamps", CategoryName = string.Empty, IsCompleted = true, CompletionDate = DateTime.Today.AddDays(-2) }, new OutlookTask { Name = "Post the letter" } } });
             OutlookCloudTaskProvider provider = AddAccount("secret");
-            Task made = new Task { Name = "Water the plants", CategoryId = TaskCategory.GetAll().First().Id };
+            Task made = new Task { Name = "Water the plants", CategoryId = TaskCategory.GetAll().First().Id, IsCompleted = true, CompletionDate = DateTime.Today.AddDays(-1) };
             made.Save();
 
             Phone.Run("pick HomePivot 3\ntap sync accounts\ntap Sync\nwait 3");
@@ -135,7 +135,9 @@ namespace Tasks.Tests
             Assert.Equal(TaskCategory.GetByName("Home repairs").Id, plumber.CategoryId);
             Assert.NotNull(ScheduledActionService.Find(plumber.ReminderIdentificator));
             Assert.Equal(TaskCategory.GetAll().First().Id, stamps.CategoryId);
+            Assert.Equal(DateTime.Today.AddDays(-2), stamps.CompletionDate);
             Assert.Equal("Water the plants", mailbox.Tasks[3].Name);
+            Assert.Equal(DateTime.Today.AddDays(-1), mailbox.Tasks[3].CompletionDate);
             Assert.Equal(TaskMapper.GetRemoteIdForLocalId(provider.Id, made.Id), mailbox.Tasks[3].Id);
 
             // Outlook edits the stamps, then the phone; the phone edits the plumber, then Outlook

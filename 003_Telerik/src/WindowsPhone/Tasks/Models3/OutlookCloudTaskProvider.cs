@@ -554,6 +554,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
                 DueDate = localTask.DueDate,
                 Description = localTask.Notes,
                 IsCompleted = localTask.IsCompleted,
+                CompletionDate = localTask.CompletionDate,
                 LocalId = localTask.Id,
                 LastModifiedDate = localTask.LastModifiedDate
             };
@@ -580,6 +581,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
             clientTask.DueDate = outlookTask.DueDate;
             clientTask.Notes = outlookTask.Description;
             clientTask.IsCompleted = outlookTask.IsCompleted;
+            clientTask.CompletionDate = outlookTask.CompletionDate;
             clientTask.ReminderDate = outlookTask.ReminderDate;
             var remoteCategoryName = outlookTask.CategoryName;
             if (!string.IsNullOrEmpty(remoteCategoryName))
