@@ -62,9 +62,31 @@ namespace Tasks.Tests
         }
 
         [Fact]
+        public void DeleteImmediatelyPurgesCompletedTasksAtTheStartAndManualKeepsThem()
+        {
+            Phone.Start();
+            Task done = SaveTask("Old bill", 1, -1, 1);
+            ApplicationSettings settings = ApplicationSettings.GetSettings();
+            settings.TimeToKeepCompletedTasks = TimeSpan.Zero;
+            settings.Save();
+            Phone.Restart();
+            Assert.Null(Task.GetById(done.Id));
+
+            done = SaveTask("Older bill", 1, -400, 400);
+            settings = ApplicationSettings.GetSettings();
+            settings.TimeToKeepCompletedTasks = TimeSpan.MaxValue;
+            settings.Save();
+            Phone.Restart();
+            Assert.NotNull(Task.GetById(done.Id));
+        }
+
+        [Fact]
         public void RatingIsAskedOnceAfterFourteenDaysAndMoreThanTenStarts()
         {
             Phone.Start();
+
+            // The days are counted from the day the app was installed.
+            Assert.Equal(DateTime.Today, ApplicationInfo.GetApplicationInfo().ApplicationInstallationDate);
             SetInstallation(13, 20);
             Phone.Restart();
             Assert.DoesNotContain("rate this application", Phone.Output.ToString());
@@ -79,6 +101,26 @@ namespace Tasks.Tests
 
             Phone.Restart();
             Assert.DoesNotContain("rate this application", Phone.Output.ToString());
+        }
+
+        [Fact]
+        public void TrialIsOfferedAfterThirtyOneDaysAndSyncIsRefusedWhileFreeRiding()
+        {
+            Phone.Start();
+            SetInstallation(30, 0);
+            Phone.Restart();
+            Assert.DoesNotContain("TRIAL_SERVER", Phone.Output.ToString());
+
+            SetInstallation(32, 0);
+            Phone.Restart();
+            Assert.Contains("[message box] Test message from the TRIAL_SERVER: When Tasks is in trial mode", Phone.Output.ToString());
+            string screen = Phone.Run("answer no checked\ntap Sync");
+            Assert.Contains("== /Views/MainPage.xaml ==", screen);
+            Assert.Contains("[message box] Test message from the TRIAL_SERVER: Looks like you did not need the other services.", screen);
+
+            // No with the box ticked stops the prompt.
+            Phone.Restart();
+            Assert.DoesNotContain("When Tasks is in trial mode", Phone.Output.ToString());
         }
 
         [Fact]

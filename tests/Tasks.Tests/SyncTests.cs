@@ -90,7 +90,7 @@ namespace Tasks.Tests
             Assert.Contains("[text box Domain] example.com", said);
 
             // The account is kept even so; signed in, then deleted, it is offered back.
-            said = Say("answer ok\ntype PasswordField secret\ntap Sync\nwait 3\ntap Delete\nanswer yes");
+            said = Say("answer ok\ntype PasswordField secret\ntap Sync\nwait 3\npick ProvidersList 0\ntap Delete\nanswer yes");
             Assert.Contains("[message box] Are you sure?", said);
             Assert.DoesNotContain("0: Outlook", Phone.Run(string.Empty));
             said = Say("tap Create a new synchronization service\ntype Email " + Email + "\ntype Username joe\ntype PasswordField secret\ntap Sync\nanswer ok\nwait 3");
@@ -104,12 +104,27 @@ namespace Tasks.Tests
         }
 
         [Fact]
+        public void DeleteRemovesOnlyTheSelectedAccount()
+        {
+            Phone.Start();
+            OutlookCloudTaskProvider joe = AddAccount("secret");
+            OutlookCloudTaskProvider ann = AddAccount("secret");
+            ann.ConnectionInfo.Email = "ann@example.com";
+            ann.Save();
+
+            string said = Say("pick HomePivot 3\ntap sync accounts\npick ProvidersList 1\ntap Delete");
+            Assert.Contains("[message box] Are you sure?: You are about to delete Outlook. Are you sure", said);
+            Assert.Contains("[list ProvidersList]\n  0: Outlook | " + Email + "\n[button", Phone.Run("answer yes"));
+            Assert.False(OutlookCloudTaskProvider.GetById(joe.Id).IsDeleted);
+        }
+
+        [Fact]
         public void TasksAndDeletionsGoBothWaysAndLaterEditsWin()
         {
             Phone.Start();
-            this.WriteMailbox(new Mailbox { Tasks = { new OutlookTask { Name = "Call the plumber", CategoryName = "Home repairs", ReminderDate = DateTime.Now.AddDays(1) }, new OutlookTask { Name = "Buy stamps", CategoryName = string.Empty }, new OutlookTask { Name = "Post the letter" } } });
+            this.WriteMailbox(new Mailbox { Tasks = { new OutlookTask { Name = "Call the plumber", CategoryName = "Home repairs", ReminderDate = DateTime.Now.AddDays(1) }, new OutlookTask { Name = "Buy stamps", CategoryName = string.Empty, IsCompleted = true, CompletionDate = DateTime.Today.AddDays(-2) }, new OutlookTask { Name = "Post the letter" } } });
             OutlookCloudTaskProvider provider = AddAccount("secret");
-            Task made = new Task { Name = "Water the plants", CategoryId = TaskCategory.GetAll().First().Id };
+            Task made = new Task { Name = "Water the plants", CategoryId = TaskCategory.GetAll().First().Id, IsCompleted = true, CompletionDate = DateTime.Today.AddDays(-1) };
             made.Save();
 
             Phone.Run("pick HomePivot 3\ntap sync accounts\ntap Sync\nwait 3");
@@ -120,7 +135,9 @@ namespace Tasks.Tests
             Assert.Equal(TaskCategory.GetByName("Home repairs").Id, plumber.CategoryId);
             Assert.NotNull(ScheduledActionService.Find(plumber.ReminderIdentificator));
             Assert.Equal(TaskCategory.GetAll().First().Id, stamps.CategoryId);
+            Assert.Equal(DateTime.Today.AddDays(-2), stamps.CompletionDate);
             Assert.Equal("Water the plants", mailbox.Tasks[3].Name);
+            Assert.Equal(DateTime.Today.AddDays(-1), mailbox.Tasks[3].CompletionDate);
             Assert.Equal(TaskMapper.GetRemoteIdForLocalId(provider.Id, made.Id), mailbox.Tasks[3].Id);
 
             // Outlook edits the stamps, then the phone; the phone edits the plumber, then Outlook
