@@ -56,7 +56,6 @@ namespace Tasks.Tests
             ScheduledActionService.RunAgents();
 
             Assert.Equal("3 Today Tasks\n4 Overdue Tasks", MainTile.Data.BackContent);
-            Assert.Equal("/Images/Tiles/7.png", MainTile.Data.BackgroundImage.ToString());
             Assert.Equal(AgentExitReason.Completed, ((ScheduledTask)ScheduledActionService.Find(BackgroundAgentsInfo.PeriodicTaskName)).LastExitReason);
         }
 

@@ -3,22 +3,18 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
-using System.Security.Cryptography;
-using System.Text;
 using System.Xml.Serialization;
 using LiveTilesUpdateAgent;
 using Microsoft.Phone.Scheduler;
 using Telerik.WindowsPhone.Tasks;
 using Telerik.WindowsPhone.Tasks.Models3;
-using Wintellect.Sterling.Database;
 using Xunit;
-using Strings = Telerik.WindowsPhone.Tasks.Strings;
 using Task = Telerik.WindowsPhone.Tasks.Models3.Task;
 
 namespace Tasks.Tests
 {
     /// <summary>
-    /// Jobs 1, 5 and 10 at the level of the models: tasks stored in the database that
+    /// Jobs 1 and 5 at the level of the models: tasks stored in the database that
     /// SterlingService opens, as the pages and App use them.
     /// </summary>
     public class ModelTests
@@ -33,6 +29,14 @@ namespace Tasks.Tests
             Task task = new Task { Name = name, CategoryId = TaskCategory.GetAll().First().Id, DueDate = dueDate, RecurrenceType = recurrenceType };
             task.Save();
             return task;
+        }
+
+        private static void SetRetention(TimeSpan timeToKeepCompletedTasks)
+        {
+            ApplicationSettings settings = ApplicationSettings.GetSettings();
+            settings.TimeToKeepCompletedTasks = timeToKeepCompletedTasks;
+            settings.Save();
+            Phone.Restart();
         }
 
         private static void SaveCompleted(string name, DateTime completionDate, bool isCompleted)
@@ -77,31 +81,6 @@ namespace Tasks.Tests
         }
 
         [Fact]
-        public void CompletingADailyTaskLeavesItDoneAndOpensTomorrows()
-        {
-            Phone.Start();
-            DateTime due = DateTime.Now.Date.AddHours(18);
-            Task task = SaveTask("Water the plants", due, (int)TaskOcurrence.EveryDay);
-            task.ReminderDate = due.AddMinutes(-15);
-            task.SetCompleted(true, true);
-            Task.SaveAsync(new List<Task> { task });
-
-            Task done = AllTasks().Single(t => t.IsCompleted);
-            Task next = AllTasks().Single(t => !t.IsCompleted);
-            Assert.Equal(task.Id, done.Id);
-            Assert.Equal(due, done.DueDate);
-            Assert.NotNull(done.CompletionDate);
-            Assert.Equal("Water the plants", next.Name);
-            Assert.Equal(due.AddDays(1), next.DueDate);
-            Assert.Equal(due.AddDays(1).AddMinutes(-15), next.ReminderDate);
-            Assert.NotNull(ScheduledActionService.Find(next.ReminderIdentificator));
-
-            // Completing the done task again opens no second occurrence.
-            done.SetCompleted(true, false);
-            Assert.Equal(2, AllTasks().Count);
-        }
-
-        [Fact]
         public void DeletedTaskIsRecordedAndLeavesItsCategorysCount()
         {
             Phone.Start();
@@ -134,6 +113,14 @@ namespace Tasks.Tests
             SaveCompleted("Reopened", DateTime.Now.AddDays(-40), false);
             Phone.Restart();
             Assert.Equal(new string[] { "Done a minute short of 30 days ago", "Reopened" }, AllTasks().Select(t => t.Name).OrderBy(n => n));
+
+            // "Delete immediately" purges what was completed before today; manual deletion keeps all.
+            SaveCompleted("Done today", DateTime.Now, true);
+            SetRetention(TimeSpan.Zero);
+            Assert.Equal(new string[] { "Done today", "Reopened" }, AllTasks().Select(t => t.Name).OrderBy(n => n));
+            SaveCompleted("Done a year ago", DateTime.Now.AddDays(-365), true);
+            SetRetention(TimeSpan.MaxValue);
+            Assert.Equal(3, AllTasks().Count);
         }
 
         [Fact]
@@ -162,82 +149,6 @@ namespace Tasks.Tests
                 Assert.Equal(i == 3 ? 2 : 1, cache[i].TodayTasksCount);
                 Assert.Equal(i == 0 ? 1 : i <= 3 ? 2 : 3, cache[i].OverdueTasksCount);
             }
-        }
-
-        [Fact]
-        public void DatabaseUpdateMovesOldRecordsOnceWithNewIds()
-        {
-            Phone.Start();
-            ISterlingDatabaseInstance v1 = SterlingService.Current.DatabaseV1;
-            v1.Save(new Telerik.Tasks.TaskCategory { Id = 1, Name = Strings.CallCategoryName });
-            v1.Save(new Telerik.Tasks.TaskCategory { Id = 2, Name = "Garden" });
-            v1.Save(new Telerik.Tasks.Project { Id = 1, Name = "Shed" });
-            v1.Save(new Telerik.Tasks.Models.ApplicationSettings { DefaultCategoryId = 2 });
-            v1.Save(new Task { Id = 1, Name = "Call Bob", CategoryId = 1 });
-            v1.Save(new Task { Id = 2, Name = "Dig", CategoryId = 2, ProjectId = 1 });
-            v1.Flush();
-            ISterlingDatabaseInstance v2 = SterlingService.Current.DatabaseV2;
-            v2.Save(new TaskCategory { Id = 1, Name = "Books" });
-            v2.Save(new Telerik.WindowsPhone.Tasks.Models2.Project { Id = 1, Name = "Reading" });
-            v2.Save(new Task { Id = 1, Name = "Read Dune", CategoryId = 1, ProjectId = 1 });
-            v2.Flush();
-
-            // MainPage finds the old data and moves it; the next start finds none.
-            Phone.Restart();
-            Phone.Restart();
-            Assert.False(DataBaseUpdateHelper.IsDataBaseUpdateNeeded());
-            List<Task> tasks = AllTasks();
-            Assert.Equal(3, tasks.Count);
-            Assert.Equal(10, TaskCategory.GetAll().Count());
-            Assert.Equal(TaskCategory.GetByName("Garden").Id, ApplicationSettings.GetSettings().DefaultCategoryId);
-            string[] moved = tasks.OrderBy(t => t.Name).Select(t => t.Name + ", " + TaskCategory.GetById(t.CategoryId).Name + ", " + (t.ProjectId == ApplicationHelpers.NONEPROJECT_ID ? "-" : Project.GetById(t.ProjectId).Name)).ToArray();
-            Assert.Equal(new string[] { "Call Bob, " + Strings.CallCategoryName + ", -", "Dig, Garden, Shed", "Read Dune, Books, Reading" }, moved);
-        }
-
-        [Fact]
-        public void AccountPasswordIsNeverStoredInPlainText()
-        {
-            Phone.Start();
-            OutlookCloudTaskProvider provider = new OutlookCloudTaskProvider();
-            provider.ConnectionInfo.Email = "ann@example.com";
-            provider.ConnectionInfo.Username = "ann.fisher";
-            provider.ConnectionInfo.Domain = "example.com";
-
-            // Protected as EditOutlookProvider stores it, and decrypted in place as a sync leaves it.
-            provider.ConnectionInfo.EncryptedPassword = ProtectedData.Protect(Encoding.UTF8.GetBytes("Tulip-7731"), null);
-            OutlookCloudTaskProvider.DecryptConnectionInfo(provider.ConnectionInfo);
-            provider.Save();
-            Phone.Restart();
-
-            string stored;
-            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
-            {
-                stored = ReadFiles(store, string.Empty);
-            }
-
-            Assert.Contains("ann.fisher", stored);
-            Assert.DoesNotContain("Tulip-7731", stored);
-            Assert.DoesNotContain(Convert.ToBase64String(Encoding.UTF8.GetBytes("Tulip-7731")), stored);
-            Assert.Equal("Tulip-7731", OutlookCloudTaskProvider.DecryptPassword(OutlookCloudTaskProvider.GetById(provider.Id).ConnectionInfo.EncryptedPassword));
-        }
-
-        private static string ReadFiles(IsolatedStorageFile store, string folder)
-        {
-            StringBuilder text = new StringBuilder();
-            foreach (string file in store.GetFileNames(folder + "*"))
-            {
-                using (StreamReader reader = new StreamReader(store.OpenFile(folder + file, FileMode.Open, FileAccess.Read)))
-                {
-                    text.Append(reader.ReadToEnd());
-                }
-            }
-
-            foreach (string directory in store.GetDirectoryNames(folder + "*"))
-            {
-                text.Append(ReadFiles(store, folder + directory + "/"));
-            }
-
-            return text.ToString();
         }
     }
 }

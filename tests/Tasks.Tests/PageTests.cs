@@ -6,6 +6,7 @@ using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Windows;
 using Microsoft.Phone.Controls;
+using Microsoft.Phone.Scheduler;
 using Microsoft.Phone.Shell;
 using Microsoft.Xna.Framework.Media;
 using Telerik.WindowsPhone.Tasks;
@@ -17,9 +18,7 @@ namespace Tasks.Tests
 {
     /// <summary>
     /// Jobs 4 and 5: the task and project pages (EditTask, ViewTask, EditProject, ViewProject),
-    /// driven on the phone as a user drives them. The identity counters are static, so ids go on
-    /// from the tests run before in the same process: the tests find records by query and pick
-    /// a category, as the default category id 1 may not exist.
+    /// driven on the phone as a user drives them.
     /// </summary>
     public class PageTests
     {
@@ -49,17 +48,25 @@ namespace Tasks.Tests
         }
 
         [Fact]
-        public void DailyTaskCompletedFromViewTaskLeavesItsNextOccurrence()
+        public void DailyTaskCompletedFromViewTaskLeavesItsNextOccurrenceWithItsReminderMoved()
         {
             Phone.Start();
 
-            string screen = Phone.Run("tap Create a New Task\ntype TaskName Walk the dog\ntype DueDatePicker " + Day(0) + "\npick OcurrencePicker 1\npick CategoryPicker 0\ntap Save\nitem TodayTasks 0\ntap Complete");
+            // Due at midnight, reminded a quarter of an hour later, the settings' default time.
+            string screen = Phone.Run("tap Create a New Task\ntype TaskName Walk the dog\ntype DueDatePicker " + Day(0) + "\ntype ReminderDatePicker " + Day(0) + "\npick OcurrencePicker 1\npick CategoryPicker 0\ntap Save\nitem TodayTasks 0\ntap Complete");
 
             Assert.Contains("(Reverse completed)", screen);
+            Task done = Tasks().Single(t => t.IsCompleted);
             Task next = Tasks().Single(t => !t.IsCompleted);
+            Assert.Equal(DateTime.Today, done.DueDate);
             Assert.Equal("Walk the dog", next.Name);
             Assert.Equal(DateTime.Today.AddDays(1), next.DueDate);
+            Assert.Equal(DateTime.Today.AddDays(1).AddMinutes(15), next.ReminderDate);
+            Assert.NotNull(ScheduledActionService.Find(next.ReminderIdentificator));
             Assert.Equal((int)TaskOcurrence.EveryDay, next.RecurrenceType);
+
+            // Completing the done task again opens no second occurrence.
+            done.SetCompleted(true, false);
             Assert.Equal(2, Tasks().Count);
         }
 

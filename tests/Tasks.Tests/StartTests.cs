@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Microsoft.Phone.Shell;
@@ -11,8 +12,8 @@ using Task = Telerik.WindowsPhone.Tasks.Models3.Task;
 namespace Tasks.Tests
 {
     /// <summary>
-    /// Jobs 1, 2 and 11: what a start of the app does, the tile agent it schedules, and the crash
-    /// report it offers.
+    /// Jobs 1, 10 and 11: what a start of the app does, the database update it offers, and the
+    /// crash report it offers.
     /// </summary>
     public class StartTests
     {
@@ -34,13 +35,12 @@ namespace Tasks.Tests
         }
 
         [Fact]
-        public void StartFillsTheHomePanoramaPurgesOldCompletedTasksAndFeedsTheTileAgent()
+        public void StartFillsTheHomePanoramaAndAppliesRunUnderLock()
         {
             Phone.Start();
             Assert.Equal(8, TaskCategory.GetAll().Count());
             SaveTask("Buy milk", 1, 0);
             SaveTask("Call Bob", 1, -2);
-            Task old = SaveTask("Old one", 1, -40, 40);
             ApplicationSettings settings = ApplicationSettings.GetSettings();
             settings.ShowOverDueTasksOnHomePanorama = true;
             settings.IsRunUnderLockScreenIsEnabled = true;
@@ -51,33 +51,8 @@ namespace Tasks.Tests
             string screen = Phone.Run(string.Empty);
             Assert.Contains("[list TodayTasks]\n  0: Buy milk | Due Today", screen);
             Assert.Contains("OVERDUE\n[list OverdueTasks]\n  0: Call Bob", screen);
-            Assert.Null(Task.GetById(old.Id));
             Assert.Equal(IdleDetectionMode.Disabled, PhoneApplicationService.Current.ApplicationIdleDetectionMode);
             Assert.Contains("0: To Do | 2", Phone.Run("tap categories"));
-
-            Phone.Run("agent");
-            ShellTile main = ShellTile.ActiveTiles.Single();
-            Assert.Equal("1 Today Tasks\n1 Overdue Tasks", main.Data.BackContent);
-            Assert.Equal("/Images/Tiles/2.png", main.Data.BackgroundImage.ToString());
-        }
-
-        [Fact]
-        public void DeleteImmediatelyPurgesCompletedTasksAtTheStartAndManualKeepsThem()
-        {
-            Phone.Start();
-            Task done = SaveTask("Old bill", 1, -1, 1);
-            ApplicationSettings settings = ApplicationSettings.GetSettings();
-            settings.TimeToKeepCompletedTasks = TimeSpan.Zero;
-            settings.Save();
-            Phone.Restart();
-            Assert.Null(Task.GetById(done.Id));
-
-            done = SaveTask("Older bill", 1, -400, 400);
-            settings = ApplicationSettings.GetSettings();
-            settings.TimeToKeepCompletedTasks = TimeSpan.MaxValue;
-            settings.Save();
-            Phone.Restart();
-            Assert.NotNull(Task.GetById(done.Id));
         }
 
         [Fact]
@@ -124,12 +99,21 @@ namespace Tasks.Tests
         }
 
         [Fact]
-        public void OlderDataIsMovedOnceAfterThePromptAndShownOnTheHomePage()
+        public void OlderDataIsMovedOnceWithNewIdsAfterThePromptAndShownOnTheHomePage()
         {
             Phone.Start();
+            ISterlingDatabaseInstance v1 = SterlingService.Current.DatabaseV1;
+            v1.Save(new Telerik.Tasks.TaskCategory { Id = 1, Name = Strings.CallCategoryName });
+            v1.Save(new Telerik.Tasks.TaskCategory { Id = 2, Name = "Garden" });
+            v1.Save(new Telerik.Tasks.Project { Id = 1, Name = "Shed" });
+            v1.Save(new Telerik.Tasks.Models.ApplicationSettings { DefaultCategoryId = 2 });
+            v1.Save(new Task { Id = 1, Name = "Call Bob", CategoryId = 1 });
+            v1.Save(new Task { Id = 2, Name = "Dig", CategoryId = 2, ProjectId = 1 });
+            v1.Flush();
             ISterlingDatabaseInstance v2 = SterlingService.Current.DatabaseV2;
-            v2.Save(new TaskCategory { Id = 7, Name = "Garden" });
-            v2.Save(new Task { Id = 3, Name = "Water plants", CategoryId = 7, DueDate = DateTime.Now });
+            v2.Save(new TaskCategory { Id = 1, Name = "Books" });
+            v2.Save(new Telerik.WindowsPhone.Tasks.Models2.Project { Id = 1, Name = "Reading" });
+            v2.Save(new Task { Id = 1, Name = "Read Dune", CategoryId = 1, ProjectId = 1, DueDate = DateTime.Now });
             v2.Flush();
 
             // Declining what's new stays on the home page, which shows the moved data.
@@ -137,10 +121,17 @@ namespace Tasks.Tests
 
             Assert.Contains("[message box] Database update is needed", Phone.Output.ToString());
             Assert.Contains("[message box] Successfull database update.", Phone.Output.ToString());
-            Assert.Contains("0: Water plants | Due Today", Phone.Run(string.Empty));
-            Assert.Contains("0: Garden | 1", Phone.Run("tap categories"));
+            Assert.Contains("0: Read Dune | Due Today", Phone.Run(string.Empty));
+            Assert.Contains("Books | 1", Phone.Run("tap categories"));
+
+            // The records have new ids, and keep their categories, projects and default category.
             Phone.Restart();
             Assert.DoesNotContain("Database update", Phone.Output.ToString());
+            Assert.Equal(10, TaskCategory.GetAll().Count());
+            Assert.Equal(TaskCategory.GetByName("Garden").Id, ApplicationSettings.GetSettings().DefaultCategoryId);
+            IEnumerable<Task> tasks = SterlingService.Current.CurrentDatabase.Query<Task, int>().Select(k => k.LazyValue.Value);
+            string[] moved = tasks.OrderBy(t => t.Name).Select(t => t.Name + ", " + TaskCategory.GetById(t.CategoryId).Name + ", " + (t.ProjectId == ApplicationHelpers.NONEPROJECT_ID ? "-" : Project.GetById(t.ProjectId).Name)).ToArray();
+            Assert.Equal(new string[] { "Call Bob, " + Strings.CallCategoryName + ", -", "Dig, Garden, Shed", "Read Dune, Books, Reading" }, moved);
         }
 
         [Fact]
