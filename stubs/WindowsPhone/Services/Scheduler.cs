@@ -239,7 +239,10 @@ namespace Microsoft.Phone.Scheduler
         public static void Reset()
         {
             actions.Clear();
-            File.Delete(StoreFile);
+            if (File.Exists(StoreFile))
+            {
+                File.Delete(StoreFile);
+            }
         }
 
         private static string StoreFile

@@ -162,7 +162,10 @@ namespace Microsoft.Phone.Shell
         {
             tiles.Clear();
             tiles.Add(new ShellTile(new Uri("/", UriKind.Relative)));
-            File.Delete(StoreFile);
+            if (File.Exists(StoreFile))
+            {
+                File.Delete(StoreFile);
+            }
         }
 
         private static string StoreFile
