@@ -136,8 +136,7 @@ namespace SyncService
 
             foreach (ServerDeletedAsset deletedTask in changeset.DeletedTasks)
             {
-                // The phone sends an empty entry for a deleted task that it never synced.
-                if (deletedTask != null && this.Tasks.RemoveAll(t => t.Id == deletedTask.Id) > 0)
+                if (this.Tasks.RemoveAll(t => t.Id == deletedTask.Id) > 0)
                 {
                     this.DeletedTasks.Add(new ServerDeletedAsset { Id = deletedTask.Id, DeletionDate = now });
                 }

@@ -55,6 +55,8 @@ namespace Tasks.Tests
         {
             Phone.Start();
             this.WriteMailbox(new Mailbox { Tasks = { new OutlookTask { Name = "Call the plumber" } } });
+            // Deleted before there was an account: Outlook never had it, so nothing is sent for it.
+            StartTests.SaveTask("Scrap", 1, 0).Delete(true);
 
             Phone.Run(NewAccount + "type Email joe.example.com\ntype Username joe\ntap Sync");
             Assert.Equal("Email", ((FrameworkElement)FocusManager.GetFocusedElement()).Name);
@@ -64,7 +66,8 @@ namespace Tasks.Tests
             Assert.Equal("PasswordField", ((FrameworkElement)FocusManager.GetFocusedElement()).Name);
             Assert.Empty(OutlookCloudTaskProvider.GetAll().Cast<object>());
 
-            string screen = Phone.Run("type PasswordField secret\ntap more details\ntype ServerUri mail.example.com\ntap Sync\nwait 3");
+            Assert.DoesNotContain("[message box]", Say("type PasswordField secret\ntap more details\ntype ServerUri mail.example.com\ntap Sync\nwait 3"));
+            string screen = Phone.Run(string.Empty);
 
             OutlookCloudTaskProvider provider = OutlookCloudTaskProvider.GetAll().Cast<OutlookCloudTaskProvider>().Single();
             Assert.Contains("== /Views/SyncProvidersList.xaml?SyncProviderId=" + provider.Id + " ==", screen);

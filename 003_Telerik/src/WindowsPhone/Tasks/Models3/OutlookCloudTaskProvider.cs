@@ -518,12 +518,14 @@ namespace Telerik.WindowsPhone.Tasks.Models3
             var deletedTasks = new List<ServerDeletedAsset>();
             foreach (var deletedLocalTask in localChangeset.DeletedTasks)
             {
-                // Null entries are skipped. CreateRemoteDeletedAssetFromLocalDeleteAsset returns
-                // null for unmapped ids, and that result is added unchecked.
+                // Null entries are skipped, and so is a task that was never synced:
+                // CreateRemoteDeletedAssetFromLocalDeleteAsset returns null for unmapped ids.
                 if (deletedLocalTask == null)
                     continue;
 
-                deletedTasks.Add(CreateRemoteDeletedAssetFromLocalDeleteAsset(deletedLocalTask));
+                var remoteDeletedTask = CreateRemoteDeletedAssetFromLocalDeleteAsset(deletedLocalTask);
+                if (remoteDeletedTask != null)
+                    deletedTasks.Add(remoteDeletedTask);
             }
 
             resultChangeset.DeletedTasks = deletedTasks;
