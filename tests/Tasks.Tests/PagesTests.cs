@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -57,6 +58,13 @@ namespace Tasks.Tests
             Assert.Equal("Marketplace review of this app", LaunchedTasks.Items.Last());
             Assert.Contains("== /Views/WhatIsNew.xaml ==", Phone.Run("back\ntap what's new"));
             Assert.Contains("== /Views/Feedback.xaml ==", Phone.Run("tap Feedback"));
+
+            // A page left with Back is let go: the frame does not keep it.
+            WeakReference feedback = Shown();
+            Phone.Run("back");
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.False(feedback.IsAlive);
         }
 
         [Fact]
@@ -80,6 +88,15 @@ namespace Tasks.Tests
             Phone.Run("tap stop");
             Assert.Equal(1, stops);
             popup.StopPreview();
+        }
+
+        /// <summary>
+        /// A weak handle on the page shown, made apart so that no test's local keeps the page.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static WeakReference Shown()
+        {
+            return new WeakReference(Frame.Content);
         }
 
         /// <summary>

@@ -82,7 +82,9 @@ namespace Microsoft.Phone.Controls
         {
             if (this.CanGoBack)
             {
+                PhoneApplicationPage page = this.backStack[this.backStack.Count - 1].Value;
                 this.backStack.RemoveAt(this.backStack.Count - 1);
+                page.OnRemovedFromJournal(new JournalEntryRemovedEventArgs());
             }
         }
 
@@ -187,6 +189,12 @@ namespace Microsoft.Phone.Controls
             if (old != null)
             {
                 old.OnNavigatedFrom(e2);
+
+                // Back from a page takes it out of the journal.
+                if (mode == NavigationMode.Back)
+                {
+                    old.OnRemovedFromJournal(new JournalEntryRemovedEventArgs());
+                }
             }
 
             this.PreviousSource = this.CurrentSource;
@@ -243,6 +251,13 @@ namespace Microsoft.Phone.Controls
         }
 
         protected internal virtual void OnNavigatedFrom(NavigationEventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// The page is gone from the journal (Back from it, or RemoveBackEntry) and is not shown again.
+        /// </summary>
+        protected internal virtual void OnRemovedFromJournal(JournalEntryRemovedEventArgs e)
         {
         }
 

@@ -46,6 +46,13 @@ namespace System.Windows.Navigation
         public NavigationMode NavigationMode { get; private set; }
     }
 
+    public class JournalEntryRemovedEventArgs : EventArgs
+    {
+        internal JournalEntryRemovedEventArgs()
+        {
+        }
+    }
+
     public class NavigationFailedEventArgs : EventArgs
     {
         internal NavigationFailedEventArgs(Uri uri, Exception exception)

@@ -95,11 +95,24 @@ namespace Telerik.WindowsPhone.Tasks.Controls
             SynchronizationManager.SyncFailed -= this.OnSynchronizationManagerSyncFailed;
         }
 
+        /// <summary>
+        /// The page leaves the journal for good (Back from it, or RemoveBackEntry), so it stops
+        /// following the frame's navigations and the frame no longer keeps it alive.
+        /// </summary>
+        protected override void OnRemovedFromJournal(JournalEntryRemovedEventArgs e)
+        {
+            base.OnRemovedFromJournal(e);
+            if (RootFrame != null)
+            {
+                RootFrame.Navigating -= RootFrame_Navigating;
+            }
+        }
 
         private void RootFrame_Navigating(object sender, NavigatingCancelEventArgs e)
         {
-            // Recorded on every frame navigation, including navigations away from this page; the
-            // value used is the last one seen before the delayed actions run.
+            // Recorded on every frame navigation while the page is in the journal, including
+            // navigations away from this page; the value used is the last one seen before the
+            // delayed actions run.
             this.navigationMode = e.NavigationMode;
         }
 
