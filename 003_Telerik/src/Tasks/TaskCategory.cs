@@ -64,7 +64,7 @@ namespace Telerik.Tasks
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return this.Id.GetHashCode();
         }
 
         /// <summary>

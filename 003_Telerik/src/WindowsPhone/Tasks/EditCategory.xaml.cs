@@ -206,6 +206,12 @@ namespace Telerik.WindowsPhone.Tasks
 
         void IconsList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // A selection cleared by InitIcons replacing the list keeps the chosen icon.
+            if (this.IconsList.SelectedIndex < 0)
+            {
+                return;
+            }
+
             // Index 0 maps to img-1, so IconId equals the file number.
             this.category.IconId = this.IconsList.SelectedIndex + 1;
 

@@ -94,18 +94,19 @@ namespace Telerik.WindowsPhone.Tasks {
             // automatically.
             source.Add(new CompletedTaskRetentionPolicyModel { Name = Strings.TaskRetentionManualDeleteText, TimeSpan = TimeSpan.MaxValue });
 
-            CompletedTasksRetentionPolicyPicker.ItemsSource = source;
+            // Detached while the list and the stored value are put in, so that neither saves
+            // nor raises the delete prompt; only the user's choice does.
             CompletedTasksRetentionPolicyPicker.SelectionChanged -= CompletedTasksRetentionPolicyPicker_SelectionChanged;
-            CompletedTasksRetentionPolicyPicker.SelectionChanged += CompletedTasksRetentionPolicyPicker_SelectionChanged;
+            CompletedTasksRetentionPolicyPicker.ItemsSource = source;
 
             // Pick the current value
             foreach (var item in source)
                 if (item.TimeSpan.Equals(settings.TimeToKeepCompletedTasks)) {
-                    // The handler is already attached here, so this selection itself saves the
-                    // same value back and, for Zero, can raise the delete prompt.
                     CompletedTasksRetentionPolicyPicker.SelectedItem = item;
                     break;
                 }
+
+            CompletedTasksRetentionPolicyPicker.SelectionChanged += CompletedTasksRetentionPolicyPicker_SelectionChanged;
         }
 
         /// <summary>

@@ -89,10 +89,12 @@ namespace Telerik.WindowsPhone.Tasks.Models2
         {
             try
             {
-                IsolatedStorageFile isolatedFile = IsolatedStorageFile.GetUserStoreForApplication();
-                if (isolatedFile.FileExists(assetFilePath))
+                using (IsolatedStorageFile isolatedFile = IsolatedStorageFile.GetUserStoreForApplication())
                 {
-                    isolatedFile.DeleteFile(assetFilePath);
+                    if (isolatedFile.FileExists(assetFilePath))
+                    {
+                        isolatedFile.DeleteFile(assetFilePath);
+                    }
                 }
             }
             catch (IsolatedStorageException)

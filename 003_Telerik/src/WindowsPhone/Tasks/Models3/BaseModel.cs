@@ -117,13 +117,14 @@ namespace Telerik.WindowsPhone.Tasks.Models3
         {
             try
             {
-                var store = IsolatedStorageFile.GetUserStoreForApplication();
-
-                // The existence check and storage errors both make a missing or locked file a
-                // silent no-op.
-                if (store.FileExists(assetFilePath))
+                using (var store = IsolatedStorageFile.GetUserStoreForApplication())
                 {
-                    store.DeleteFile(assetFilePath);
+                    // The existence check and storage errors both make a missing or locked file a
+                    // silent no-op.
+                    if (store.FileExists(assetFilePath))
+                    {
+                        store.DeleteFile(assetFilePath);
+                    }
                 }
             }
             catch (IsolatedStorageException)

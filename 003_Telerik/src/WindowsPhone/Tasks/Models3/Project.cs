@@ -371,7 +371,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
             string a = ApplicationHelpers.TILES_FOLDER + "/" + this.ActiveTileImageFileName;
             using (var f = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
             {
-                using (var str = f.OpenFile(a, System.IO.FileMode.OpenOrCreate))
+                using (var str = f.OpenFile(a, System.IO.FileMode.Create))
                 {
                     // Orientation 0, quality 100.
                     wb.SaveJpeg(str, wb.PixelWidth, wb.PixelHeight, 0, 100);
@@ -384,7 +384,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
             string a = ApplicationHelpers.TILES_FOLDER + "/" + this.OverdueTileImageFileName;
             using (var f = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
             {
-                using (var str = f.OpenFile(a, System.IO.FileMode.OpenOrCreate))
+                using (var str = f.OpenFile(a, System.IO.FileMode.Create))
                 {
                     wb.SaveJpeg(str, wb.PixelWidth, wb.PixelHeight, 0, 100);
                 }

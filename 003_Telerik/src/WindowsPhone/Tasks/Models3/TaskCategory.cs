@@ -107,7 +107,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return this.Id.GetHashCode();
 		}
 
 
@@ -311,7 +311,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
 			string backgroundImage = ApplicationHelpers.TILES_FOLDER + "/" + this.TileImageFileName;
 			using (var store = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
 			{
-				using (var stream = store.OpenFile(backgroundImage, System.IO.FileMode.OpenOrCreate))
+				using (var stream = store.OpenFile(backgroundImage, System.IO.FileMode.Create))
 				{
 					// Orientation 0 and JPEG quality 100.
 					wb.SaveJpeg(stream, wb.PixelWidth, wb.PixelHeight, 0, 100);

@@ -22,7 +22,7 @@ namespace Telerik.WindowsPhone.Tasks.Views
             {
                 BackgroundBrush = this.GenerateOverdue ? 
                     new SolidColorBrush(Color.FromArgb(255, 224, 68, 13)) : 
-                    CategoryColorInfo.GetById(category.ColorInfoId).Brush,
+                    category == null ? null : CategoryColorInfo.GetById(category.ColorInfoId).Brush,
                 Title = this.Task.Name,
                 CategoryImageSource = category == null ? null : category.IconUri,
                 MonthName = this.Task.DueDate.HasValue ? DateTimeFormatInfo.CurrentInfo.AbbreviatedMonthGenitiveNames[this.Task.DueDate.Value.Month - 1] : "",
