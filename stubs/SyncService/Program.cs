@@ -36,7 +36,7 @@ namespace SyncService
                 return 1;
             }
 
-            string configPath = args.Length > 1 ? args[1] : "003_Telerik/src/WindowsPhone/Tasks/ServiceReferences.ClientConfig";
+            string configPath = args.Length > 1 ? args[1] : "Tasks/src/WindowsPhone/Tasks/ServiceReferences.ClientConfig";
             Uri address = new Uri((string)XDocument.Load(configPath).Descendants("endpoint").First().Attribute("address"));
 
             Start(args[0], address).WaitForShutdown();
