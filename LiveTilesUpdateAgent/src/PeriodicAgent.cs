@@ -15,7 +15,7 @@ namespace LiveTilesUpdateAgent
         {
             // Stays empty if the cache file holds an empty list, in which case the master tile is
             // left unchanged.
-            List<TileInfo> newsTileInfoList = new List<TileInfo>();
+            List<TileInfo> cachedTileInfoList = new List<TileInfo>();
 
             // read last cached tile infos
             try
@@ -25,7 +25,7 @@ namespace LiveTilesUpdateAgent
                     using (IsolatedStorageFileStream rawStream = isolatedStorage.OpenFile(BackgroundAgentsInfo.TileCacheInfoFileName, FileMode.Open))
                     {
                         XmlSerializer serializer = new XmlSerializer(typeof(List<TileInfo>));
-                        newsTileInfoList = (List<TileInfo>)serializer.Deserialize(rawStream);
+                        cachedTileInfoList = (List<TileInfo>)serializer.Deserialize(rawStream);
                     }
                 }
             }
@@ -36,7 +36,7 @@ namespace LiveTilesUpdateAgent
             }
 
             // update master tile
-            UpdateMasterTile(newsTileInfoList);
+            UpdateMasterTile(cachedTileInfoList);
         }
 
         public static void UpdateMasterTile(List<TileInfo> tileInfoList)

@@ -72,7 +72,7 @@ namespace Tasks.Tests
             // A new phone is a new process: the ids handed out start again at 1.
             foreach (Type model in new Type[] { typeof(Task), typeof(TaskCategory), typeof(Project), typeof(OutlookCloudTaskProvider), typeof(TaskMapper), typeof(DeletedTask) })
             {
-                typeof(IdentityTrigger<>).MakeGenericType(model).GetField("idx", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 1);
+                typeof(IdentityTrigger<>).MakeGenericType(model).GetField("nextId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 1);
             }
         }
 

@@ -22,7 +22,7 @@ namespace SynchronizationModels
         /// Returns full records, not ids, of tasks deleted strictly after dateFilter, read through
         /// the DeletedTask_DeletionDate index.
         /// </summary>
-        public static IEnumerable<DeletedTask> GetDeletedTasksIdsByDate(DateTime dateFilter)
+        public static IEnumerable<DeletedTask> GetDeletedTasksByDate(DateTime dateFilter)
         {
             return SterlingService.Current.CurrentDatabase.Query<DeletedTask, DateTime, int>("DeletedTask_DeletionDate")
                 .Where(k => k.Index > dateFilter)

@@ -8,15 +8,15 @@ namespace SynchronizationModels
         {
             // Both Where filters run over the whole ProviderId/RemoteId index; when several rows
             // match, only the first is used.
-            var t =
+            var mappers =
                 Telerik.WindowsPhone.Tasks.SterlingService.Current.CurrentDatabase.Query<TaskMapper, int, string, int>(
                     "TaskMapper_ProviderId_RemoteId").Where(k => k.Index.Item1 == providerId).Where(k => k.Index.Item2 == remoteId).Select(k=>k.LazyValue);
             // Any() then First() runs the indexed query twice; a mapping added between the two
             // calls is not a concern here, but an empty result must be checked before First() or
             // it throws.
-            if (t.Any())
+            if (mappers.Any())
             {
-                return t.First().Value.LocalId;
+                return mappers.First().Value.LocalId;
             }
             else
             {
@@ -28,12 +28,12 @@ namespace SynchronizationModels
         }
         public static string GetRemoteIdForLocalId(int providerId, int localId)
         {
-            var t =
+            var mappers =
                 Telerik.WindowsPhone.Tasks.SterlingService.Current.CurrentDatabase.Query<TaskMapper, int, int, int>(
                     "TaskMapper_ProviderId_LocalId").Where(k => k.Index.Item1 == providerId).Where(k => k.Index.Item2 == localId).Select(k=>k.LazyValue);
-            if (t.Any())
+            if (mappers.Any())
             {
-                return t.First().Value.RemoteId;
+                return mappers.First().Value.RemoteId;
             }
             else
             {
@@ -43,12 +43,12 @@ namespace SynchronizationModels
         }
         public static TaskMapper GetMapperByRemoteId(int providerId, string remoteId)
         {
-            var t =
+            var mappers =
                 Telerik.WindowsPhone.Tasks.SterlingService.Current.CurrentDatabase.Query<TaskMapper, int, string, int>(
                     "TaskMapper_ProviderId_RemoteId").Where(k => k.Index.Item1 == providerId).Where(k => k.Index.Item2 == remoteId).Select(k=>k.LazyValue);
-            if (t.Any())
+            if (mappers.Any())
             {
-                return t.First().Value;
+                return mappers.First().Value;
             }
             else
             {
@@ -58,12 +58,12 @@ namespace SynchronizationModels
         }
         public static TaskMapper GetMapperByLocalId(int providerId, int localId)
         {
-            var t =
+            var mappers =
                 Telerik.WindowsPhone.Tasks.SterlingService.Current.CurrentDatabase.Query<TaskMapper, int, int, int>(
                     "TaskMapper_ProviderId_LocalId").Where(k => k.Index.Item1 == providerId).Where(k => k.Index.Item2 == localId).Select(k=>k.LazyValue);
-            if (t.Any())
+            if (mappers.Any())
             {
-                return t.First().Value;
+                return mappers.First().Value;
             }
             else
             {

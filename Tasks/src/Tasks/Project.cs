@@ -98,16 +98,16 @@ namespace Telerik.Tasks
 
             // Reads the "Project_Name" index, which supplies name and key without loading each
             // full Project record.
-            foreach (TableIndex<Project, string, int> p in SterlingService.Current.DatabaseV1.Query<Project, string, int>("Project_Name"))
+            foreach (TableIndex<Project, string, int> projectIndex in SterlingService.Current.DatabaseV1.Query<Project, string, int>("Project_Name"))
             {
                 DummyProjectViewModel dummyProject = new DummyProjectViewModel()
                 {
-                    Name = p.Index,
-                    Id = p.Key
+                    Name = projectIndex.Index,
+                    Id = projectIndex.Key
                 };
 
                 items.Add(dummyProject);
-                if (p.Key == selectedProjectId)
+                if (projectIndex.Key == selectedProjectId)
                 {
                     selectedProject = dummyProject;
                 }

@@ -127,15 +127,14 @@ namespace Telerik.Tasks
         {
             if (deleteTasks)
             {
-                var list = new List<Task>();
-                Task task;
+                var tasksToDelete = new List<Task>();
                 foreach (var item in GetAllTasks())
                 {
-                    task = item.LazyValue.Value;
-                    list.Add(task);
+                    Task task = item.LazyValue.Value;
+                    tasksToDelete.Add(task);
                     task.Delete(true);
                 }
-                Task.DeleteAsync(list);
+                Task.DeleteAsync(tasksToDelete);
             }
             Delete();
         }

@@ -23,17 +23,17 @@ namespace Telerik.Tasks
         {
             List<ITableDefinition> tables = new List<ITableDefinition>();
 
-            tables.Add(CreateTableDefinition<Project, int>((fg) => fg.Id)
-                .WithIndex("Project_Status", (fg) => fg.StatusId)
-                .WithIndex("Project_Name", (fg) => fg.Name));
+            tables.Add(CreateTableDefinition<Project, int>((project) => project.Id)
+                .WithIndex("Project_Status", (project) => project.StatusId)
+                .WithIndex("Project_Name", (project) => project.Name));
 
-            tables.Add(CreateTableDefinition<Task, int>((fg) => fg.Id)
+            tables.Add(CreateTableDefinition<Task, int>((task) => task.Id)
                 .WithIndex("Task_ProjectId_IsCompleted", (task) => Tuple.Create(task.ProjectId, task.IsCompleted))
                 .WithIndex("Task_CategoryId_IsCompleted", (task) => Tuple.Create(task.CategoryId, task.IsCompleted)));
 
-            tables.Add(CreateTableDefinition<TaskCategory, int>((fg) => fg.Id));
+            tables.Add(CreateTableDefinition<TaskCategory, int>((category) => category.Id));
 
-            tables.Add(CreateTableDefinition<ApplicationSettings, int>((fg) => fg.Id));
+            tables.Add(CreateTableDefinition<ApplicationSettings, int>((settings) => settings.Id));
 
             return tables;
         }

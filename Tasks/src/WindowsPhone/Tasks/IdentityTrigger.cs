@@ -11,7 +11,7 @@ namespace Telerik.WindowsPhone.Tasks
         {
             if(database.Query<T, int>().Any())
             {
-                idx = database.Query<T, int>().Max(key => key.Key) + 1;
+                nextId = database.Query<T, int>().Max(key => key.Key) + 1;
             }
         }
 
@@ -19,7 +19,7 @@ namespace Telerik.WindowsPhone.Tasks
         /// Static in a generic class, so each closed type T has its own counter. Any constructor
         /// call resets it to the highest stored key plus one.
         /// </summary>
-        static int idx = 1;
+        static int nextId = 1;
 
         #region BaseSterlingTrigger<T,int> Members
 
@@ -29,7 +29,7 @@ namespace Telerik.WindowsPhone.Tasks
             // and existing Ids are left as they are.
             if (instance.Id < 1)
             {
-                instance.Id = idx++;
+                instance.Id = nextId++;
             }
 
             return true;

@@ -28,11 +28,11 @@ namespace Telerik.WindowsPhone.Tasks
 
             // Project_Status and Project_Name feed GetProjectsByStatus and the project picker.
             // Renaming either index breaks those queries.
-            tables.Add(CreateTableDefinition<Project, int>((fg) => fg.Id)
-                .WithIndex("Project_Status", (fg) => fg.StatusId)
-                .WithIndex("Project_Name", (fg) => fg.Name));
+            tables.Add(CreateTableDefinition<Project, int>((project) => project.Id)
+                .WithIndex("Project_Status", (project) => project.StatusId)
+                .WithIndex("Project_Name", (project) => project.Name));
 
-            tables.Add(CreateTableDefinition<Task, int>((fg) => fg.Id)
+            tables.Add(CreateTableDefinition<Task, int>((task) => task.Id)
                 .WithIndex("Task_DueDate_IsCompleted", (task) =>
                 {
                     // A task with no date is indexed as DateTime.MaxValue, so it sorts after every
@@ -58,9 +58,9 @@ namespace Telerik.WindowsPhone.Tasks
                     return Tuple.Create(task.CategoryId, task.IsCompleted);
                 }));
 
-            tables.Add(CreateTableDefinition<TaskCategory, int>((fg) => fg.Id));
+            tables.Add(CreateTableDefinition<TaskCategory, int>((category) => category.Id));
 
-            tables.Add(CreateTableDefinition<ApplicationSettings, int>((fg) => fg.Id));
+            tables.Add(CreateTableDefinition<ApplicationSettings, int>((settings) => settings.Id));
 
             return tables;
         }

@@ -39,12 +39,12 @@ namespace Telerik.WindowsPhone.Tasks
             // changes the on-disk layout of this database.
             return new List<ITableDefinition>
             {
-                this.CreateTableDefinition<Project, int>(fg => fg.Id)
-                    .WithIndex<Project, int, int>("Project_Status", fg => fg.StatusId)
-                    .WithIndex<Project, DateTime, int>("Project_LastModifiedDate", fg => fg.LastModifiedDate)
-                    .WithIndex<Project, string, int>("Project_Name", fg => fg.Name),
+                this.CreateTableDefinition<Project, int>(project => project.Id)
+                    .WithIndex<Project, int, int>("Project_Status", project => project.StatusId)
+                    .WithIndex<Project, DateTime, int>("Project_LastModifiedDate", project => project.LastModifiedDate)
+                    .WithIndex<Project, string, int>("Project_Name", project => project.Name),
 
-                this.CreateTableDefinition<Task, int>(fg => fg.Id)
+                this.CreateTableDefinition<Task, int>(task => task.Id)
                     .WithIndex<Task, DateTime, bool, int>("Task_DueDate_IsCompleted", task => Tuple.Create(task.DueDate.HasValue ? task.DueDate.Value : DateTime.MaxValue, task.IsCompleted))
                     .WithIndex<Task, DateTime, bool, int>("Task_CompletionDate_IsCompleted", task => Tuple.Create(task.CompletionDate.HasValue ? task.CompletionDate.Value : DateTime.MaxValue, task.IsCompleted))
                     .WithIndex<Task, int, bool, int>("Task_ProjectId_IsCompleted", task => Tuple.Create(task.ProjectId, task.IsCompleted))
@@ -53,21 +53,21 @@ namespace Telerik.WindowsPhone.Tasks
                     .WithIndex<Task, string, bool, int>("Task_Name_IsCompleted", task => Tuple.Create(task.Name, task.IsCompleted))
                     .WithIndex<Task, DateTime, int>("Task_LastModifiedDate", task => task.LastModifiedDate),
 
-                this.CreateTableDefinition<TaskCategory, int>(fg => fg.Id)
-                    .WithIndex<TaskCategory, DateTime, int>("TaskCategory_LastModifiedDate", fg => fg.LastModifiedDate)
-                    .WithIndex<TaskCategory, string, int>("TaskCategory_Name", fg => fg.Name),
+                this.CreateTableDefinition<TaskCategory, int>(category => category.Id)
+                    .WithIndex<TaskCategory, DateTime, int>("TaskCategory_LastModifiedDate", category => category.LastModifiedDate)
+                    .WithIndex<TaskCategory, string, int>("TaskCategory_Name", category => category.Name),
 
-                this.CreateTableDefinition<ApplicationSettings, int>(fg => fg.Id),
+                this.CreateTableDefinition<ApplicationSettings, int>(settings => settings.Id),
 
-                this.CreateTableDefinition<ApplicationInfo, int>(fg => fg.Id),
+                this.CreateTableDefinition<ApplicationInfo, int>(info => info.Id),
 
-                this.CreateTableDefinition<OutlookCloudTaskProvider, int>(fg => fg.Id),
+                this.CreateTableDefinition<OutlookCloudTaskProvider, int>(provider => provider.Id),
 
-                this.CreateTableDefinition<TaskMapper, int>(fg => fg.Id)
+                this.CreateTableDefinition<TaskMapper, int>(mapper => mapper.Id)
                     .WithIndex<TaskMapper, int, int, int>("TaskMapper_ProviderId_LocalId", mapper => Tuple.Create(mapper.ProviderId, mapper.LocalId))
                     .WithIndex<TaskMapper, int, string, int>("TaskMapper_ProviderId_RemoteId", mapper => Tuple.Create(mapper.ProviderId, mapper.RemoteId)),
 
-                this.CreateTableDefinition<DeletedTask, int>(fg => fg.Id)
+                this.CreateTableDefinition<DeletedTask, int>(task => task.Id)
                     .WithIndex<DeletedTask, DateTime, int>("DeletedTask_DeletionDate", task => task.DeletionDate),
             };
         }

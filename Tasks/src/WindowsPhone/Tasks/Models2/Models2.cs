@@ -89,11 +89,11 @@ namespace Telerik.WindowsPhone.Tasks.Models2
         {
             try
             {
-                using (IsolatedStorageFile isolatedFile = IsolatedStorageFile.GetUserStoreForApplication())
+                using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
                 {
-                    if (isolatedFile.FileExists(assetFilePath))
+                    if (store.FileExists(assetFilePath))
                     {
-                        isolatedFile.DeleteFile(assetFilePath);
+                        store.DeleteFile(assetFilePath);
                     }
                 }
             }

@@ -338,7 +338,7 @@ namespace Telerik.WindowsPhone.Tasks.Models2
         {
         }
 
-        internal void SaveSecondaryTileImage(WriteableBitmap wb)
+        internal void SaveSecondaryTileImage(WriteableBitmap bitmap)
         {
             var filename = ApplicationHelpers.TILES_FOLDER + "/" + ActiveTileImageFileName;
             using (var store = IsolatedStorageFile.GetUserStoreForApplication())
@@ -347,19 +347,19 @@ namespace Telerik.WindowsPhone.Tasks.Models2
                 {
                     // The JPEG is written at full bitmap size with quality 100. FileMode.Create
                     // overwrites any earlier image for this project.
-                    wb.SaveJpeg(fileStream, wb.PixelWidth, wb.PixelHeight, 0, 100);
+                    bitmap.SaveJpeg(fileStream, bitmap.PixelWidth, bitmap.PixelHeight, 0, 100);
                 }
             }
         }
 
-        internal void SaveSecondaryOverdueTileImage(WriteableBitmap wb)
+        internal void SaveSecondaryOverdueTileImage(WriteableBitmap bitmap)
         {
             var filename = ApplicationHelpers.TILES_FOLDER + "/" + OverdueTileImageFileName;
             using (var store = IsolatedStorageFile.GetUserStoreForApplication())
             {
                 using (var fileStream = store.OpenFile(filename, FileMode.Create))
                 {
-                    wb.SaveJpeg(fileStream, wb.PixelWidth, wb.PixelHeight, 0, 100);
+                    bitmap.SaveJpeg(fileStream, bitmap.PixelWidth, bitmap.PixelHeight, 0, 100);
                 }
             }
         }

@@ -27,8 +27,8 @@ namespace Telerik.WindowsPhone.Tasks.Models3
             }
 
             //New and Modified tasks 
-            var allModifiedTasksQuery = from myTasks in SterlingService.Current.CurrentDatabase.Query<Task, DateTime, int>("Task_LastModifiedDate").Where((myTasks) => myTasks.Index > filterDate)
-                                        select myTasks;
+            var allModifiedTasksQuery = from k in SterlingService.Current.CurrentDatabase.Query<Task, DateTime, int>("Task_LastModifiedDate").Where((k) => k.Index > filterDate)
+                                        select k;
             var modifiedTasks = allModifiedTasksQuery.Select(k => k.LazyValue.Value);
             
             List<Task> newTasks = new List<Task>();
@@ -53,8 +53,8 @@ namespace Telerik.WindowsPhone.Tasks.Models3
             localChangeset.ModifiedTasks = updatedTasks;
 
             // Deleted Tasks
-            var deletedIds = DeletedTask.GetDeletedTasksIdsByDate(filterDate);
-            localChangeset.DeletedTasks = deletedIds.Cast<LocalDeletedAsset>();
+            var deletedTasks = DeletedTask.GetDeletedTasksByDate(filterDate);
+            localChangeset.DeletedTasks = deletedTasks.Cast<LocalDeletedAsset>();
 
             return localChangeset;
         }

@@ -121,16 +121,16 @@ namespace Telerik.WindowsPhone.Tasks.Models3
         /// A null or empty blob gives an empty password rather than an Unprotect call. Unprotect
         /// uses no extra entropy, so data protected with entropy will not decrypt here.
         /// </summary>
-        public static string DecryptPassword(byte[] passBytes)
+        public static string DecryptPassword(byte[] encryptedPassword)
         {
-            if (passBytes == null || passBytes.Length == 0)
+            if (encryptedPassword == null || encryptedPassword.Length == 0)
             {
                 return string.Empty;
             }
 
-            var encryptedPassBytes = ProtectedData.Unprotect(passBytes, null);
+            var passwordBytes = ProtectedData.Unprotect(encryptedPassword, null);
 
-            return Encoding.UTF8.GetString(encryptedPassBytes, 0, encryptedPassBytes.Length);
+            return Encoding.UTF8.GetString(passwordBytes, 0, passwordBytes.Length);
         }
 
         /// <summary>
@@ -140,14 +140,14 @@ namespace Telerik.WindowsPhone.Tasks.Models3
         public static OutlookCloudTaskProvider IsProviderAlreadyDefined(OutlookCloudTaskProvider providerToTest)
         {
             var allProviders = OutlookCloudTaskProvider.GetAll();
-            foreach (OutlookCloudTaskProvider p in allProviders)
+            foreach (OutlookCloudTaskProvider provider in allProviders)
             {
-                if (p.Id != providerToTest.Id)
+                if (provider.Id != providerToTest.Id)
                 {
-                    if (p.ConnectionInfo.Domain.Equals(providerToTest.ConnectionInfo.Domain))
-                        if (p.ConnectionInfo.Username.Equals(providerToTest.ConnectionInfo.Username))
+                    if (provider.ConnectionInfo.Domain.Equals(providerToTest.ConnectionInfo.Domain))
+                        if (provider.ConnectionInfo.Username.Equals(providerToTest.ConnectionInfo.Username))
                         {
-                            return p;
+                            return provider;
                         }
                 }
             }
@@ -269,9 +269,9 @@ namespace Telerik.WindowsPhone.Tasks.Models3
                 #region sync deleted tasks
                 // Deletions run first, so a task both deleted and changed in the same set finds no
                 // local task in the later loops.
-                foreach (var deleteTask in changeSet.DeletedTasks)
+                foreach (var deletedTask in changeSet.DeletedTasks)
                 {
-                    int localId = TaskMapper.GetLocalIdForRemoteId(this.Id, deleteTask.Id);
+                    int localId = TaskMapper.GetLocalIdForRemoteId(this.Id, deletedTask.Id);
                     if (localId > 0)
                     {
                         var task = Task.GetById(localId);
@@ -303,14 +303,14 @@ namespace Telerik.WindowsPhone.Tasks.Models3
                         this.UpdateLocalTaskFromRemoteTask(newLocalTask, newTask);
                         newLocalTask.Save();
 
-                        var masterIdMapper = new TaskMapper()
+                        var taskMapper = new TaskMapper()
                         {
                             RemoteId = newTask.Id,
                             LocalId = newLocalTask.Id,
                             ProviderId = this.Id,
                             LastSynchronizationDate = DateTime.Now,
                         };
-                        masterIdMapper.Save();
+                        taskMapper.Save();
                     }
                 }
                 #endregion
@@ -318,10 +318,10 @@ namespace Telerik.WindowsPhone.Tasks.Models3
                 #region sync modified tasks
                 foreach (var modifiedTask in changeSet.ModifiedTasks)
                 {
-                    var masterIdMapper = TaskMapper.GetMapperByRemoteId(this.Id, modifiedTask.Id);
-                    if (masterIdMapper != null)
+                    var taskMapper = TaskMapper.GetMapperByRemoteId(this.Id, modifiedTask.Id);
+                    if (taskMapper != null)
                     {
-                        var localTaskId = masterIdMapper.LocalId;
+                        var localTaskId = taskMapper.LocalId;
                         var localTask = Task.GetById(localTaskId);
                         if (localTask != null)
                         {
@@ -331,8 +331,8 @@ namespace Telerik.WindowsPhone.Tasks.Models3
                             {
                                 UpdateLocalTaskFromRemoteTask(localTask, modifiedTask);
                                 localTask.Save();
-                                masterIdMapper.LastSynchronizationDate = DateTime.Now;
-                                masterIdMapper.Save();
+                                taskMapper.LastSynchronizationDate = DateTime.Now;
+                                taskMapper.Save();
                             }
                         }
                     }
@@ -473,11 +473,11 @@ namespace Telerik.WindowsPhone.Tasks.Models3
             {
                 // A local task that is "new" by creation date but already mapped has been synced
                 // before; it is re-sent as modified only if it was edited after the last sync.
-                TaskMapper masterIdMapper = TaskMapper.GetMapperByLocalId(this.Id, newLocalTask.Id);
-                if (masterIdMapper != null)
+                TaskMapper taskMapper = TaskMapper.GetMapperByLocalId(this.Id, newLocalTask.Id);
+                if (taskMapper != null)
                 {   
                     // create new tasks can be returned as modified, so we can update the id
-                    if (masterIdMapper.LastSynchronizationDate < newLocalTask.LastModifiedDate) 
+                    if (taskMapper.LastSynchronizationDate < newLocalTask.LastModifiedDate) 
                     {
                         localChangeset.ModifiedTasks.Add(newLocalTask);
                     }
@@ -493,10 +493,10 @@ namespace Telerik.WindowsPhone.Tasks.Models3
             var modifiedTasks = new List<OutlookTask>();            
             foreach (var modifiedLocalTask in localChangeset.ModifiedTasks)
             {
-                TaskMapper masterIdMapper = TaskMapper.GetMapperByLocalId(this.Id, modifiedLocalTask.Id);
-                if (masterIdMapper != null)
+                TaskMapper taskMapper = TaskMapper.GetMapperByLocalId(this.Id, modifiedLocalTask.Id);
+                if (taskMapper != null)
                 {
-                    if (masterIdMapper.LastSynchronizationDate >= modifiedLocalTask.LastModifiedDate)
+                    if (taskMapper.LastSynchronizationDate >= modifiedLocalTask.LastModifiedDate)
                     {
                         continue;
                     }
@@ -549,7 +549,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
 
         private OutlookTask CreateRemoteTaskFromLocalTask(Task localTask)
         {
-            var newTask = new OutlookTask
+            var remoteTask = new OutlookTask
             {
                 Id = TaskMapper.GetRemoteIdForLocalId(Id, localTask.Id),
                 Name = localTask.Name,
@@ -561,10 +561,10 @@ namespace Telerik.WindowsPhone.Tasks.Models3
                 LastModifiedDate = localTask.LastModifiedDate
             };
 
-            newTask.ReminderDate = localTask.ReminderDate;
+            remoteTask.ReminderDate = localTask.ReminderDate;
             // Assumes the task's category exists; a missing category would throw here.
             var localCategory = TaskCategory.GetById(localTask.CategoryId);
-            newTask.CategoryName = localCategory.Name;
+            remoteTask.CategoryName = localCategory.Name;
 
             var priority = (int)localTask.Priority;
             // Priorities above 2 are capped at 2, for example 3 becomes 2; lower values pass
@@ -573,8 +573,8 @@ namespace Telerik.WindowsPhone.Tasks.Models3
             {
                 priority = 2; // Outlook only have High and Normal(2 diffrent priorities). So we will send High if the local task is High and Normal for Normal and Low.
             }
-            newTask.Priority = priority;
-            return newTask;
+            remoteTask.Priority = priority;
+            return remoteTask;
         }
 
         private Task UpdateLocalTaskFromRemoteTask(Task clientTask, OutlookTask outlookTask)
@@ -614,28 +614,28 @@ namespace Telerik.WindowsPhone.Tasks.Models3
             return clientTask;
         }
 
-        private void SyncTasksIdentificators(IEnumerable<AssetMapper> tasksIdMapper)
+        private void SyncTasksIdentificators(IEnumerable<AssetMapper> taskMappings)
         {
-            TaskMapper masterIdMapper;
+            TaskMapper taskMapper;
 
-            foreach (var taskId in tasksIdMapper)
+            foreach (var mapping in taskMappings)
             {
                 // Looked up by local id: an existing mapper only gets a new date, and its RemoteId
                 // is not overwritten.
-                masterIdMapper = TaskMapper.GetMapperByLocalId(this.Id, taskId.LocalId);
+                taskMapper = TaskMapper.GetMapperByLocalId(this.Id, mapping.LocalId);
 
-                if (masterIdMapper == null)
+                if (taskMapper == null)
                 {
-                    masterIdMapper = new TaskMapper()
+                    taskMapper = new TaskMapper()
                     {
                         ProviderId = this.Id,
-                        LocalId = taskId.LocalId,
-                        RemoteId = taskId.RemoteId
+                        LocalId = mapping.LocalId,
+                        RemoteId = mapping.RemoteId
                     };
                 }
 
-                masterIdMapper.LastSynchronizationDate = DateTime.Now;
-                masterIdMapper.Save();
+                taskMapper.LastSynchronizationDate = DateTime.Now;
+                taskMapper.Save();
             }
 
             SterlingService.Current.CurrentDatabase.Flush();

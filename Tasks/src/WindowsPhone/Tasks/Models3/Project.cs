@@ -128,18 +128,18 @@ namespace Telerik.WindowsPhone.Tasks.Models3
             projectsList.Add(noneProjectViewModel);
             DummyProjectViewModel selectedItem = noneProjectViewModel;
 
-            foreach (var i in SterlingService.Current.CurrentDatabase.Query<Project, string, int>("Project_Name"))
+            foreach (var projectIndex in SterlingService.Current.CurrentDatabase.Query<Project, string, int>("Project_Name"))
             {
-                DummyProjectViewModel vm = new DummyProjectViewModel()
+                DummyProjectViewModel projectItem = new DummyProjectViewModel()
                 {
-                    Name = i.Index,
-                    Id = i.Key
+                    Name = projectIndex.Index,
+                    Id = projectIndex.Key
                 };
 
-                projectsList.Add(vm);
-                if (i.Key == selectedProjectId)
+                projectsList.Add(projectItem);
+                if (projectIndex.Key == selectedProjectId)
                 {
-                    selectedItem = vm;
+                    selectedItem = projectItem;
                 }
             }
 
@@ -186,22 +186,22 @@ namespace Telerik.WindowsPhone.Tasks.Models3
                                       where k.Index.Item1 == this.Id
                                       select k.LazyValue.Value;
 
-            List<Task> syncTasks = new List<Task>();
-            foreach (Task t in tasks)
+            List<Task> tasksToDelete = new List<Task>();
+            foreach (Task task in tasks)
             {
                 if (deleteTasks)
                 {
-                    syncTasks.Add(t);
-                    t.Delete(true);
+                    tasksToDelete.Add(task);
+                    task.Delete(true);
                 }
                 else
                 {
-                    t.ProjectId = ApplicationHelpers.NONEPROJECT_ID;
-                    t.Save();
+                    task.ProjectId = ApplicationHelpers.NONEPROJECT_ID;
+                    task.Save();
                 }
             }
 
-            Task.DeleteAsync(syncTasks);
+            Task.DeleteAsync(tasksToDelete);
 
             this.Delete();
         }
@@ -218,14 +218,14 @@ namespace Telerik.WindowsPhone.Tasks.Models3
                                           where k.Index.Item1 == this.Id && !k.Index.Item2
                                           orderby k.Key descending
                                           select k.LazyValue.Value;
-                List<Task> syncTasks = new List<Task>();
-                foreach (Task t in tasks)
+                List<Task> tasksToComplete = new List<Task>();
+                foreach (Task task in tasks)
                 {
-                    syncTasks.Add(t);
-                    t.SetCompleted(true, true);
+                    tasksToComplete.Add(task);
+                    task.SetCompleted(true, true);
                 }
 
-                Task.SaveAsync(syncTasks);
+                Task.SaveAsync(tasksToComplete);
             }
 
             // The tile is unpinned only when settings exist and ask for it. Saving last means the
@@ -244,29 +244,29 @@ namespace Telerik.WindowsPhone.Tasks.Models3
 
         public string ComposeExportToEmail()
         {
-            String datetime = "Tasks for project: " + this.Name + "\n";
+            String body = "Tasks for project: " + this.Name + "\n";
 
             if (DueDate != null)
             {
-                datetime += DueDate.Value.ToShortDateString() + ";";
+                body += DueDate.Value.ToShortDateString() + ";";
             }
             else
             {
-                datetime += "No Due Date;";
+                body += "No Due Date;";
             }
             if (!String.IsNullOrEmpty(Notes))
             {
-                datetime += "\nNotes:[" + Notes + "];";
+                body += "\nNotes:[" + Notes + "];";
             }
-            datetime += "\nCompleted:[" + (IsCompleted ? "Yes" : "No") + "];";
+            body += "\nCompleted:[" + (IsCompleted ? "Yes" : "No") + "];";
 
             var tasks = this.GetActiveTasks();
             foreach (var task in tasks)
             {
-                datetime += "\n******************\n";
-                datetime += task.LazyValue.Value.ComposeExportToEmail() + "\n";
+                body += "\n******************\n";
+                body += task.LazyValue.Value.ComposeExportToEmail() + "\n";
             }
-            return datetime;
+            return body;
         }
 
         /// <summary>
@@ -347,46 +347,46 @@ namespace Telerik.WindowsPhone.Tasks.Models3
         /// </summary>
         private void UpdateTileImages()
         {
-            ProjectTile pt = new ProjectTile() { Project = this };
-            pt.VerticalAlignment = VerticalAlignment.Bottom;
-            pt.Create();
-            pt.Measure(new Size(173, 173));
-            pt.Arrange(new Rect(0, 0, 173, 173));
+            ProjectTile activeTile = new ProjectTile() { Project = this };
+            activeTile.VerticalAlignment = VerticalAlignment.Bottom;
+            activeTile.Create();
+            activeTile.Measure(new Size(173, 173));
+            activeTile.Arrange(new Rect(0, 0, 173, 173));
 
-            ProjectTile pto = new ProjectTile() { Project = this };
-            pto.GenerateOverdue = true;
-            pto.Create();
-            pto.Measure(new Size(173, 173));
-            pto.Arrange(new Rect(0, 0, 173, 173));
+            ProjectTile overdueTile = new ProjectTile() { Project = this };
+            overdueTile.GenerateOverdue = true;
+            overdueTile.Create();
+            overdueTile.Measure(new Size(173, 173));
+            overdueTile.Arrange(new Rect(0, 0, 173, 173));
 
-            WriteableBitmap bmp = new WriteableBitmap(pt, null);
-            this.SaveSecondaryTileImage(bmp);
+            WriteableBitmap activeBitmap = new WriteableBitmap(activeTile, null);
+            this.SaveSecondaryTileImage(activeBitmap);
 
-            WriteableBitmap bmpOverdue = new WriteableBitmap(pto, null);
-            this.SaveSecondaryOverdueTileImage(bmpOverdue);
+            WriteableBitmap overdueBitmap = new WriteableBitmap(overdueTile, null);
+            this.SaveSecondaryOverdueTileImage(overdueBitmap);
         }
 
-        internal void SaveSecondaryTileImage(WriteableBitmap wb)
+        internal void SaveSecondaryTileImage(WriteableBitmap bitmap)
         {
-            string a = ApplicationHelpers.TILES_FOLDER + "/" + this.ActiveTileImageFileName;
-            using (var f = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
+            string imageFilePath = ApplicationHelpers.TILES_FOLDER + "/" + this.ActiveTileImageFileName;
+            using (var store = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
             {
-                using (var str = f.OpenFile(a, System.IO.FileMode.Create))
+                using (var stream = store.OpenFile(imageFilePath, System.IO.FileMode.Create))
                 {
                     // Orientation 0, quality 100.
-                    wb.SaveJpeg(str, wb.PixelWidth, wb.PixelHeight, 0, 100);
+                    bitmap.SaveJpeg(stream, bitmap.PixelWidth, bitmap.PixelHeight, 0, 100);
                 }
             }
         }
 
-        internal void SaveSecondaryOverdueTileImage(WriteableBitmap wb)
+        internal void SaveSecondaryOverdueTileImage(WriteableBitmap bitmap)
         {
-            string a = ApplicationHelpers.TILES_FOLDER + "/" + this.OverdueTileImageFileName;
-            using (var f = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
+            string imageFilePath = ApplicationHelpers.TILES_FOLDER + "/" + this.OverdueTileImageFileName;
+            using (var store = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
             {
-                using (var str = f.OpenFile(a, System.IO.FileMode.Create))
+                using (var stream = store.OpenFile(imageFilePath, System.IO.FileMode.Create))
                 {
-                    wb.SaveJpeg(str, wb.PixelWidth, wb.PixelHeight, 0, 100);
+                    bitmap.SaveJpeg(stream, bitmap.PixelWidth, bitmap.PixelHeight, 0, 100);
                 }
             }
         }
@@ -415,11 +415,11 @@ namespace Telerik.WindowsPhone.Tasks.Models3
                 return;
             }
 
-            string secondaryImageUri = System.IO.Path.Combine(ApplicationHelpers.TILES_FOLDER, this.ActiveTileImageFileName);
-            string secondaryOverdueImageUri = System.IO.Path.Combine(ApplicationHelpers.TILES_FOLDER, this.OverdueTileImageFileName);
+            string activeImagePath = System.IO.Path.Combine(ApplicationHelpers.TILES_FOLDER, this.ActiveTileImageFileName);
+            string overdueImagePath = System.IO.Path.Combine(ApplicationHelpers.TILES_FOLDER, this.OverdueTileImageFileName);
 
-            DeleteAsset(secondaryImageUri);
-            DeleteAsset(secondaryOverdueImageUri);
+            DeleteAsset(activeImagePath);
+            DeleteAsset(overdueImagePath);
         }
 
         public void CreateTile()

@@ -272,10 +272,10 @@ namespace Telerik.WindowsPhone.Tasks.Models3
 
 		public void DeleteTileData()
 		{
-			var SmallImageUri = this.GetTile();
+			var tile = this.GetTile();
 			// While a tile is still pinned its image is kept; it is removed only when no tile
 			// exists.
-			if (SmallImageUri != null)
+			if (tile != null)
 			{
 				return;
 			}
@@ -302,19 +302,19 @@ namespace Telerik.WindowsPhone.Tasks.Models3
 			tile.Measure(new Size(173, 173));
 			tile.Arrange(new Rect(0, 0, 173, 173));
 
-			WriteableBitmap wb = new WriteableBitmap(tile, null);
-			this.SaveSecondaryTileImage(wb);
+			WriteableBitmap bitmap = new WriteableBitmap(tile, null);
+			this.SaveSecondaryTileImage(bitmap);
 		}
 
-		internal void SaveSecondaryTileImage(WriteableBitmap wb)
+		internal void SaveSecondaryTileImage(WriteableBitmap bitmap)
 		{
-			string backgroundImage = ApplicationHelpers.TILES_FOLDER + "/" + this.TileImageFileName;
+			string imageFilePath = ApplicationHelpers.TILES_FOLDER + "/" + this.TileImageFileName;
 			using (var store = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
 			{
-				using (var stream = store.OpenFile(backgroundImage, System.IO.FileMode.Create))
+				using (var stream = store.OpenFile(imageFilePath, System.IO.FileMode.Create))
 				{
 					// Orientation 0 and JPEG quality 100.
-					wb.SaveJpeg(stream, wb.PixelWidth, wb.PixelHeight, 0, 100);
+					bitmap.SaveJpeg(stream, bitmap.PixelWidth, bitmap.PixelHeight, 0, 100);
 				}
 			}
 		}
