@@ -124,12 +124,10 @@ namespace Telerik.Tasks
         {
             // The query is deferred: it runs against the database each time the result is
             // enumerated, not when this method returns.
-            var result = from k in SterlingService.Current.DatabaseV1.Query<Project, int, int>("Project_Status")
-                         where (k.Index == statusId)
-                         orderby k.Key descending
-                         select k.LazyValue;
-
-            return result;
+            return from k in SterlingService.Current.DatabaseV1.Query<Project, int, int>("Project_Status")
+                   where (k.Index == statusId)
+                   orderby k.Key descending
+                   select k.LazyValue;
         }
 
         public static Project GetById(int projectId)
@@ -261,12 +259,10 @@ namespace Telerik.Tasks
         /// </summary>
         public IEnumerable<TableIndex<Task, Tuple<int, bool>, int>> GetAllTasks()
         {
-            var matches = from k in SterlingService.Current.DatabaseV1.Query<Task, int, bool, int>("Task_ProjectId_IsCompleted")
-                          where k.Index.Item1 == this.Id
-                          orderby k.Key
-                          select k;
-
-            return matches;
+            return from k in SterlingService.Current.DatabaseV1.Query<Task, int, bool, int>("Task_ProjectId_IsCompleted")
+                   where k.Index.Item1 == this.Id
+                   orderby k.Key
+                   select k;
         }
 
         /// <summary>
@@ -275,13 +271,11 @@ namespace Telerik.Tasks
         /// </summary>
         public IEnumerable<TableIndex<Task, Tuple<int, bool>, int>> GetActiveTasks()
         {
-            var matches = from k in SterlingService.Current.DatabaseV1.Query<Task, int, bool, int>("Task_ProjectId_IsCompleted")
-                          where k.Index.Item1 == this.Id
-                          where k.Index.Item2 == false
-                          orderby k.Key
-                          select k;
-
-            return matches;
+            return from k in SterlingService.Current.DatabaseV1.Query<Task, int, bool, int>("Task_ProjectId_IsCompleted")
+                   where k.Index.Item1 == this.Id
+                   where k.Index.Item2 == false
+                   orderby k.Key
+                   select k;
         }
 
         public Project()

@@ -132,8 +132,7 @@ namespace Telerik.WindowsPhone.Tasks.Models2
 
             // This reads names from the Project_Name index only, without loading any project
             // objects.
-            var queryResult = SterlingService.Current.CurrentDatabase.Query<Project, string, int>("Project_Name");
-            foreach (var projectIndex in queryResult)
+            foreach (var projectIndex in SterlingService.Current.CurrentDatabase.Query<Project, string, int>("Project_Name"))
             {
                 DummyProjectViewModel projectModel = new DummyProjectViewModel()
                 {
@@ -159,8 +158,7 @@ namespace Telerik.WindowsPhone.Tasks.Models2
             // Projects come back newest Id first. They are lazy, so each project is loaded only
             // when its Value is read.
             projectIndexes = projectIndexes.OrderByDescending(k => k.Key);
-            IEnumerable<Lazy<Project>> projects = projectIndexes.Select((k) => k.LazyValue);
-            return projects;
+            return projectIndexes.Select((k) => k.LazyValue);
         }
 
         public static Project GetById(int projectId)
@@ -308,14 +306,12 @@ namespace Telerik.WindowsPhone.Tasks.Models2
 
         public IEnumerable<Wintellect.Sterling.Indexes.TableIndex<Task, System.Tuple<int, bool>, int>> GetAllTasks()
         {
-            var enumerable = SterlingService.Current.CurrentDatabase.Query<Task, int, bool, int>("Task_ProjectId_IsCompleted").Where((k) => k.Index.Item1 == this.Id).OrderBy((k) => k.Key);
-            return enumerable;
+            return SterlingService.Current.CurrentDatabase.Query<Task, int, bool, int>("Task_ProjectId_IsCompleted").Where((k) => k.Index.Item1 == this.Id).OrderBy((k) => k.Key);
         }
 
         public IEnumerable<Wintellect.Sterling.Indexes.TableIndex<Task, System.Tuple<int, bool>, int>> GetActiveTasks()
         {
-            var enumerable = SterlingService.Current.CurrentDatabase.Query<Task, int, bool, int>("Task_ProjectId_IsCompleted").Where((k) => k.Index.Item1 == this.Id).Where((k) => k.Index.Item2 == false).OrderBy((k) => k.Key);
-            return enumerable;
+            return SterlingService.Current.CurrentDatabase.Query<Task, int, bool, int>("Task_ProjectId_IsCompleted").Where((k) => k.Index.Item1 == this.Id).Where((k) => k.Index.Item2 == false).OrderBy((k) => k.Key);
         }
 
         public StandardTileData CreateTileData()
@@ -327,11 +323,10 @@ namespace Telerik.WindowsPhone.Tasks.Models2
             // Tiles can only show local images through an isostore URI, and the file must already
             // have been written to TILES_FOLDER.
             var backgroundImage = new Uri("isostore:/" + ApplicationHelpers.TILES_FOLDER + "/" + imageFileName, UriKind.Absolute);
-            var tileData = new StandardTileData()
+            return new StandardTileData()
             {
                 BackgroundImage = backgroundImage,
             };
-            return tileData;
         }
 
         private void UpdateTileImages()

@@ -73,8 +73,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
             var query = SterlingService.Current.CurrentDatabase.Query<ApplicationSettings, int>();
             if (query.Count > 0)
             {
-                ApplicationSettings element = query.First().LazyValue.Value;
-                return element;
+                return query.First().LazyValue.Value;
             }
             else
             {

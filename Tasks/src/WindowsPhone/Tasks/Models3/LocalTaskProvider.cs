@@ -54,7 +54,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
 
             // Deleted Tasks
             var deletedTasks = DeletedTask.GetDeletedTasksByDate(filterDate);
-            localChangeset.DeletedTasks = deletedTasks.Cast<LocalDeletedAsset>();
+            localChangeset.DeletedTasks = deletedTasks;
 
             return localChangeset;
         }

@@ -321,8 +321,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
                     var taskMapper = TaskMapper.GetMapperByRemoteId(this.Id, modifiedTask.Id);
                     if (taskMapper != null)
                     {
-                        var localTaskId = taskMapper.LocalId;
-                        var localTask = Task.GetById(localTaskId);
+                        var localTask = Task.GetById(taskMapper.LocalId);
                         if (localTask != null)
                         {
                             // Remote wins on equal timestamps; a local task edited later than the

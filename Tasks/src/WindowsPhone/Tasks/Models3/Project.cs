@@ -332,12 +332,10 @@ namespace Telerik.WindowsPhone.Tasks.Models3
                             (this.DueDate.Value >= DateTime.Now.Date ? ActiveTileImageFileName : OverdueTileImageFileName) :
                             ActiveTileImageFileName;
 
-            StandardTileData tileData = new StandardTileData()
+            return new StandardTileData()
             {
                 BackgroundImage = new Uri("isostore:/" + ApplicationHelpers.TILES_FOLDER + "/" + imageFileName, UriKind.Absolute)
             };
-
-            return tileData;
         }
 
         /// <summary>

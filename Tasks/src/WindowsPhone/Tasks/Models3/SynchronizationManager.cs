@@ -41,8 +41,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
         {
             get
             {
-                var count = OutlookCloudTaskProvider.GetActiveProviders().Count();
-                return count > 0;
+                return OutlookCloudTaskProvider.GetActiveProviders().Count() > 0;
             }
         }
 

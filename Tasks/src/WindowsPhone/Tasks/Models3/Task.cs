@@ -114,7 +114,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
         public static IEnumerable<TableIndex<Task, TIndex, int>> FilterMasterOcurrenceTasks<TIndex>(IEnumerable<TableIndex<Task, TIndex, int>> query)
         {
             List<int> masterIds = (from k in SterlingService.Current.CurrentDatabase.Query<Task, int, bool, int>("Task_RecurrenceType_IsCompleted")
-                                   where k.Index.Item1 != 0
+                                   where k.Index.Item1 != (int)TaskOcurrence.No
                                    select k.Key).ToList();
             return query.Where(k => !masterIds.Contains(k.Key));
         }
@@ -129,7 +129,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
         {
             List<Task> occurrences = new List<Task>();
             IEnumerable<Task> masters = from k in SterlingService.Current.CurrentDatabase.Query<Task, int, bool, int>("Task_RecurrenceType_IsCompleted")
-                                        where k.Index.Item1 != 0 && (includeCompleted || !k.Index.Item2)
+                                        where k.Index.Item1 != (int)TaskOcurrence.No && (includeCompleted || !k.Index.Item2)
                                         select k.LazyValue.Value;
             foreach (Task master in masters)
             {
@@ -272,7 +272,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
                     this.DeleteTile();
                 }
 
-                if (this.RecurrenceType != 0 && this.DueDate.HasValue)
+                if (this.RecurrenceType != (int)TaskOcurrence.No && this.DueDate.HasValue)
                 {
                     Task nextTask = this.CreateOccurrence(this.GetNextOccurrence(this.DueDate.Value));
                     nextTask.Save();

@@ -196,17 +196,13 @@ namespace Telerik.WindowsPhone.Tasks.Models3
 		{
 			// Index key is a pair; Item1 is compared with this category's Id. The query runs
 			// lazily on each enumeration.
-			IEnumerable<TableIndex<Task, Tuple<int, bool>, int>> tasks = SterlingService.Current.CurrentDatabase.Query<Task, int, bool, int>("Task_CategoryId_IsCompleted").Where(k => k.Index.Item1 == this.Id);
-
-			return tasks;
+			return SterlingService.Current.CurrentDatabase.Query<Task, int, bool, int>("Task_CategoryId_IsCompleted").Where(k => k.Index.Item1 == this.Id);
 		}
 
 		public IEnumerable<TableIndex<Task, Tuple<int, bool>, int>> GetActiveTasks()
 		{
 			// Keeps only entries whose Item2 is false.
-			IEnumerable<TableIndex<Task, Tuple<int, bool>, int>> activeCategoryTasks = SterlingService.Current.CurrentDatabase.Query<Task, int, bool, int>("Task_CategoryId_IsCompleted").Where(k => k.Index.Item1 == this.Id).Where(k => k.Index.Item2 == false);
-
-			return activeCategoryTasks;
+			return SterlingService.Current.CurrentDatabase.Query<Task, int, bool, int>("Task_CategoryId_IsCompleted").Where(k => k.Index.Item1 == this.Id).Where(k => k.Index.Item2 == false);
 		}
 
 		public override void Delete()
@@ -247,12 +243,10 @@ namespace Telerik.WindowsPhone.Tasks.Models3
 		{
 			// The image is rendered first so the isostore URI below points to the current picture.
 			this.UpdateTileImages();
-			StandardTileData newTileData = new StandardTileData
+			return new StandardTileData
 			{
 				BackgroundImage = new Uri("isostore:/" + ApplicationHelpers.TILES_FOLDER + "/" + this.TileImageFileName, UriKind.Absolute),
 			};
-
-			return newTileData;
 		}
 
 		public bool UpdateTile()
