@@ -17,16 +17,16 @@ namespace Telerik.Tasks
         static CategoryColorInfo()
         {
             categoryColors = new List<CategoryColorInfo>();
-            categoryColors.Add(new CategoryColorInfo() { Id = 1, Name = Telerik.WindowsPhone.Tasks.Strings.ColorMagenta, Brush = new SolidColorBrush() { Color = Color.FromArgb(255, 255, 0, 151) } });
-            categoryColors.Add(new CategoryColorInfo() { Id = 2, Name = Telerik.WindowsPhone.Tasks.Strings.ColorPurple, Brush = new SolidColorBrush() { Color = Color.FromArgb(255, 162, 0, 255) } });
-            categoryColors.Add(new CategoryColorInfo() { Id = 3, Name = Telerik.WindowsPhone.Tasks.Strings.ColorTeal, Brush = new SolidColorBrush() { Color = Color.FromArgb(255, 0, 171, 169) } });
-            categoryColors.Add(new CategoryColorInfo() { Id = 4, Name = Telerik.WindowsPhone.Tasks.Strings.ColorLime, Brush = new SolidColorBrush() { Color = Color.FromArgb(255, 140, 191, 38) } });
-            categoryColors.Add(new CategoryColorInfo() { Id = 5, Name = Telerik.WindowsPhone.Tasks.Strings.ColorBrown, Brush = new SolidColorBrush() { Color = Color.FromArgb(255, 153, 102, 0) } });
-            categoryColors.Add(new CategoryColorInfo() { Id = 6, Name = Telerik.WindowsPhone.Tasks.Strings.ColorPink, Brush = new SolidColorBrush() { Color = Color.FromArgb(255, 230, 113, 184) } });
-            categoryColors.Add(new CategoryColorInfo() { Id = 7, Name = Telerik.WindowsPhone.Tasks.Strings.ColorOrange, Brush = new SolidColorBrush() { Color = Color.FromArgb(255, 240, 150, 9) } });
-            categoryColors.Add(new CategoryColorInfo() { Id = 8, Name = Telerik.WindowsPhone.Tasks.Strings.ColorBlue, Brush = new SolidColorBrush() { Color = Color.FromArgb(255, 27, 161, 226) } });
-            categoryColors.Add(new CategoryColorInfo() { Id = 9, Name = Telerik.WindowsPhone.Tasks.Strings.ColorRed, Brush = new SolidColorBrush() { Color = Color.FromArgb(255, 229, 20, 0) } });
-            categoryColors.Add(new CategoryColorInfo() { Id = 10, Name = Telerik.WindowsPhone.Tasks.Strings.ColorGreen, Brush = new SolidColorBrush() { Color = Color.FromArgb(255, 51, 153, 51) } });
+            categoryColors.Add(new CategoryColorInfo() { Id = 1, Name = Strings.ColorMagenta, Brush = new SolidColorBrush() { Color = Color.FromArgb(255, 255, 0, 151) } });
+            categoryColors.Add(new CategoryColorInfo() { Id = 2, Name = Strings.ColorPurple, Brush = new SolidColorBrush() { Color = Color.FromArgb(255, 162, 0, 255) } });
+            categoryColors.Add(new CategoryColorInfo() { Id = 3, Name = Strings.ColorTeal, Brush = new SolidColorBrush() { Color = Color.FromArgb(255, 0, 171, 169) } });
+            categoryColors.Add(new CategoryColorInfo() { Id = 4, Name = Strings.ColorLime, Brush = new SolidColorBrush() { Color = Color.FromArgb(255, 140, 191, 38) } });
+            categoryColors.Add(new CategoryColorInfo() { Id = 5, Name = Strings.ColorBrown, Brush = new SolidColorBrush() { Color = Color.FromArgb(255, 153, 102, 0) } });
+            categoryColors.Add(new CategoryColorInfo() { Id = 6, Name = Strings.ColorPink, Brush = new SolidColorBrush() { Color = Color.FromArgb(255, 230, 113, 184) } });
+            categoryColors.Add(new CategoryColorInfo() { Id = 7, Name = Strings.ColorOrange, Brush = new SolidColorBrush() { Color = Color.FromArgb(255, 240, 150, 9) } });
+            categoryColors.Add(new CategoryColorInfo() { Id = 8, Name = Strings.ColorBlue, Brush = new SolidColorBrush() { Color = Color.FromArgb(255, 27, 161, 226) } });
+            categoryColors.Add(new CategoryColorInfo() { Id = 9, Name = Strings.ColorRed, Brush = new SolidColorBrush() { Color = Color.FromArgb(255, 229, 20, 0) } });
+            categoryColors.Add(new CategoryColorInfo() { Id = 10, Name = Strings.ColorGreen, Brush = new SolidColorBrush() { Color = Color.FromArgb(255, 51, 153, 51) } });
         }
 
         /// <summary>

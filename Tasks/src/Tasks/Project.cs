@@ -197,7 +197,7 @@ namespace Telerik.Tasks
                 // grab all of the tasks for that project
                 var matches = from k in SterlingService.Current.DatabaseV1.Query<Task, int, bool, int>("Task_ProjectId_IsCompleted")
                               where k.Index.Item1 == this.Id
-                              where k.Index.Item2 == false
+                              where !k.Index.Item2
                               orderby k.Key descending
                               select k.LazyValue.Value;
 
@@ -273,7 +273,7 @@ namespace Telerik.Tasks
         {
             return from k in SterlingService.Current.DatabaseV1.Query<Task, int, bool, int>("Task_ProjectId_IsCompleted")
                    where k.Index.Item1 == this.Id
-                   where k.Index.Item2 == false
+                   where !k.Index.Item2
                    orderby k.Key
                    select k;
         }

@@ -39,14 +39,14 @@ namespace Telerik.Tasks
 
         public static void CreateDefaultCategories()
         {
-            SterlingService.Current.DatabaseV1.Save(new TaskCategory() { Name = Telerik.WindowsPhone.Tasks.Strings.ToDoCategoryName, ColorInfoId = 1, IconId = 28 });
-            SterlingService.Current.DatabaseV1.Save(new TaskCategory() { Name = Telerik.WindowsPhone.Tasks.Strings.PersonalCategoryName, ColorInfoId = 3, IconId = 12 });
-            SterlingService.Current.DatabaseV1.Save(new TaskCategory() { Name = Telerik.WindowsPhone.Tasks.Strings.BussinessCategoryName, ColorInfoId = 9, IconId = 19 });
-            SterlingService.Current.DatabaseV1.Save(new TaskCategory() { Name = Telerik.WindowsPhone.Tasks.Strings.CallCategoryName, ColorInfoId = 4, IconId = 22 });
-            SterlingService.Current.DatabaseV1.Save(new TaskCategory() { Name = Telerik.WindowsPhone.Tasks.Strings.ShoppingCategoryName, ColorInfoId = 6, IconId = 27 });
-            SterlingService.Current.DatabaseV1.Save(new TaskCategory() { Name = Telerik.WindowsPhone.Tasks.Strings.IdeaCategoryName, ColorInfoId = 7, IconId = 23 });
-            SterlingService.Current.DatabaseV1.Save(new TaskCategory() { Name = Telerik.WindowsPhone.Tasks.Strings.SportCategoryName, ColorInfoId = 10, IconId = 17 });
-            SterlingService.Current.DatabaseV1.Save(new TaskCategory() { Name = Telerik.WindowsPhone.Tasks.Strings.StudyCategoryName, ColorInfoId = 8, IconId = 8 });
+            SterlingService.Current.DatabaseV1.Save(new TaskCategory() { Name = Strings.ToDoCategoryName, ColorInfoId = 1, IconId = 28 });
+            SterlingService.Current.DatabaseV1.Save(new TaskCategory() { Name = Strings.PersonalCategoryName, ColorInfoId = 3, IconId = 12 });
+            SterlingService.Current.DatabaseV1.Save(new TaskCategory() { Name = Strings.BussinessCategoryName, ColorInfoId = 9, IconId = 19 });
+            SterlingService.Current.DatabaseV1.Save(new TaskCategory() { Name = Strings.CallCategoryName, ColorInfoId = 4, IconId = 22 });
+            SterlingService.Current.DatabaseV1.Save(new TaskCategory() { Name = Strings.ShoppingCategoryName, ColorInfoId = 6, IconId = 27 });
+            SterlingService.Current.DatabaseV1.Save(new TaskCategory() { Name = Strings.IdeaCategoryName, ColorInfoId = 7, IconId = 23 });
+            SterlingService.Current.DatabaseV1.Save(new TaskCategory() { Name = Strings.SportCategoryName, ColorInfoId = 10, IconId = 17 });
+            SterlingService.Current.DatabaseV1.Save(new TaskCategory() { Name = Strings.StudyCategoryName, ColorInfoId = 8, IconId = 8 });
             // One flush after all eight saves writes the default set to disk together.
             SterlingService.Current.DatabaseV1.Flush();
         }
@@ -109,7 +109,7 @@ namespace Telerik.Tasks
         public IEnumerable<Wintellect.Sterling.Indexes.TableIndex<Task, Tuple<int, bool>, int>> GetActiveTasks()
         {
             // dont use LINQ query generator because it fails when the overload accepts two parameters
-            return SterlingService.Current.DatabaseV1.Query<Task, int, bool, int>("Task_CategoryId_IsCompleted").Where(k => k.Index.Item1 == this.Id).Where(k => k.Index.Item2 == false);
+            return SterlingService.Current.DatabaseV1.Query<Task, int, bool, int>("Task_CategoryId_IsCompleted").Where(k => k.Index.Item1 == this.Id).Where(k => !k.Index.Item2);
         }
 
         public override void Delete()

@@ -189,7 +189,7 @@ namespace Telerik.WindowsPhone.Tasks.Models2
             var tasksToDeleteFromStorage = new List<Task>();
             foreach (var task in tasksInProject)
             {
-                if (deleteTasks == true)
+                if (deleteTasks)
                 {
                     tasksToDeleteFromStorage.Add(task);
                     // task.Delete(true) and the batched DeleteAsync below split the work: the loop
@@ -215,10 +215,10 @@ namespace Telerik.WindowsPhone.Tasks.Models2
             // The status change is raised now but persisted only by the Save at the end of this
             // method.
             this.StatusId = ApplicationHelpers.PROJECT_STATUS_COMPLETED_ID;
-            if (completeTasks == true)
+            if (completeTasks)
             {
                 // Only incomplete tasks in this project are selected, newest Id first.
-                var tasksInProject = SterlingService.Current.CurrentDatabase.Query<Task, int, bool, int>("Task_ProjectId_IsCompleted").Where((k) => k.Index.Item1 == this.Id).Where((k) => k.Index.Item2 == false).OrderByDescending((k) => k.Key).Select((k) => k.LazyValue.Value);
+                var tasksInProject = SterlingService.Current.CurrentDatabase.Query<Task, int, bool, int>("Task_ProjectId_IsCompleted").Where((k) => k.Index.Item1 == this.Id).Where((k) => !k.Index.Item2).OrderByDescending((k) => k.Key).Select((k) => k.LazyValue.Value);
                 var tasksForUpdate = new List<Task>();
                 foreach (var task in tasksInProject)
                 {
@@ -253,9 +253,9 @@ namespace Telerik.WindowsPhone.Tasks.Models2
             }
             else
             {
-                builder.Append("No Due Date" + ";");
+                builder.Append("No Due Date;");
             }
-            if (string.IsNullOrEmpty(this.Notes) == false)
+            if (!string.IsNullOrEmpty(this.Notes))
             {
                 builder.Append("\nNotes:[" + this.Notes + "];");
             }
@@ -297,21 +297,21 @@ namespace Telerik.WindowsPhone.Tasks.Models2
             SterlingService.Current.CurrentDatabase.Save<Project>(this);
             // Only the synchronous path flushes and refreshes dependents. Callers that pass true
             // must flush and refresh themselves, as SaveAsync does.
-            if (isAsync == false)
+            if (!isAsync)
             {
                 SterlingService.Current.CurrentDatabase.Flush();
                 this.UpdateDependentResources(false);
             }
         }
 
-        public IEnumerable<Wintellect.Sterling.Indexes.TableIndex<Task, System.Tuple<int, bool>, int>> GetAllTasks()
+        public IEnumerable<Wintellect.Sterling.Indexes.TableIndex<Task, Tuple<int, bool>, int>> GetAllTasks()
         {
             return SterlingService.Current.CurrentDatabase.Query<Task, int, bool, int>("Task_ProjectId_IsCompleted").Where((k) => k.Index.Item1 == this.Id).OrderBy((k) => k.Key);
         }
 
-        public IEnumerable<Wintellect.Sterling.Indexes.TableIndex<Task, System.Tuple<int, bool>, int>> GetActiveTasks()
+        public IEnumerable<Wintellect.Sterling.Indexes.TableIndex<Task, Tuple<int, bool>, int>> GetActiveTasks()
         {
-            return SterlingService.Current.CurrentDatabase.Query<Task, int, bool, int>("Task_ProjectId_IsCompleted").Where((k) => k.Index.Item1 == this.Id).Where((k) => k.Index.Item2 == false).OrderBy((k) => k.Key);
+            return SterlingService.Current.CurrentDatabase.Query<Task, int, bool, int>("Task_ProjectId_IsCompleted").Where((k) => k.Index.Item1 == this.Id).Where((k) => !k.Index.Item2).OrderBy((k) => k.Key);
         }
 
         public StandardTileData CreateTileData()
@@ -382,8 +382,8 @@ namespace Telerik.WindowsPhone.Tasks.Models2
             {
                 return;
             }
-            string imageFile = System.IO.Path.Combine(ApplicationHelpers.TILES_FOLDER, this.ActiveTileImageFileName);
-            string overdueImageFile = System.IO.Path.Combine(ApplicationHelpers.TILES_FOLDER, this.OverdueTileImageFileName);
+            string imageFile = Path.Combine(ApplicationHelpers.TILES_FOLDER, this.ActiveTileImageFileName);
+            string overdueImageFile = Path.Combine(ApplicationHelpers.TILES_FOLDER, this.OverdueTileImageFileName);
             this.DeleteAsset(imageFile);
             this.DeleteAsset(overdueImageFile);
         }
@@ -397,7 +397,7 @@ namespace Telerik.WindowsPhone.Tasks.Models2
         {
             // Save and delete paths converge here. A save refreshes a tile only if one is already
             // pinned, and it always refreshes the reminder.
-            if (isDeleting == false)
+            if (!isDeleting)
             {
                 //check if tile is pinned
                 if (this.GetTile() != null)

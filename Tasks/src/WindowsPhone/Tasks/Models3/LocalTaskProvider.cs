@@ -21,15 +21,13 @@ namespace Telerik.WindowsPhone.Tasks.Models3
             // deletions.
             DateTime filterDate = DateTime.MinValue;
 
-            if (startDate.HasValue && startDate.HasValue)
+            if (startDate.HasValue)
             {
                 filterDate = startDate.Value;
             }
 
             //New and Modified tasks 
-            var allModifiedTasksQuery = from k in SterlingService.Current.CurrentDatabase.Query<Task, DateTime, int>("Task_LastModifiedDate").Where((k) => k.Index > filterDate)
-                                        select k;
-            var modifiedTasks = allModifiedTasksQuery.Select(k => k.LazyValue.Value);
+            var modifiedTasks = SterlingService.Current.CurrentDatabase.Query<Task, DateTime, int>("Task_LastModifiedDate").Where(k => k.Index > filterDate).Select(k => k.LazyValue.Value);
             
             List<Task> newTasks = new List<Task>();
             List<Task> updatedTasks = new List<Task>();

@@ -96,10 +96,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
         /// </summary>
         public static IEnumerable GetActiveProviders()
         {
-            return SterlingService.Current.CurrentDatabase.Query<OutlookCloudTaskProvider, int>().Select(k => k.LazyValue.Value).Where((OutlookCloudTaskProvider provider, int q) =>
-            {
-                return !provider.IsDeleted;
-            });
+            return SterlingService.Current.CurrentDatabase.Query<OutlookCloudTaskProvider, int>().Select(k => k.LazyValue.Value).Where(provider => !provider.IsDeleted);
         }
 
         public static IEnumerable GetAll()
@@ -534,7 +531,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
             return resultChangeset;
         }
 
-        private ServerDeletedAsset CreateRemoteDeletedAssetFromLocalDeleteAsset(SynchronizationModels.LocalDeletedAsset localDeleteTask)
+        private ServerDeletedAsset CreateRemoteDeletedAssetFromLocalDeleteAsset(LocalDeletedAsset localDeleteTask)
         {
             var remoteId = TaskMapper.GetRemoteIdForLocalId(Id, localDeleteTask.LocalId);
             if (string.IsNullOrEmpty(remoteId))

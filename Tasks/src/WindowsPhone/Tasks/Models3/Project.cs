@@ -143,7 +143,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
                 }
             }
 
-            picker.ItemsSource = projectsList.OrderBy<DummyProjectViewModel, string>(projectModel => projectModel.Name);
+            picker.ItemsSource = projectsList.OrderBy(projectModel => projectModel.Name);
             picker.SelectedItem = selectedItem;
         }
 
@@ -151,7 +151,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
         /// Returns lazy values ordered by key descending, so a project is loaded only when its
         /// Value is read.
         /// </summary>
-        public static IEnumerable<System.Lazy<Project>> GetProjectsByStatus(int statusId)
+        public static IEnumerable<Lazy<Project>> GetProjectsByStatus(int statusId)
         {
             return from k in SterlingService.Current.CurrentDatabase.Query<Project, int, int>("Project_Status")
                    where k.Index == statusId

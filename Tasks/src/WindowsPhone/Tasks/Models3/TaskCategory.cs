@@ -78,14 +78,14 @@ namespace Telerik.WindowsPhone.Tasks.Models3
 		public static void CreateDefaultCategories()
 		{
 			// Each save only queues the record; the single Flush after all eight persists them.
-			SterlingService.Current.CurrentDatabase.Save(new TaskCategory { Name = Tasks.Strings.ToDoCategoryName, ColorInfoId = 1, IconId = 28 });
-			SterlingService.Current.CurrentDatabase.Save(new TaskCategory { Name = Tasks.Strings.PersonalCategoryName, ColorInfoId = 3, IconId = 12 });
-			SterlingService.Current.CurrentDatabase.Save(new TaskCategory { Name = Tasks.Strings.BussinessCategoryName, ColorInfoId = 9, IconId = 19 });
-			SterlingService.Current.CurrentDatabase.Save(new TaskCategory { Name = Tasks.Strings.CallCategoryName, ColorInfoId = 4, IconId = 22 });
-			SterlingService.Current.CurrentDatabase.Save(new TaskCategory { Name = Tasks.Strings.ShoppingCategoryName, ColorInfoId = 6, IconId = 27 });
-			SterlingService.Current.CurrentDatabase.Save(new TaskCategory { Name = Tasks.Strings.IdeaCategoryName, ColorInfoId = 7, IconId = 23 });
-			SterlingService.Current.CurrentDatabase.Save(new TaskCategory { Name = Tasks.Strings.SportCategoryName, ColorInfoId = 10, IconId = 17 });
-			SterlingService.Current.CurrentDatabase.Save(new TaskCategory { Name = Tasks.Strings.StudyCategoryName, ColorInfoId = 8, IconId = 8 });
+			SterlingService.Current.CurrentDatabase.Save(new TaskCategory { Name = Strings.ToDoCategoryName, ColorInfoId = 1, IconId = 28 });
+			SterlingService.Current.CurrentDatabase.Save(new TaskCategory { Name = Strings.PersonalCategoryName, ColorInfoId = 3, IconId = 12 });
+			SterlingService.Current.CurrentDatabase.Save(new TaskCategory { Name = Strings.BussinessCategoryName, ColorInfoId = 9, IconId = 19 });
+			SterlingService.Current.CurrentDatabase.Save(new TaskCategory { Name = Strings.CallCategoryName, ColorInfoId = 4, IconId = 22 });
+			SterlingService.Current.CurrentDatabase.Save(new TaskCategory { Name = Strings.ShoppingCategoryName, ColorInfoId = 6, IconId = 27 });
+			SterlingService.Current.CurrentDatabase.Save(new TaskCategory { Name = Strings.IdeaCategoryName, ColorInfoId = 7, IconId = 23 });
+			SterlingService.Current.CurrentDatabase.Save(new TaskCategory { Name = Strings.SportCategoryName, ColorInfoId = 10, IconId = 17 });
+			SterlingService.Current.CurrentDatabase.Save(new TaskCategory { Name = Strings.StudyCategoryName, ColorInfoId = 8, IconId = 8 });
 
 			SterlingService.Current.CurrentDatabase.Flush();
 		}
@@ -202,7 +202,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
 		public IEnumerable<TableIndex<Task, Tuple<int, bool>, int>> GetActiveTasks()
 		{
 			// Keeps only entries whose Item2 is false.
-			return SterlingService.Current.CurrentDatabase.Query<Task, int, bool, int>("Task_CategoryId_IsCompleted").Where(k => k.Index.Item1 == this.Id).Where(k => k.Index.Item2 == false);
+			return SterlingService.Current.CurrentDatabase.Query<Task, int, bool, int>("Task_CategoryId_IsCompleted").Where(k => k.Index.Item1 == this.Id).Where(k => !k.Index.Item2);
 		}
 
 		public override void Delete()
@@ -239,7 +239,7 @@ namespace Telerik.WindowsPhone.Tasks.Models3
 
 		#region ILiveTilePublisher members
 
-		public Microsoft.Phone.Shell.StandardTileData CreateTileData()
+		public StandardTileData CreateTileData()
 		{
 			// The image is rendered first so the isostore URI below points to the current picture.
 			this.UpdateTileImages();
