@@ -1,8 +1,4 @@
-using System.IO.IsolatedStorage;
-using System.Windows;
-using System.Xml.Serialization;
 using Microsoft.Phone.Scheduler;
-using Microsoft.Phone.Shell;
 
 namespace LiveTilesUpdateAgent
 {

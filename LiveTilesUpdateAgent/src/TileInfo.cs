@@ -1,6 +1,4 @@
 using System;
-using System.IO.IsolatedStorage;
-using System.Xml.Serialization;
 using Microsoft.Phone.Shell;
 
 namespace LiveTilesUpdateAgent

@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows;
-
-using Wintellect.Sterling;
 
 using Telerik.WindowsPhone.Tasks;
-using Telerik.WindowsPhone.Tasks.Models3;
 
 namespace SynchronizationModels
 {

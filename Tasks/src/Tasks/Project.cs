@@ -1,14 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.ServiceModel;
 using Telerik.WindowsPhone.Tasks;
 using Wintellect.Sterling.Indexes;
 using Telerik.Windows.Controls;
-using Wintellect.Sterling.Database;
 using Task = Telerik.WindowsPhone.Tasks.Models3.Task;
 
 

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
 using Task = Telerik.WindowsPhone.Tasks.Models3.Task;
 using Telerik.WindowsPhone.Tasks;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using Telerik.WindowsPhone.Tasks.Models3;
 
 namespace SynchronizationModels.Outlook
 {

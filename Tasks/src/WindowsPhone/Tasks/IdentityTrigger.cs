@@ -1,7 +1,5 @@
 using System.Linq;
-using System.Linq.Expressions;
 using Wintellect.Sterling.Database;
-using Wintellect.Sterling;
 
 namespace Telerik.WindowsPhone.Tasks
 {

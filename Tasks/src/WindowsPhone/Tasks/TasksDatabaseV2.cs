@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Wintellect.Sterling;
 using Wintellect.Sterling.Database;
-using Wintellect.Sterling.Indexes;
 using Telerik.WindowsPhone.Tasks.Models2;
 using ApplicationSettings = Telerik.WindowsPhone.Tasks.Models3.ApplicationSettings;
 using Task = Telerik.WindowsPhone.Tasks.Models3.Task;

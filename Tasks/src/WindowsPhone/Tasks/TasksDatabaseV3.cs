@@ -2,12 +2,10 @@ namespace Telerik.WindowsPhone.Tasks
 {
     using System;
     using System.Collections.Generic;
-    using System.Security.Cryptography;
 
     using Telerik.WindowsPhone.Tasks.Models3;
 
     using Wintellect.Sterling.Database;
-    using Wintellect.Sterling.Serialization;
 
     using SynchronizationModels;
 

@@ -1,4 +1,3 @@
-using Telerik.WindowsPhone.Tasks;
 
 namespace Telerik.WindowsPhone.Tasks.Models2
 {

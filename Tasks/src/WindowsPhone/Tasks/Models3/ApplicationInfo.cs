@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Telerik.WindowsPhone.Tasks;
 using Wintellect.Sterling.Keys;
 
 namespace Telerik.WindowsPhone.Tasks.Models3

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Telerik.WindowsPhone.Tasks;
 
 namespace Telerik.WindowsPhone.Tasks.Models3
 {

@@ -1,14 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.IO.IsolatedStorage;
-using System.Linq;
-using Telerik.WindowsPhone.Tasks;
-using Wintellect.Sterling.Indexes;
-using Wintellect.Sterling;
-using Microsoft.Phone.Tasks;
-using System.Xml.Serialization;
-using System.Windows;
-using Microsoft.Phone.Scheduler;
 
 namespace Telerik.WindowsPhone.Tasks.Models3
 {

@@ -1,5 +1,4 @@
 using System;
-using Telerik.WindowsPhone.Tasks.Models3;
 
 namespace Telerik.WindowsPhone.Tasks.Models3
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SynchronizationModels;
-using Wintellect.Sterling.Database;
 
 namespace Telerik.WindowsPhone.Tasks.Models3
 {

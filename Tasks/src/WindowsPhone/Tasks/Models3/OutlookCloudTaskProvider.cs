@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using Microsoft.Phone.Controls;
 using SynchronizationModels;
 using Telerik.WindowsPhone.Tasks.SynchronizationService;
 using Wintellect.Sterling.Serialization;

@@ -2,15 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Shapes;
-using Wintellect.Sterling.Database;
 using Wintellect.Sterling.Indexes;
 using Microsoft.Phone.Shell;
 using System.Windows.Media.Imaging;
 using Telerik.WindowsPhone.Tasks.Views;
-using Telerik.WindowsPhone.Tasks;
 using Telerik.Windows.Controls;
 
 namespace Telerik.WindowsPhone.Tasks.Models3

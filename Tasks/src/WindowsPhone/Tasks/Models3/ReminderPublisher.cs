@@ -1,6 +1,4 @@
 using System;
-using System.Windows;
-using System.Windows.Controls;
 using Microsoft.Phone.Scheduler;
 
 namespace Telerik.WindowsPhone.Tasks.Models3 

@@ -1,8 +1,5 @@
 using System;
-using System.Linq;
 using System.Net.NetworkInformation;
-using Telerik.Windows.Controls;
-using Microsoft.Phone.Tasks;
 using System.Windows;
 
 namespace Telerik.WindowsPhone.Tasks.Models3

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Wintellect.Sterling.Database;
 using Wintellect.Sterling.Indexes;
 using Telerik.WindowsPhone.Tasks.Views;
 using Microsoft.Phone.Shell;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using SynchronizationModels;
-using Telerik.WindowsPhone.Tasks;
 
 namespace Telerik.WindowsPhone.Tasks.Models3
 {
