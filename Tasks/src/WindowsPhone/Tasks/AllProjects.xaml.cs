@@ -56,9 +56,9 @@ namespace Telerik.WindowsPhone.Tasks
                 return;
             }
 
-            var newProjAppButton = new ApplicationBarIconButton(new Uri("/Images/ApplicationBarIcons/Add.png", UriKind.RelativeOrAbsolute)) { Text = Strings.NewProjectAppButtonText };
-            newProjAppButton.Click += new EventHandler(NewProject_Click);
-            this.ApplicationBar.Buttons.Add(newProjAppButton);
+            var newProjectButton = new ApplicationBarIconButton(new Uri("/Images/ApplicationBarIcons/Add.png", UriKind.RelativeOrAbsolute)) { Text = Strings.NewProjectAppButtonText };
+            newProjectButton.Click += new EventHandler(NewProject_Click);
+            this.ApplicationBar.Buttons.Add(newProjectButton);
 
 
             this.ApplicationBar.MenuItems.Add(ApplicationHelpers.CreateSettingsMenuItem());
@@ -81,10 +81,10 @@ namespace Telerik.WindowsPhone.Tasks
         {
             // The lists hold Lazy<Project>; reading Value loads the project. The cast assumes a
             // selected item exists when ItemTap fires.
-            var proj = ((sender as RadDataBoundListBox).SelectedItem as Lazy<Project>).Value;
-            if (proj != null)
+            var project = ((sender as RadDataBoundListBox).SelectedItem as Lazy<Project>).Value;
+            if (project != null)
             {
-                this.ShowProjectDetails(proj);
+                this.ShowProjectDetails(project);
             }
         }
 

@@ -237,21 +237,21 @@ namespace Telerik.WindowsPhone.Tasks
                     // cutoff are selected.
                     var completedTasks = SterlingService.Current.CurrentDatabase.Query<Task, DateTime, bool, int>("Task_CompletionDate_IsCompleted").Where(k => k.Index.Item1.Date < dateAfterTasksWillBeDeleted.Date).Where(k => k.Index.Item2);
 
-                    List<Task> parentTasks = new List<Task>();
+                    List<Task> tasksToDelete = new List<Task>();
 
                     foreach (var completedTaskTableIndex in completedTasks)
                     {
-                        Task completedTaskLoaded = completedTaskTableIndex.LazyValue.Value;
+                        Task completedTask = completedTaskTableIndex.LazyValue.Value;
 
-                        parentTasks.Add(completedTaskLoaded);
+                        tasksToDelete.Add(completedTask);
                         
 
                         // Each task is deleted individually here and then passed again as a batch
                         // to DeleteAsync below.
-                        completedTaskLoaded.Delete(true);
+                        completedTask.Delete(true);
                     }
 
-                    Task.DeleteAsync(parentTasks);
+                    Task.DeleteAsync(tasksToDelete);
                 }
             }
         }
@@ -289,24 +289,24 @@ namespace Telerik.WindowsPhone.Tasks
             // first run.
             CreateMasterTileDataCache();
 
-            PeriodicTask task = ScheduledActionService.Find(BackgroundAgentsInfo.PeriodicTaskName) as PeriodicTask;
+            PeriodicTask periodicTask = ScheduledActionService.Find(BackgroundAgentsInfo.PeriodicTaskName) as PeriodicTask;
 
             // A task the user disabled in system settings is left alone; re-adding it would fail,
             // so false is returned.
-            if (task != null && !task.IsEnabled)
+            if (periodicTask != null && !periodicTask.IsEnabled)
                 return false;
 
-            task = new PeriodicTask(BackgroundAgentsInfo.PeriodicTaskName);
-            task.Description = Strings.UpdateTilesAgentInfoText;
+            periodicTask = new PeriodicTask(BackgroundAgentsInfo.PeriodicTaskName);
+            periodicTask.Description = Strings.UpdateTilesAgentInfoText;
             // The agent expires after TILE_AGENT_MAX_DAYS, matching the number of days cached, so
             // it never runs past the last cached date.
-            task.ExpirationTime = DateTime.Now.AddDays(TILE_AGENT_MAX_DAYS);
+            periodicTask.ExpirationTime = DateTime.Now.AddDays(TILE_AGENT_MAX_DAYS);
 
             // The existing agent must be removed before Add, since a scheduled action name can be
             // registered only once.
             RemoveCurrentMasterTileUpdateAgent();
 
-            ScheduledActionService.Add(task);
+            ScheduledActionService.Add(periodicTask);
 
             return true;
         }
@@ -318,7 +318,7 @@ namespace Telerik.WindowsPhone.Tasks
         {
             // One entry per day from today, TILE_AGENT_MAX_DAYS entries in all: with 14, today
             // through today+13.
-            List<TileInfo> tuples = new List<TileInfo>();
+            List<TileInfo> tileInfos = new List<TileInfo>();
 
             try
             {
@@ -339,7 +339,7 @@ namespace Telerik.WindowsPhone.Tasks
                     // right figure on that day without the app running.
                     int overdueCount = EnumerableExtensions.Count(Task.GetOverDueTasks(currentDate));
 
-                    tuples.Add(new TileInfo { Date = currentDate, TodayTasksCount = count, OverdueTasksCount = overdueCount });
+                    tileInfos.Add(new TileInfo { Date = currentDate, TodayTasksCount = count, OverdueTasksCount = overdueCount });
                 }
 
 
@@ -348,15 +348,15 @@ namespace Telerik.WindowsPhone.Tasks
 
                 // FileMode.Create truncates any previous cache, so the file always holds exactly
                 // this run's list.
-                using (IsolatedStorageFile allInfoFile = IsolatedStorageFile.GetUserStoreForApplication())
+                using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
                 {                   
-                    using (IsolatedStorageFileStream fileStream = allInfoFile.OpenFile(BackgroundAgentsInfo.TileCacheInfoFileName, FileMode.Create))
+                    using (IsolatedStorageFileStream fileStream = store.OpenFile(BackgroundAgentsInfo.TileCacheInfoFileName, FileMode.Create))
                     {
                         XmlSerializer serializer = new XmlSerializer(typeof(List<TileInfo>));
 
                         using (XmlWriter xmlWriter = XmlWriter.Create(fileStream, serializationSettings))
                         {
-                            serializer.Serialize(xmlWriter, tuples);
+                            serializer.Serialize(xmlWriter, tileInfos);
                         }
                     }
                 }
@@ -365,7 +365,7 @@ namespace Telerik.WindowsPhone.Tasks
             {
             }
 
-            return tuples;
+            return tileInfos;
         }
 
         /// <summary>

@@ -8,16 +8,16 @@ namespace Telerik.WindowsPhone.Tasks
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            TaskCategory tc;
+            TaskCategory category;
 
             if (value is TaskCategory)
-                tc = (TaskCategory) value;
+                category = (TaskCategory) value;
             else
-                tc = TaskCategory.GetById((int) value);
+                category = TaskCategory.GetById((int) value);
 
             // No category gives -1, so the path ends colorPlaceholder-1.png; colour 3 gives
             // colorPlaceholder3.png.
-            var colorId = tc != null ? tc.ColorInfoId : -1;
+            var colorId = category != null ? category.ColorInfoId : -1;
 
             return new Uri("/Images/Categories/colorPlaceholder" + colorId + ".png",UriKind.Relative);
         }

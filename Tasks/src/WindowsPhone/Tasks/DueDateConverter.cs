@@ -21,13 +21,13 @@ namespace Telerik.WindowsPhone.Tasks
             {
                 if (task.IsCompleted)
                 {
-                    string completedTask = string.Format(Strings.CompletedTextTaskDetails, string.Format("{0:d}", task.CompletionDate));
+                    string completedText = string.Format(Strings.CompletedTextTaskDetails, string.Format("{0:d}", task.CompletionDate));
                     if (parameter != null && parameter.ToString().Contains("UpperCase"))
                     {
-                        completedTask = completedTask.ToUpperInvariant();
+                        completedText = completedText.ToUpperInvariant();
                     }
 
-                    return completedTask;
+                    return completedText;
                 }
 
                 dueTime = task.DueDate;

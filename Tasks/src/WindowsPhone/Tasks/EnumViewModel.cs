@@ -28,19 +28,19 @@ namespace Telerik.WindowsPhone.Tasks
         {
             // The public static fields are the enum members.
             this.Values = this.EnumType.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public)
-                .Select<System.Reflection.FieldInfo, object>(x =>
+                .Select<System.Reflection.FieldInfo, object>(field =>
                 {
-                    DescriptionAttribute[] attrib = (DescriptionAttribute[])x.GetCustomAttributes(typeof(DescriptionAttribute), false);
-                    if (attrib.Length > 0)
+                    DescriptionAttribute[] attributes = (DescriptionAttribute[])field.GetCustomAttributes(typeof(DescriptionAttribute), false);
+                    if (attributes.Length > 0)
                     {
-                        string description = attrib[0].Description;
+                        string description = attributes[0].Description;
                         // A description such as LocalizedKey:Name is looked up in Strings. A
                         // missing or empty resource falls back to the raw description, prefix
                         // included.
                         if (description.Contains("LocalizedKey"))
                         {
-                            string fromCache = description.Replace("LocalizedKey:", string.Empty);
-                            string localized = Strings.ResourceManager.GetString(fromCache);
+                            string resourceKey = description.Replace("LocalizedKey:", string.Empty);
+                            string localized = Strings.ResourceManager.GetString(resourceKey);
                             return string.IsNullOrEmpty(localized) ? description : localized;
                         }
 
@@ -48,7 +48,7 @@ namespace Telerik.WindowsPhone.Tasks
                     }
 
                     // Without a Description, the member's own enum value is returned.
-                    return x.GetValue(this.EnumType);
+                    return field.GetValue(this.EnumType);
                 });
         }
     }

@@ -178,14 +178,14 @@ namespace Telerik.WindowsPhone.Tasks
             // handled twice.
             isPhotoTokenHandled = true;
 
-            IDictionary<String, String> dicCurrentQueryString = NavigationContext.QueryString;
+            IDictionary<String, String> queryString = NavigationContext.QueryString;
             // IsCalledByExtras ensures at least one key exists. "token" wins when both are
             // present.
-            String mediumToken = dicCurrentQueryString.ContainsKey("token") ? dicCurrentQueryString["token"] : dicCurrentQueryString["FileId"];
-            if (!string.IsNullOrEmpty(mediumToken))
+            String photoToken = queryString.ContainsKey("token") ? queryString["token"] : queryString["FileId"];
+            if (!string.IsNullOrEmpty(photoToken))
             {
-                MediaLibrary xnaLibrary = new MediaLibrary(); 
-                Picture photo = xnaLibrary.GetPictureFromToken(mediumToken);
+                MediaLibrary mediaLibrary = new MediaLibrary(); 
+                Picture photo = mediaLibrary.GetPictureFromToken(photoToken);
                 if (photo != null)
                 {
                     // The image stream reaches EditTask through a static field because the Uri
@@ -202,8 +202,8 @@ namespace Telerik.WindowsPhone.Tasks
 
         private bool IsCalledByExtras()
         {
-            IDictionary<String, String> dicCurrentQueryString = NavigationContext.QueryString;
-            if (dicCurrentQueryString.ContainsKey("token") || dicCurrentQueryString.ContainsKey("FileId"))
+            IDictionary<String, String> queryString = NavigationContext.QueryString;
+            if (queryString.ContainsKey("token") || queryString.ContainsKey("FileId"))
             {
                 if (!isPhotoTokenHandled)
                 {

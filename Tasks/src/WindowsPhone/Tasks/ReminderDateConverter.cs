@@ -14,55 +14,55 @@ namespace Telerik.WindowsPhone.Tasks
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            DateTime? taskDate;
+            DateTime? reminderDate;
 
             if(value is Task)
             {
                 var task = (Task)value;
 
-                taskDate = task.ReminderDate;
+                reminderDate = task.ReminderDate;
             }
             else
             {
-                taskDate = (DateTime?)value;
+                reminderDate = (DateTime?)value;
             }
 
             // A null value or a task with no reminder shows the no-reminder text.
-            if (!taskDate.HasValue)
+            if (!reminderDate.HasValue)
             {
                 return Strings.NoReminderDateTaskDetailsText;
             }
 
-            var returnedString = string.Empty;
+            var result = string.Empty;
 
             // Calendar dates are compared against the device's local date, so only today and
             // tomorrow get words.
-            if (taskDate.Value.Date == DateTime.Now.Date)
+            if (reminderDate.Value.Date == DateTime.Now.Date)
             {
-                returnedString = string.Format(Strings.TodayTextTaskDueDateDetails, Strings.TodayJumpListHeader);
+                result = string.Format(Strings.TodayTextTaskDueDateDetails, Strings.TodayJumpListHeader);
             }
-            else if (taskDate.Value.Date == DateTime.Now.Date.AddDays(1))
+            else if (reminderDate.Value.Date == DateTime.Now.Date.AddDays(1))
             {
-                returnedString = string.Format(Strings.TomorrowTextTaskDueDateDetails, Strings.TomorrowJumpListHeader);
+                result = string.Format(Strings.TomorrowTextTaskDueDateDetails, Strings.TomorrowJumpListHeader);
             }
             else
             {
-                returnedString = taskDate.Value.ToShortDateString();
+                result = reminderDate.Value.ToShortDateString();
             }
 
             // Flags are matched by substring, so a parameter such as "UpperCase,DateOnly" applies
             // both. Upper-casing happens before the time is appended.
             if(parameter != null && parameter.ToString().Contains("UpperCase"))
             {
-                returnedString = returnedString.ToUpperInvariant();
+                result = result.ToUpperInvariant();
             }
 
             if(parameter != null && parameter.ToString().Contains("DateOnly"))
             {
-                return returnedString;
+                return result;
             }
 
-            return returnedString += ", " + taskDate.Value.ToShortTimeString();
+            return result += ", " + reminderDate.Value.ToShortTimeString();
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

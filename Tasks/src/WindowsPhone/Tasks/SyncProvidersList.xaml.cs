@@ -127,11 +127,11 @@ namespace Telerik.WindowsPhone.Tasks
             // null and no initial sync starts.
             if (syncProviderId > 0)
             {
-                foreach (ICloudTaskProvider p in this.providers)
+                foreach (ICloudTaskProvider provider in this.providers)
                 {
-                    if (p.Id == syncProviderId)
+                    if (provider.Id == syncProviderId)
                     {
-                        this.providerToSync = p;
+                        this.providerToSync = provider;
                         break;
                     }
                 }

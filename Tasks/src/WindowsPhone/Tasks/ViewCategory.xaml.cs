@@ -21,7 +21,7 @@ namespace Telerik.WindowsPhone.Tasks
         /// </summary>
         private TaskCategory category;
         /// <summary>
-        /// Stays -1 when the query value does not parse, which GetById then looks up like any other
+        /// Set to 0 when the query value does not parse, which GetById then looks up like any other
         /// id.
         /// </summary>
         private int categoryId = -1;
@@ -171,10 +171,10 @@ namespace Telerik.WindowsPhone.Tasks
         {
             if (this.CategoryTasks.IsCheckModeActive)
             {
-                int taskCount = this.CategoryTasks.CheckedItems.Count;
-                this.deleteButton.IsEnabled = taskCount > 0;
-                this.completeButton.IsEnabled = taskCount > 0;
-                this.shareButton.IsEnabled = taskCount > 0;
+                int checkedCount = this.CategoryTasks.CheckedItems.Count;
+                this.deleteButton.IsEnabled = checkedCount > 0;
+                this.completeButton.IsEnabled = checkedCount > 0;
+                this.shareButton.IsEnabled = checkedCount > 0;
             }
             else
             {
@@ -194,8 +194,8 @@ namespace Telerik.WindowsPhone.Tasks
         /// </summary>
         private void Tasks_IsCheckModeActiveChanged(object sender, Telerik.Windows.Controls.IsCheckModeActiveChangedEventArgs e)
         {
-            RadDataBoundListBox umLB = sender as RadDataBoundListBox;
-            if (umLB.IsCheckModeActive)
+            RadDataBoundListBox listBox = sender as RadDataBoundListBox;
+            if (listBox.IsCheckModeActive)
             {
                 this.ApplicationBar = this.GetSelectingApplicationBar();
 
@@ -246,11 +246,11 @@ namespace Telerik.WindowsPhone.Tasks
         {
             List<Models3.Task> taskList = new List<Models3.Task>();
 
-            foreach (TaskIndex ti in this.CategoryTasks.CheckedItems)
+            foreach (TaskIndex taskIndex in this.CategoryTasks.CheckedItems)
             {
-                Models3.Task t = ti.LazyValue.Value;
-                t.SetCompleted(true, true);
-                taskList.Add(t);
+                Models3.Task task = taskIndex.LazyValue.Value;
+                task.SetCompleted(true, true);
+                taskList.Add(task);
             }
 
             Models3.Task.SaveAsync(taskList);
@@ -299,11 +299,11 @@ namespace Telerik.WindowsPhone.Tasks
                  }
 
                  List<Models3.Task> taskList = new List<Models3.Task>();
-                 foreach (TaskIndex ti in this.CategoryTasks.CheckedItems)
+                 foreach (TaskIndex taskIndex in this.CategoryTasks.CheckedItems)
                  {
-                     Models3.Task t = ti.LazyValue.Value;
-                     taskList.Add(t);
-                     t.Delete(saveImmediately: true);
+                     Models3.Task task = taskIndex.LazyValue.Value;
+                     taskList.Add(task);
+                     task.Delete(saveImmediately: true);
                  }
 
                  Models3.Task.DeleteAsync(taskList);
@@ -402,10 +402,10 @@ namespace Telerik.WindowsPhone.Tasks
             string body = String.Empty;
             // Each checked task is preceded by a line of asterisks, so two tasks give two blocks
             // each opened by a separator.
-            foreach (TaskIndex ti in this.CategoryTasks.CheckedItems)
+            foreach (TaskIndex taskIndex in this.CategoryTasks.CheckedItems)
             {
                 body += "******************\n";
-                body += ti.LazyValue.Value.ComposeExportToEmail() + "\n";
+                body += taskIndex.LazyValue.Value.ComposeExportToEmail() + "\n";
             }
             EmailComposeTask emailComposeTask = new EmailComposeTask();
             emailComposeTask.Body = body;

@@ -75,18 +75,18 @@ namespace Telerik.WindowsPhone.Tasks
         private void GenerateNewRandomData()
         {
             Random random = new Random();
-            // Bars grow upward: each rectangle starts at baseIndex minus its height, so every bar
-            // ends at 84.
-            int baseIndex = this.columnBlockHeight * this.columnBlocksCount;
-            int newRandomValue;
+            // Bars grow upward: each rectangle starts at analyzerHeight minus its height, so every
+            // bar ends at 84.
+            int analyzerHeight = this.columnBlockHeight * this.columnBlocksCount;
+            int barHeight;
             foreach(var data in this.voiceDataCollection)
             {
                 // Heights run from 6 to 83 because Next excludes its upper bound; 30 gives Rect(0,
                 // 54, 6, 30).
-                newRandomValue = random.Next(this.columnBlockHeight, this.columnBlockHeight * this.columnBlocksCount);
+                barHeight = random.Next(this.columnBlockHeight, this.columnBlockHeight * this.columnBlocksCount);
                 data.Value = new RectangleGeometry
                 {
-                    Rect = new Rect(0, baseIndex - newRandomValue, this.columnBlockWidth, newRandomValue)
+                    Rect = new Rect(0, analyzerHeight - barHeight, this.columnBlockWidth, barHeight)
                 };
             }
         }
