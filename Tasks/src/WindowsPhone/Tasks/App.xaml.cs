@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Windows;
@@ -39,8 +38,7 @@ namespace Telerik.WindowsPhone.Tasks
 
             // The theme is picked after InitializeComponent so the system PhoneDarkThemeVisibility
             // resource can be read.
-            string[] themeUris = new string[] { this.GetThemeSettingsUri() };
-            this.LoadThemeResources(themeUris);
+            this.LoadThemeResources(new[] { this.GetThemeSettingsUri() });
         }
 
         public bool IsDarkTheme
@@ -78,7 +76,7 @@ namespace Telerik.WindowsPhone.Tasks
                 // Each resource is removed from the loaded dictionary before being added to the
                 // app resources, because one element cannot belong to two dictionaries. Add throws
                 // if the app already has that key.
-                foreach (object key in (IEnumerable)dictionary.Keys)
+                foreach (object key in dictionary.Keys)
                 {
                     object resource = dictionary[key];
                     dictionary.Remove(key);
@@ -178,7 +176,7 @@ namespace Telerik.WindowsPhone.Tasks
         {
             SolidColorBrush backgroundBrush = Application.Current.Resources["PhoneBackgroundBrush"] as SolidColorBrush;
             Dictionary<string, string> info = new Dictionary<string, string>();
-            info.Add("Phone Theme", backgroundBrush.Color == Color.FromArgb(255, 255, 255, 255) ? "Light" : "Dark");
+            info.Add("Phone Theme", backgroundBrush.Color == Colors.White ? "Light" : "Dark");
             info.Add("Network Connection", NetworkInterface.NetworkInterfaceType.ToString());
             return info;
         }

@@ -94,14 +94,12 @@ namespace Telerik.WindowsPhone.Tasks
             {
                 // A new list is built on every get, so names follow the current Strings culture
                 // and callers may modify the result without affecting others.
-                List<ProjectStatus> projectStatuses = new List<ProjectStatus>() 
+                return new List<ProjectStatus>() 
                     {
                         new ProjectStatus{Name = Strings.ProjectNotStartedStateName, Id = PROJECT_STATUS_NOT_STARTED_ID},
                         new ProjectStatus{Name = Strings.ProjectActiveStateName, Id = PROJECT_STATUS_ACTIVE_ID},
                         new ProjectStatus{Name = Strings.ProjectCompletedStateName, Id = PROJECT_STATUS_COMPLETED_ID}
                      };
-
-                return projectStatuses;
             }
         }
 
@@ -174,7 +172,7 @@ namespace Telerik.WindowsPhone.Tasks
         {
             // The default entry has a null SortProperty, which consumers treat as no explicit
             // sort; the other values must match Task property names.
-            List<SortingItem> items = new List<SortingItem>()
+            return new List<SortingItem>()
             {
                 new SortingItem{DisplayName = Strings.SortItemDefault, SortProperty = null},
                 new SortingItem{DisplayName = Strings.SortItemDueDate, SortProperty = "DueDate"},
@@ -182,7 +180,6 @@ namespace Telerik.WindowsPhone.Tasks
                 new SortingItem{DisplayName = Strings.SortItemCategory, SortProperty = "CategoryId"}
 
             };
-            return items;
         }
 
         /// <summary>
@@ -332,8 +329,7 @@ namespace Telerik.WindowsPhone.Tasks
                     tasksQuery = Task.FilterMasterOcurrenceTasks(tasksQuery);
                     int count = tasksQuery.Count();
 
-                    int virtualTasksCount = Task.GetOcurrenceTasksForDateRange(currentDate, currentDate.AddDays(1), 1, true, false).Count();
-                    count += virtualTasksCount;
+                    count += Task.GetOcurrenceTasksForDateRange(currentDate, currentDate.AddDays(1), 1, true, false).Count();
 
                     // Overdue count is computed as of each future date, so the tile can show the
                     // right figure on that day without the app running.

@@ -287,8 +287,7 @@ namespace Telerik.WindowsPhone.Tasks
             this.provider.Save();
             if (!NetworkInterface.GetIsNetworkAvailable())
             {
-                string message = Strings.NoInternetConnectionAvailableMessage;
-                RadMessageBox.Show(Strings.NoInternetConnectionAvailableMessageTitle, MessageBoxButtons.OK, message);
+                RadMessageBox.Show(Strings.NoInternetConnectionAvailableMessageTitle, MessageBoxButtons.OK, Strings.NoInternetConnectionAvailableMessage);
             }
             else
             {
@@ -362,20 +361,17 @@ namespace Telerik.WindowsPhone.Tasks
 
         private void HelpServerUri_ManipulationCompleted(object sender, ManipulationCompletedEventArgs e)
         {
-            string message = Strings.OutlookProviderServerUriHelpMessage;
-            RadMessageBox.Show(Strings.OutlookProviderServerUriHelpMessageTitle, MessageBoxButtons.OK, message);
+            RadMessageBox.Show(Strings.OutlookProviderServerUriHelpMessageTitle, MessageBoxButtons.OK, Strings.OutlookProviderServerUriHelpMessage);
         }
 
         private void HelpDomain_ManipulationCompleted(object sender, ManipulationCompletedEventArgs e)
         {
-            string message = Strings.OutlookProviderDomainHelpMessage;
-            RadMessageBox.Show(Strings.OutlookProviderDomainHelpMessageTitle, MessageBoxButtons.OK, message);
+            RadMessageBox.Show(Strings.OutlookProviderDomainHelpMessageTitle, MessageBoxButtons.OK, Strings.OutlookProviderDomainHelpMessage);
         }
 
         private void HelpUsername_ManipulationCompleted(object sender, ManipulationCompletedEventArgs e)
         {
-            string message = Strings.OutlookProviderUsernameHelpMessage;
-            RadMessageBox.Show(Strings.OutlookProviderUsernameHelpMessageTitle, MessageBoxButtons.OK, message);
+            RadMessageBox.Show(Strings.OutlookProviderUsernameHelpMessageTitle, MessageBoxButtons.OK, Strings.OutlookProviderUsernameHelpMessage);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Telerik.WindowsPhone.Tasks
             string result = string.Empty;
             Task task = (Task)value;
 
-            if (!task.IsCompleted && task.RecurrenceType != 0)
+            if (!task.IsCompleted && task.RecurrenceType != (int)TaskOcurrence.No)
             {
                 // Without a due date, the text uses DayNames[1], day 1 and MonthNames[0] of the
                 // current culture.

@@ -18,9 +18,7 @@ namespace Telerik.WindowsPhone.Tasks
 
         public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
         {
-            Type returnedType = Type.GetType((string)value, false);
-            
-            return returnedType;
+            return Type.GetType((string)value, false);
         }
 
         /// <summary>
