@@ -25,7 +25,7 @@ namespace Telerik.WindowsPhone.Tasks
 
         private void Feedback_Click(object sender, RoutedEventArgs e)
         {
-            ApplicationHelpers.SafeNavigate(this.NavigationService, new Uri("/Views/Feedback.xaml", UriKind.Relative));
+            this.NavigationService.SafeNavigate(new Uri("/Views/Feedback.xaml", UriKind.Relative));
         }
 
         private void MarketPlaceReview_Click(object sender, RoutedEventArgs e)

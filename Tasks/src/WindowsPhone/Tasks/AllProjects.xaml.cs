@@ -74,7 +74,7 @@ namespace Telerik.WindowsPhone.Tasks
 
         private void ShowProjectDetails(Models3.Project project)
         {
-            ApplicationHelpers.SafeNavigate(this.NavigationService, new Uri("/Views/ViewProject.xaml?ProjectId=" + project.Id, UriKind.Relative));
+            this.NavigationService.SafeNavigate(new Uri("/Views/ViewProject.xaml?ProjectId=" + project.Id, UriKind.Relative));
         }
 
         private void OnItemTap(object sender, ListBoxItemTapEventArgs e)
@@ -90,12 +90,12 @@ namespace Telerik.WindowsPhone.Tasks
 
         private void NewProject_Click(object sender, EventArgs e)
         {
-            ApplicationHelpers.SafeNavigate(NavigationService, new Uri("/Views/EditProject.xaml", UriKind.Relative));
+            NavigationService.SafeNavigate(new Uri("/Views/EditProject.xaml", UriKind.Relative));
         }
 
         private void AddTaskButton_Click(object sender, RoutedEventArgs e)
         {
-            ApplicationHelpers.SafeNavigate(NavigationService, new Uri("/Views/EditTask.xaml", UriKind.Relative));
+            NavigationService.SafeNavigate(new Uri("/Views/EditTask.xaml", UriKind.Relative));
         }
 
         private void Pivot_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -126,7 +126,7 @@ namespace Telerik.WindowsPhone.Tasks
             }
             else
             {
-                ApplicationHelpers.SafeNavigate(this.NavigationService, new Uri(@"/Views/MainPage.xaml", UriKind.Relative));
+                this.NavigationService.SafeNavigate(new Uri(@"/Views/MainPage.xaml", UriKind.Relative));
             }
         }
 
@@ -224,7 +224,7 @@ namespace Telerik.WindowsPhone.Tasks
                 {
                     this.provider.ConnectionInfo.ServerUri = e.Result.ServerUri;
                     this.provider.Save();
-                    ApplicationHelpers.SafeNavigate(this.NavigationService, new Uri(string.Format("/Views/SyncProvidersList.xaml?SyncProviderId={0}", this.provider.Id), UriKind.Relative));
+                    this.NavigationService.SafeNavigate(new Uri(string.Format("/Views/SyncProvidersList.xaml?SyncProviderId={0}", this.provider.Id), UriKind.Relative));
                 }
                 else
                 {
@@ -272,7 +272,7 @@ namespace Telerik.WindowsPhone.Tasks
 
                     definedProvider.IsDeleted = false;
                     definedProvider.Save();
-                    ApplicationHelpers.SafeNavigate(this.NavigationService, new Uri(string.Format("/Views/SyncProvidersList.xaml?SyncProviderId={0}", definedProvider.Id), UriKind.Relative));
+                    this.NavigationService.SafeNavigate(new Uri(string.Format("/Views/SyncProvidersList.xaml?SyncProviderId={0}", definedProvider.Id), UriKind.Relative));
                 };
 
                 RadMessageBox.Show(Strings.ProviderAlreadyExistsMessageTitle, MessageBoxButtons.OKCancel, string.Format(Strings.ProviderAlreadyExistsMessage, this.Email.Text), action: callback);

@@ -175,7 +175,7 @@ namespace Telerik.WindowsPhone.Tasks
         {
             if (this.NavigationContext.QueryString.ContainsKey("openFromPhoto"))
             {
-                ApplicationHelpers.SafeNavigate(this.NavigationService, new Uri(@"/Views/MainPage.xaml", UriKind.Relative));
+                this.NavigationService.SafeNavigate(new Uri(@"/Views/MainPage.xaml", UriKind.Relative));
             }
             else
             {

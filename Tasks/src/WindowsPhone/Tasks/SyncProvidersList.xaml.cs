@@ -142,8 +142,7 @@ namespace Telerik.WindowsPhone.Tasks
 
         private void ShowProviderDetails(ICloudTaskProvider cloudProvider)
         {
-            ApplicationHelpers.SafeNavigate(
-                this.NavigationService,
+            this.NavigationService.SafeNavigate(
                 new Uri(string.Format("/Views/EditOutlookProvider.xaml?ProviderId={0}", cloudProvider.Id),
                         UriKind.Relative));
         }
@@ -168,7 +167,7 @@ namespace Telerik.WindowsPhone.Tasks
 
         private void SyncOutlook_Click(object sender, RoutedEventArgs e)
         {
-            ApplicationHelpers.SafeNavigate(this.NavigationService, new Uri("/Views/EditOutlookProvider.xaml", UriKind.RelativeOrAbsolute));
+            this.NavigationService.SafeNavigate(new Uri("/Views/EditOutlookProvider.xaml", UriKind.RelativeOrAbsolute));
         }
 
         private void Delete_Click(object sender, EventArgs e)
@@ -207,7 +206,7 @@ namespace Telerik.WindowsPhone.Tasks
 
         private void AddProvider_Click(object sender, RoutedEventArgs e)
         {
-            ApplicationHelpers.SafeNavigate(this.NavigationService, new Uri("/Views/EditOutlookProvider.xaml", UriKind.RelativeOrAbsolute));
+            this.NavigationService.SafeNavigate(new Uri("/Views/EditOutlookProvider.xaml", UriKind.RelativeOrAbsolute));
         }
     }
 }

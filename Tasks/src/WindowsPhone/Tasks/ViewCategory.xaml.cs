@@ -215,7 +215,7 @@ namespace Telerik.WindowsPhone.Tasks
 
         private void ShowTaskDetails(Models3.Task task)
         {
-            ApplicationHelpers.SafeNavigate(this.NavigationService, new Uri("/Views/ViewTask.xaml?TaskId=" + task.NavigationId, UriKind.Relative));
+            this.NavigationService.SafeNavigate(new Uri("/Views/ViewTask.xaml?TaskId=" + task.NavigationId, UriKind.Relative));
         }
 
         private void Tasks_ItemTap(object sender, ListBoxItemTapEventArgs e)
@@ -231,7 +231,7 @@ namespace Telerik.WindowsPhone.Tasks
 
         private void AddTaskButton_Click(object sender, RoutedEventArgs e)
         {
-            ApplicationHelpers.SafeNavigate(this.NavigationService, new Uri("/Views/EditTask.xaml?CategoryId=" + this.categoryId, UriKind.Relative));
+            this.NavigationService.SafeNavigate(new Uri("/Views/EditTask.xaml?CategoryId=" + this.categoryId, UriKind.Relative));
         }
 
         private void SelectButton_Click(object sender, EventArgs e)
@@ -318,7 +318,7 @@ namespace Telerik.WindowsPhone.Tasks
 
         private void EditButton_Click(object sender, EventArgs e)
         {
-            ApplicationHelpers.SafeNavigate(this.NavigationService, new Uri(@"/Views/EditCategory.xaml?CategoryId=" + this.category.Id, UriKind.Relative));
+            this.NavigationService.SafeNavigate(new Uri(@"/Views/EditCategory.xaml?CategoryId=" + this.category.Id, UriKind.Relative));
         }
 
         /// <summary>
@@ -369,7 +369,7 @@ namespace Telerik.WindowsPhone.Tasks
             }
             else
             {
-                ApplicationHelpers.SafeNavigate(this.NavigationService, new Uri(@"/Views/MainPage.xaml", UriKind.Relative));
+                this.NavigationService.SafeNavigate(new Uri(@"/Views/MainPage.xaml", UriKind.Relative));
             }
         }
 
@@ -429,7 +429,7 @@ namespace Telerik.WindowsPhone.Tasks
 
         void VisitHomePageButton_Click(object sender, RoutedEventArgs e)
         {
-            ApplicationHelpers.SafeNavigate(this.NavigationService, new Uri(@"/Views/MainPage.xaml", UriKind.Relative));
+            this.NavigationService.SafeNavigate(new Uri(@"/Views/MainPage.xaml", UriKind.Relative));
         }
     }
 }

@@ -162,7 +162,7 @@ namespace Telerik.WindowsPhone.Tasks
 
         private void EditButton_Click(object sender, EventArgs e)
         {
-            ApplicationHelpers.SafeNavigate(this.NavigationService, new Uri("/Views/EditProject.xaml?ProjectId=" + this.project.Id, UriKind.Relative));
+            this.NavigationService.SafeNavigate(new Uri("/Views/EditProject.xaml?ProjectId=" + this.project.Id, UriKind.Relative));
         }
 
         /// <summary>
@@ -191,7 +191,7 @@ namespace Telerik.WindowsPhone.Tasks
 
         private void AddTaskButton_Click(object sender, RoutedEventArgs e)
         {
-            ApplicationHelpers.SafeNavigate(this.NavigationService, new Uri("/Views/EditTask.xaml?ProjectId=" + this.project.Id, UriKind.Relative));
+            this.NavigationService.SafeNavigate(new Uri("/Views/EditTask.xaml?ProjectId=" + this.project.Id, UriKind.Relative));
         }
 
         private void Tasks_ItemTap(object sender, ListBoxItemTapEventArgs e)
@@ -199,7 +199,7 @@ namespace Telerik.WindowsPhone.Tasks
             Models3.Task task = ((sender as RadDataBoundListBox).SelectedItem as TaskIndex).LazyValue.Value;
             if (task != null)
             {
-                ApplicationHelpers.SafeNavigate(this.NavigationService, new Uri("/Views/ViewTask.xaml?TaskId=" + task.NavigationId, UriKind.Relative));
+                this.NavigationService.SafeNavigate(new Uri("/Views/ViewTask.xaml?TaskId=" + task.NavigationId, UriKind.Relative));
             }
         }
 
@@ -214,13 +214,13 @@ namespace Telerik.WindowsPhone.Tasks
             }
             else
             {
-                ApplicationHelpers.SafeNavigate(this.NavigationService, new Uri(@"/Views/MainPage.xaml", UriKind.Relative));
+                this.NavigationService.SafeNavigate(new Uri(@"/Views/MainPage.xaml", UriKind.Relative));
             }
         }
 
         void VisitHomePageButton_Click(object sender, RoutedEventArgs e)
         {
-            ApplicationHelpers.SafeNavigate(this.NavigationService, new Uri(@"/Views/MainPage.xaml", UriKind.Relative));
+            this.NavigationService.SafeNavigate(new Uri(@"/Views/MainPage.xaml", UriKind.Relative));
         }
     }
 }

@@ -132,7 +132,7 @@ namespace Telerik.WindowsPhone.Tasks
 
         private void EditButton_Click(object sender, EventArgs e)
         {
-            ApplicationHelpers.SafeNavigate(this.NavigationService, new Uri("/Views/EditTask.xaml?TaskId=" + this.task.Id, UriKind.Relative));
+            this.NavigationService.SafeNavigate(new Uri("/Views/EditTask.xaml?TaskId=" + this.task.Id, UriKind.Relative));
         }
 
         private void DeleteButton_Click(object sender, EventArgs e)
@@ -189,13 +189,13 @@ namespace Telerik.WindowsPhone.Tasks
             }
             else
             {
-                ApplicationHelpers.SafeNavigate(this.NavigationService, new Uri(@"/Views/MainPage.xaml", UriKind.Relative));
+                this.NavigationService.SafeNavigate(new Uri(@"/Views/MainPage.xaml", UriKind.Relative));
             }
         }
 
         void VisitHomePageButton_Click(object sender, RoutedEventArgs e)
         {
-            ApplicationHelpers.SafeNavigate(this.NavigationService, new Uri(@"/Views/MainPage.xaml", UriKind.Relative));
+            this.NavigationService.SafeNavigate(new Uri(@"/Views/MainPage.xaml", UriKind.Relative));
         }
     }
 }

@@ -18,7 +18,7 @@ namespace Telerik.WindowsPhone.Tasks
         {
             // Goes through SafeNavigate instead of calling Navigate directly on the
             // NavigationService.
-            ApplicationHelpers.SafeNavigate(this.NavigationService, new Uri("/Views/Feedback.xaml", UriKind.Relative));
+            this.NavigationService.SafeNavigate(new Uri("/Views/Feedback.xaml", UriKind.Relative));
         }
 
         void MarketPlaceReview_Click(object sender, RoutedEventArgs e)
