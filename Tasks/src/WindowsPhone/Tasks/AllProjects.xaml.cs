@@ -72,7 +72,7 @@ namespace Telerik.WindowsPhone.Tasks
             this.ActiveProjects.ItemsSource = null;
         }
 
-        private void ShowProjectDetails(Models3.Project project)
+        private void ShowProjectDetails(Project project)
         {
             this.NavigationService.SafeNavigate(new Uri("/Views/ViewProject.xaml?ProjectId=" + project.Id, UriKind.Relative));
         }

@@ -333,7 +333,7 @@ namespace Telerik.WindowsPhone.Tasks
 
                     // Overdue count is computed as of each future date, so the tile can show the
                     // right figure on that day without the app running.
-                    int overdueCount = EnumerableExtensions.Count(Task.GetOverDueTasks(currentDate));
+                    int overdueCount = Task.GetOverDueTasks(currentDate).Count();
 
                     tileInfos.Add(new TileInfo { Date = currentDate, TodayTasksCount = count, OverdueTasksCount = overdueCount });
                 }

@@ -71,7 +71,7 @@ namespace Telerik.WindowsPhone.Tasks
             }
 
             // A date two days ahead gives its short date, ", " and the short time.
-            return result += ", " + dueTime.Value.ToShortTimeString();
+            return result + ", " + dueTime.Value.ToShortTimeString();
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

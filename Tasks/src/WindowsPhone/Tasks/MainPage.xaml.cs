@@ -16,7 +16,7 @@ using Telerik.Windows.Controls;
 
 namespace Telerik.WindowsPhone.Tasks
 {
-    public partial class MainPage : Telerik.WindowsPhone.Tasks.Controls.RadPhoneApplicationPage
+    public partial class MainPage : Controls.RadPhoneApplicationPage
     {
         // Constructor
         public MainPage()

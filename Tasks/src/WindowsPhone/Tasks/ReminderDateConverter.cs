@@ -33,7 +33,7 @@ namespace Telerik.WindowsPhone.Tasks
                 return Strings.NoReminderDateTaskDetailsText;
             }
 
-            var result = string.Empty;
+            string result;
 
             // Calendar dates are compared against the device's local date, so only today and
             // tomorrow get words.
@@ -62,7 +62,7 @@ namespace Telerik.WindowsPhone.Tasks
                 return result;
             }
 
-            return result += ", " + reminderDate.Value.ToShortTimeString();
+            return result + ", " + reminderDate.Value.ToShortTimeString();
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

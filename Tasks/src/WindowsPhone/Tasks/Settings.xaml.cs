@@ -10,13 +10,13 @@ using System.IO.IsolatedStorage;
 using SynchronizationModels;
 using System.Collections.Generic;
 namespace Telerik.WindowsPhone.Tasks {
-    public partial class Settings : global::Telerik.WindowsPhone.Tasks.Controls.RadPhoneApplicationPage {
+    public partial class Settings : Controls.RadPhoneApplicationPage {
         
         /// <summary>
         /// Loaded in OnNavigatedTo and bound as the DataContext; every handler below writes
         /// straight into it and saves at once.
         /// </summary>
-        private Telerik.WindowsPhone.Tasks.Models3.ApplicationSettings settings;
+        private ApplicationSettings settings;
 
         
 
@@ -200,14 +200,14 @@ namespace Telerik.WindowsPhone.Tasks {
             if (settings.TimeToKeepCompletedTasks.Equals(TimeSpan.Zero)) {
                 // Item2 of the composite index is IsCompleted; the query is lazy and runs again
                 // for each Count and enumeration.
-                var completedTasksQueryResult = SterlingService.Current.CurrentDatabase.Query<Task, DateTime, bool, int>("Task_DueDate_IsCompleted").Where(k => k.Index.Item2 == true); // IsCompleted
+                var completedTasksQueryResult = SterlingService.Current.CurrentDatabase.Query<Task, DateTime, bool, int>("Task_DueDate_IsCompleted").Where(k => k.Index.Item2);
                 // With no completed tasks, nothing is asked.
                 if (completedTasksQueryResult.Count() == 0)
                     return;
 
                 Action<MessageBoxClosedEventArgs> onResult = (result) => {
                     if (result.Result == DialogResult.OK) {
-                        var tasksToDelete = new System.Collections.Generic.List<Task>();
+                        var tasksToDelete = new List<Task>();
                         foreach (var item in completedTasksQueryResult) {
                             var task = item.LazyValue.Value;
                             tasksToDelete.Add(task);
@@ -230,7 +230,7 @@ namespace Telerik.WindowsPhone.Tasks {
             settings.Save();
         }
 
-        private void DefaultReminder_ValueChanged(object sender, Telerik.Windows.Controls.ValueChangedEventArgs<object> args) {
+        private void DefaultReminder_ValueChanged(object sender, ValueChangedEventArgs<object> args) {
             // Only the time of day is kept: e.g. 09:30 today minus today's midnight gives 9h30m.
             settings.DefaultReminderTime = ((DateTime)args.NewValue) - DateTime.Now.Date;
             settings.Save();

@@ -147,7 +147,7 @@ namespace Telerik.WindowsPhone.Tasks
                         UriKind.Relative));
         }
 
-        private void Providers_ItemTap(object sender, Telerik.Windows.Controls.ListBoxItemTapEventArgs e)
+        private void Providers_ItemTap(object sender, ListBoxItemTapEventArgs e)
         {
             // SelectedItem can be null, or can hold a type other than OutlookCloudTaskProvider; in
             // either case the tap does nothing.

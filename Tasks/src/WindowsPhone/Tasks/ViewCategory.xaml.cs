@@ -192,7 +192,7 @@ namespace Telerik.WindowsPhone.Tasks
         /// Swaps the whole app bar when check mode toggles, then recomputes which buttons are
         /// enabled.
         /// </summary>
-        private void Tasks_IsCheckModeActiveChanged(object sender, Telerik.Windows.Controls.IsCheckModeActiveChangedEventArgs e)
+        private void Tasks_IsCheckModeActiveChanged(object sender, IsCheckModeActiveChangedEventArgs e)
         {
             RadDataBoundListBox listBox = sender as RadDataBoundListBox;
             if (listBox.IsCheckModeActive)
@@ -213,7 +213,7 @@ namespace Telerik.WindowsPhone.Tasks
             this.category.CreateTile();
         }
 
-        private void ShowTaskDetails(Models3.Task task)
+        private void ShowTaskDetails(Task task)
         {
             this.NavigationService.SafeNavigate(new Uri("/Views/ViewTask.xaml?TaskId=" + task.NavigationId, UriKind.Relative));
         }
@@ -222,7 +222,7 @@ namespace Telerik.WindowsPhone.Tasks
         {
             // Assumes the tapped item is selected and is a task index entry; the lazy value loads
             // the task itself.
-            Models3.Task task = ((sender as RadDataBoundListBox).SelectedItem as TaskIndex).LazyValue.Value;
+            Task task = ((sender as RadDataBoundListBox).SelectedItem as TaskIndex).LazyValue.Value;
             if (task != null)
             {
                 this.ShowTaskDetails(task);
@@ -244,16 +244,16 @@ namespace Telerik.WindowsPhone.Tasks
         /// </summary>
         private void CompleteTaskButton_Click(object sender, EventArgs e)
         {
-            List<Models3.Task> taskList = new List<Models3.Task>();
+            List<Task> taskList = new List<Task>();
 
             foreach (TaskIndex taskIndex in this.CategoryTasks.CheckedItems)
             {
-                Models3.Task task = taskIndex.LazyValue.Value;
+                Task task = taskIndex.LazyValue.Value;
                 task.SetCompleted(true, true);
                 taskList.Add(task);
             }
 
-            Models3.Task.SaveAsync(taskList);
+            Task.SaveAsync(taskList);
 
             // Refreshes before leaving check mode so the list drops completed tasks when they are
             // hidden.
@@ -298,15 +298,15 @@ namespace Telerik.WindowsPhone.Tasks
                      return;
                  }
 
-                 List<Models3.Task> taskList = new List<Models3.Task>();
+                 List<Task> taskList = new List<Task>();
                  foreach (TaskIndex taskIndex in this.CategoryTasks.CheckedItems)
                  {
-                     Models3.Task task = taskIndex.LazyValue.Value;
+                     Task task = taskIndex.LazyValue.Value;
                      taskList.Add(task);
                      task.Delete(saveImmediately: true);
                  }
 
-                 Models3.Task.DeleteAsync(taskList);
+                 Task.DeleteAsync(taskList);
 
                  this.RefreshData();
                  this.CategoryTasks.IsCheckModeActive = false;
@@ -334,7 +334,7 @@ namespace Telerik.WindowsPhone.Tasks
                 return;
             }
 
-            int categoriesCount = Enumerable.Count(TaskCategory.GetAll());
+            int categoriesCount = TaskCategory.GetAll().Count();
 
             if (categoriesCount == 1) // if there are no more categories but the default one
             {
@@ -386,7 +386,7 @@ namespace Telerik.WindowsPhone.Tasks
             {
                 emailComposeTask.Show();
             }
-            catch (System.InvalidOperationException)
+            catch (InvalidOperationException)
             {
             }
         }
@@ -414,7 +414,7 @@ namespace Telerik.WindowsPhone.Tasks
             {
                 emailComposeTask.Show();
             }
-            catch (System.InvalidOperationException)
+            catch (InvalidOperationException)
             {
             }
 
@@ -422,7 +422,7 @@ namespace Telerik.WindowsPhone.Tasks
             this.CategoryTasks.IsCheckModeActive = false;
         }
 
-        private void CategoryTasks_ItemCheckedStateChanged(object sender, Telerik.Windows.Controls.ItemCheckedStateChangedEventArgs e)
+        private void CategoryTasks_ItemCheckedStateChanged(object sender, ItemCheckedStateChangedEventArgs e)
         {
             this.SetAppBarButtonsState();
         }

@@ -177,7 +177,7 @@ namespace Telerik.WindowsPhone.Tasks
             {
                 emailComposeTask.Show();
             }
-            catch (System.InvalidOperationException)
+            catch (InvalidOperationException)
             {
             }
         }
@@ -196,7 +196,7 @@ namespace Telerik.WindowsPhone.Tasks
 
         private void Tasks_ItemTap(object sender, ListBoxItemTapEventArgs e)
         {
-            Models3.Task task = ((sender as RadDataBoundListBox).SelectedItem as TaskIndex).LazyValue.Value;
+            Task task = ((sender as RadDataBoundListBox).SelectedItem as TaskIndex).LazyValue.Value;
             if (task != null)
             {
                 this.NavigationService.SafeNavigate(new Uri("/Views/ViewTask.xaml?TaskId=" + task.NavigationId, UriKind.Relative));

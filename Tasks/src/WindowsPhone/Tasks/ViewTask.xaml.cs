@@ -16,7 +16,7 @@ namespace Telerik.WindowsPhone.Tasks
         /// Read again on every arrival, so the page shows what EditTask saved; null when the task
         /// no longer exists.
         /// </summary>
-        private Models3.Task task;
+        private Task task;
         private ApplicationBarIconButton completeButton;
         private ApplicationBarMenuItem pinMenuItem;
 
@@ -47,7 +47,7 @@ namespace Telerik.WindowsPhone.Tasks
 
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
-            this.task = Models3.Task.GetById(int.Parse(this.NavigationContext.QueryString["TaskId"]));
+            this.task = Task.GetById(int.Parse(this.NavigationContext.QueryString["TaskId"]));
 
             // A deleted task goes back when it can, and with no back stack stays on an empty page.
             if (this.task == null)
@@ -166,7 +166,7 @@ namespace Telerik.WindowsPhone.Tasks
             {
                 emailComposeTask.Show();
             }
-            catch (System.InvalidOperationException)
+            catch (InvalidOperationException)
             {
             }
         }

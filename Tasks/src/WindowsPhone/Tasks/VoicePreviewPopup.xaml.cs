@@ -52,7 +52,7 @@ namespace Telerik.WindowsPhone.Tasks
         private void StartVoiceDataRandomGenerator()
         {
             // Columns and ItemsSource are set up only on the first start; later starts reuse them.
-            if(this.voiceDataCollection.Count() == 0)
+            if(this.voiceDataCollection.Count == 0)
             {
                 this.GenerateVoiceData();
                 this.VoiceAnalyzer.ItemsSource = this.voiceDataCollection;
