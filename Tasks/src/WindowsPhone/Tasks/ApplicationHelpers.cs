@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
@@ -11,14 +10,10 @@ using Microsoft.Phone.Marketplace;
 using Microsoft.Phone.Scheduler;
 using Microsoft.Phone.Shell;
 using Telerik.WindowsPhone.Tasks.Models3;
-using Wintellect.Sterling;
 using LiveTilesUpdateAgent;
 using System.Xml;
-using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Navigation;
-using Microsoft.Phone.Controls;
-using Microsoft.Xna.Framework.Media;
 using Telerik.Windows.Controls;
 
 namespace Telerik.WindowsPhone.Tasks

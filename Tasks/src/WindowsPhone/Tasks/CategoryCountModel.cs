@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Telerik.WindowsPhone.Tasks.Models3;
 using System.Windows.Controls;
-using System.Windows;
-using Telerik.WindowsPhone.Tasks.Views;
 
 namespace Telerik.WindowsPhone.Tasks
 {

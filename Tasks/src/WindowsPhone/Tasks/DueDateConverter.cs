@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Windows.Data;
-using Microsoft.Phone.Controls;
 using Telerik.WindowsPhone.Tasks.Models3;
 
 namespace Telerik.WindowsPhone.Tasks

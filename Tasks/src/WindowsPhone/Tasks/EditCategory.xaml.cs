@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Navigation;
 using Telerik.WindowsPhone.Tasks.Models3;
-using System.Windows;
 using Telerik.WindowsPhone.Tasks.Controls;
 
 namespace Telerik.WindowsPhone.Tasks

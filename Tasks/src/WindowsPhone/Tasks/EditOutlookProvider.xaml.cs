@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Navigation;
-using System.Windows.Threading;
 using Telerik.Windows.Controls;
 using Telerik.WindowsPhone.Tasks.Models3;
 using Telerik.WindowsPhone.Tasks.Controls;

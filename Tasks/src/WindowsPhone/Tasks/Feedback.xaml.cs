@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Microsoft.Phone.Controls;
 using Telerik.Windows.Controls;
 
 namespace Telerik.WindowsPhone.Tasks

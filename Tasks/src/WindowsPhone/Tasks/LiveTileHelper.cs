@@ -1,6 +1,4 @@
 using System;
-using System.Linq;
-using System.Windows;
 using Microsoft.Phone.Shell;
 using Telerik.WindowsPhone.Tasks.Models3;
 

@@ -1,11 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO.IsolatedStorage;
-using System.Linq;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using Microsoft.Phone.Controls;
 using Microsoft.Phone.Marketplace;
 using Microsoft.Phone.Shell;
 using Microsoft.Phone.Tasks;

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Data;
-using System.Linq;
 using Telerik.WindowsPhone.Tasks.Models3;
 
 namespace Telerik.WindowsPhone.Tasks

@@ -6,8 +6,6 @@ using Microsoft.Phone.Controls;
 using Telerik.Windows.Controls;
 using Telerik.WindowsPhone.Tasks.Models3;
 using System.Windows.Controls;
-using System.IO.IsolatedStorage;
-using SynchronizationModels;
 using System.Collections.Generic;
 namespace Telerik.WindowsPhone.Tasks {
     public partial class Settings : Controls.RadPhoneApplicationPage {

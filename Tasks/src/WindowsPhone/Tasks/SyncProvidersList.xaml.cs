@@ -1,9 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Media;
 using Microsoft.Phone.Controls;
 using Telerik.WindowsPhone.Tasks.Models3;
 using System.Windows.Navigation;

@@ -1,9 +1,4 @@
 namespace Telerik.WindowsPhone.Tasks.SynchronizationService {
-    using System.Diagnostics;
-    using System.Xml.Serialization;
-    using System;
-    using System.ComponentModel;
-    using System.ServiceModel;
     
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]

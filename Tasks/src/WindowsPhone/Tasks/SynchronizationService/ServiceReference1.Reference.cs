@@ -1,5 +1,4 @@
 namespace Telerik.WindowsPhone.Tasks.SynchronizationService {
-    using System;
     
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]

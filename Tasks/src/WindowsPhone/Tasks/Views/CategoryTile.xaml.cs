@@ -2,7 +2,6 @@ namespace Telerik.WindowsPhone.Tasks.Views
 {
     using System;
     using System.Linq;
-    using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Media;
     using Models3;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Microsoft.Phone.Controls;
 using System.Linq;
 using System.Globalization;
 using Telerik.WindowsPhone.Tasks.Models3;
