@@ -87,16 +87,16 @@ namespace SyncService
         /// </summary>
         public SynchronizationChangeset GetChanges(string syncState)
         {
-            long seen;
-            long.TryParse(syncState, NumberStyles.Integer, CultureInfo.InvariantCulture, out seen);
-            List<OutlookTask> changedTasks = this.Tasks.Where(t => t.LastModifiedDate.Ticks > seen).ToList();
-            List<ServerDeletedAsset> deletedTasks = this.DeletedTasks.Where(d => d.DeletionDate.Ticks > seen).ToList();
-            long newest = changedTasks.Select(t => t.LastModifiedDate.Ticks).Concat(deletedTasks.Select(d => d.DeletionDate.Ticks)).DefaultIfEmpty(seen).Max();
+            long sinceTicks;
+            long.TryParse(syncState, NumberStyles.Integer, CultureInfo.InvariantCulture, out sinceTicks);
+            List<OutlookTask> changedTasks = this.Tasks.Where(t => t.LastModifiedDate.Ticks > sinceTicks).ToList();
+            List<ServerDeletedAsset> deletedTasks = this.DeletedTasks.Where(d => d.DeletionDate.Ticks > sinceTicks).ToList();
+            long newest = changedTasks.Select(t => t.LastModifiedDate.Ticks).Concat(deletedTasks.Select(d => d.DeletionDate.Ticks)).DefaultIfEmpty(sinceTicks).Max();
 
             return new SynchronizationChangeset
             {
-                NewTasks = changedTasks.Where(t => t.CreationDate.Ticks > seen).ToList(),
-                ModifiedTasks = changedTasks.Where(t => t.CreationDate.Ticks <= seen).ToList(),
+                NewTasks = changedTasks.Where(t => t.CreationDate.Ticks > sinceTicks).ToList(),
+                ModifiedTasks = changedTasks.Where(t => t.CreationDate.Ticks <= sinceTicks).ToList(),
                 DeletedTasks = deletedTasks,
                 SyncState = newest.ToString(CultureInfo.InvariantCulture)
             };

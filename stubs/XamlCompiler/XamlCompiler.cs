@@ -52,7 +52,7 @@ namespace {0}
                 .Where(f => f.Path.EndsWith(".xaml", StringComparison.OrdinalIgnoreCase));
             context.RegisterSourceOutput(
                 xamlFiles.Combine(context.AnalyzerConfigOptionsProvider).Combine(context.CompilationProvider),
-                (spc, input) => Generate(spc, input.Left.Left, input.Left.Right, input.Right));
+                (sourceContext, input) => Generate(sourceContext, input.Left.Left, input.Left.Right, input.Right));
         }
 
         private static void Generate(SourceProductionContext context, AdditionalText file, AnalyzerConfigOptionsProvider options, Compilation compilation)
@@ -72,7 +72,7 @@ namespace {0}
             }
 
             StringBuilder fields = new StringBuilder();
-            StringBuilder finds = new StringBuilder();
+            StringBuilder findNameAssignments = new StringBuilder();
             foreach (XElement element in root.Descendants())
             {
                 // Names inside a template belong to each copy of the template, not to the page.
@@ -83,28 +83,28 @@ namespace {0}
                 }
                 string type = ResolveType(element.Name, compilation);
                 fields.AppendFormat("        internal {0} {1};\n", type, name);
-                finds.AppendFormat("            this.{1} = ({0})this.FindName(\"{1}\");\n", type, name);
+                findNameAssignments.AppendFormat("            this.{1} = ({0})this.FindName(\"{1}\");\n", type, name);
             }
 
             int dot = className.LastIndexOf('.');
             context.AddSource(className + ".g.cs", string.Format(Template, className.Substring(0, dot), className.Substring(dot + 1),
-                ResolveType(root.Name, compilation), fields, compilation.AssemblyName, logicalPath, finds));
+                ResolveType(root.Name, compilation), fields, compilation.AssemblyName, logicalPath, findNameAssignments));
         }
 
         // "clr-namespace:NS;assembly=A" names NS (every phone assembly is one here); the presentation
         // namespace is searched in the namespaces it maps to.
-        private static string ResolveType(XName element, Compilation compilation)
+        private static string ResolveType(XName elementName, Compilation compilation)
         {
-            string ns = element.NamespaceName;
+            string ns = elementName.NamespaceName;
             if (ns.StartsWith("clr-namespace:"))
             {
-                return "global::" + ns.Substring("clr-namespace:".Length).Split(';')[0] + "." + element.LocalName;
+                return "global::" + ns.Substring("clr-namespace:".Length).Split(';')[0] + "." + elementName.LocalName;
             }
             foreach (string candidate in PresentationNamespaces)
             {
-                if (compilation.GetTypeByMetadataName(candidate + "." + element.LocalName) != null)
+                if (compilation.GetTypeByMetadataName(candidate + "." + elementName.LocalName) != null)
                 {
-                    return "global::" + candidate + "." + element.LocalName;
+                    return "global::" + candidate + "." + elementName.LocalName;
                 }
             }
             return "global::System.Windows.FrameworkElement";

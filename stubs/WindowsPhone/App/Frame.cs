@@ -185,10 +185,10 @@ namespace Microsoft.Phone.Controls
                 this.backStack.Add(new KeyValuePair<Uri, PhoneApplicationPage>(this.CurrentSource, old));
             }
 
-            NavigationEventArgs e2 = new NavigationEventArgs(source, mode);
+            NavigationEventArgs navigated = new NavigationEventArgs(source, mode);
             if (old != null)
             {
-                old.OnNavigatedFrom(e2);
+                old.OnNavigatedFrom(navigated);
 
                 // Back from a page takes it out of the journal.
                 if (mode == NavigationMode.Back)
@@ -202,10 +202,10 @@ namespace Microsoft.Phone.Controls
             this.Content = page;
             if (this.Navigated != null)
             {
-                this.Navigated(this, e2);
+                this.Navigated(this, navigated);
             }
 
-            page.OnNavigatedTo(e2);
+            page.OnNavigatedTo(navigated);
 
             // As in Silverlight, Loaded comes from the UI queue after the page is shown, so what
             // OnNavigatedTo queued runs before it.

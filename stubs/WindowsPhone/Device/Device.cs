@@ -242,7 +242,7 @@ namespace WindowsPhone.Device
                     this.Type(page, words[1], words.Length > 2 ? words[2] : string.Empty);
                     break;
                 case "check":
-                    ButtonBase toggle = FindByName(page, rest) as ToggleButton;
+                    ToggleButton toggle = FindByName(page, rest) as ToggleButton;
                     if (toggle != null)
                     {
                         toggle.PerformClick();

@@ -189,8 +189,8 @@ namespace System.Windows.Markup
 
             if (type == typeof(Thickness))
             {
-                double[] n = Numbers(text);
-                return n.Length == 1 ? new Thickness(n[0]) : n.Length == 2 ? new Thickness(n[0], n[1], n[0], n[1]) : new Thickness(n[0], n[1], n[2], n[3]);
+                double[] lengths = Numbers(text);
+                return lengths.Length == 1 ? new Thickness(lengths[0]) : lengths.Length == 2 ? new Thickness(lengths[0], lengths[1], lengths[0], lengths[1]) : new Thickness(lengths[0], lengths[1], lengths[2], lengths[3]);
             }
 
             if (type == typeof(GridLength))
