@@ -87,7 +87,6 @@ namespace Telerik.Windows.Controls
 
         protected override void RemoveItem(int index)
         {
-            object item = this[index];
             base.RemoveItem(index);
             this.owner.OnItemCheckedStateChanged();
         }
