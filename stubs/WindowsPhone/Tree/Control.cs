@@ -1,6 +1,5 @@
 // Part of the stand-in for Silverlight for Windows Phone (System.Windows.Controls); not the real thing.
 // The bases of the controls: focus, content and panels with children.
-using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Input;

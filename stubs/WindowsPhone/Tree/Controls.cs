@@ -1,7 +1,6 @@
 // Part of the stand-in for Silverlight for Windows Phone (System.Windows.Controls); not the real thing.
 // Text, buttons, images, panels and layout containers. Nothing is drawn; each keeps its values and
 // raises its events.
-using System;
 using System.Collections.ObjectModel;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;

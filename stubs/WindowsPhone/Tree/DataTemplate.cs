@@ -1,6 +1,5 @@
 // Part of the stand-in for Silverlight for Windows Phone (System.Windows); not the real thing.
 // A template is kept as its markup and made anew for each item that shows it.
-using System;
 using System.Collections.Generic;
 using System.Windows.Markup;
 using System.Xml.Linq;

@@ -1,6 +1,5 @@
 // Part of the stand-in for Silverlight for Windows Phone (System.Windows.Input); not the real thing.
 // Focus and the touch events the app handles.
-using System;
 using System.Windows.Controls;
 
 namespace System.Windows.Input

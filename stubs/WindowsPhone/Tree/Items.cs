@@ -2,7 +2,6 @@
 // Items controls: items from Items or ItemsSource (followed through INotifyCollectionChanged),
 // one container per item made from the ItemTemplate, in a panel made from the ItemsPanel;
 // selection for the selectors.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

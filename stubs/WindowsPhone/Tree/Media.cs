@@ -1,7 +1,6 @@
 // Part of the stand-in for Silverlight for Windows Phone (System.Windows.Media); not the real thing.
 // Colours, brushes, fonts, image sources and geometries are values kept for whoever reads them;
 // nothing is painted.
-using System;
 using System.Globalization;
 
 namespace System.Windows.Media

@@ -1,6 +1,5 @@
 // Part of the stand-in for Silverlight for Windows Phone (Microsoft.Phone.Controls Pivot); not the
 // real thing. A pivot shows one of its items at a time, the first one at the start.
-using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

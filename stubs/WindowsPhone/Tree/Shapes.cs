@@ -1,6 +1,5 @@
 // Part of the stand-in for Silverlight for Windows Phone (System.Windows.Shapes); not the real thing.
 // Shapes keep their geometry and brushes; nothing is drawn.
-using System;
 using System.Windows.Media;
 
 namespace System.Windows.Shapes

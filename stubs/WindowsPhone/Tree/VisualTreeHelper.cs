@@ -1,6 +1,5 @@
 // Part of the stand-in for Silverlight for Windows Phone (System.Windows.Media); not the real thing.
 // Walks the one tree there is: panel children, content, item containers, pivot items.
-using System;
 
 namespace System.Windows.Media
 {
