@@ -83,10 +83,6 @@ namespace Microsoft.Phone.Shell
     /// </summary>
     public class ApplicationBarIconButton : ApplicationBarMenuItem
     {
-        public ApplicationBarIconButton()
-        {
-        }
-
         public ApplicationBarIconButton(Uri iconUri)
         {
             this.IconUri = iconUri;

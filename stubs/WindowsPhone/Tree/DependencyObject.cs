@@ -17,11 +17,6 @@ namespace System.Windows
         {
         }
 
-        public PropertyMetadata(PropertyChangedCallback propertyChangedCallback)
-            : this(null, propertyChangedCallback)
-        {
-        }
-
         public PropertyMetadata(object defaultValue, PropertyChangedCallback propertyChangedCallback)
         {
             this.DefaultValue = defaultValue;

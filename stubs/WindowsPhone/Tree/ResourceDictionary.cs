@@ -82,11 +82,6 @@ namespace System.Windows
 
                 return null;
             }
-
-            set
-            {
-                this.entries[key] = value;
-            }
         }
 
         public void Add(object key, object value)
