@@ -42,8 +42,9 @@ namespace Microsoft.Phone.Scheduler
         public DateTime ExpirationTime { get; set; }
 
         /// <summary>
-        /// Gets whether the user lets the action run; setting it stands in for the phone's settings
-        /// page, where the user turns background tasks off (for the device and tests).
+        /// Gets whether the user lets the action run; on the phone the user turns background tasks
+        /// off in the settings page. It has a setter so that the value kept in scheduler.json is
+        /// read back.
         /// </summary>
         public bool IsEnabled { get; set; }
 
