@@ -20,7 +20,7 @@ namespace Tasks.Tests
     /// Jobs 4 and 5: the task and project pages (EditTask, ViewTask, EditProject, ViewProject),
     /// driven on the phone as a user drives them.
     /// </summary>
-    public class PageTests
+    public class TaskAndProjectPageTests
     {
         private static List<Task> Tasks()
         {

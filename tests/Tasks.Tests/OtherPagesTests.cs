@@ -17,7 +17,7 @@ namespace Tasks.Tests
     /// <summary>
     /// Jobs 4 (the projects list), 9 (feedback, about, what's new) and 12 (the voice preview popup).
     /// </summary>
-    public class PagesTests
+    public class OtherPagesTests
     {
         private static PhoneApplicationFrame Frame
         {
