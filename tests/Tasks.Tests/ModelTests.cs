@@ -24,7 +24,7 @@ namespace Tasks.Tests
             return SterlingService.Current.CurrentDatabase.Query<Task, int>().Select(k => k.LazyValue.Value).ToList();
         }
 
-        private static Task SaveTask(string name, DateTime? dueDate, int recurrenceType = 0)
+        private static Task SaveTask(string name, DateTime? dueDate, int recurrenceType = (int)TaskOcurrence.No)
         {
             Task task = new Task { Name = name, CategoryId = TaskCategory.GetAll().First().Id, DueDate = dueDate, RecurrenceType = recurrenceType };
             task.Save();

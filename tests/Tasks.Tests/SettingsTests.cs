@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using Microsoft.Phone.Controls;
+using Telerik.WindowsPhone.Tasks;
 using Telerik.WindowsPhone.Tasks.Models3;
 using Xunit;
 using Task = Telerik.WindowsPhone.Tasks.Models3.Task;
@@ -43,7 +44,7 @@ namespace Tasks.Tests
             Phone.Run("pick CategoryPicker 0");
             Assert.Equal("Business", TaskCategory.GetById(Stored<int>("DefaultCategoryId")).Name);
             Phone.Run("pick StatusPicker 0");
-            Assert.Equal(0, Stored<int>("DefaultProjectStatusId"));
+            Assert.Equal(ApplicationHelpers.PROJECT_STATUS_NOT_STARTED_ID, Stored<int>("DefaultProjectStatusId"));
             Phone.Run("pick ProjectPicker 1");
             Assert.Equal(house.Id, Stored<int?>("DefaultProjectId"));
             Phone.Run("type DefaultReminder 09:30");
