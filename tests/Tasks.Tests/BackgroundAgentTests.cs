@@ -12,7 +12,7 @@ using Xunit;
 namespace Tasks.Tests
 {
     /// <summary>
-    /// Job 2: the phone runs the background agent for the "UpdateTiles" periodic task.
+    /// The phone runs the background agent for the "UpdateTiles" periodic task.
     /// </summary>
     public class BackgroundAgentTests
     {

@@ -10,7 +10,7 @@ using Task = Telerik.WindowsPhone.Tasks.Models3.Task;
 namespace Tasks.Tests
 {
     /// <summary>
-    /// Job 3: categories, from the home page's categories list.
+    /// Categories, from the home page's categories list.
     /// </summary>
     public class CategoryTests
     {

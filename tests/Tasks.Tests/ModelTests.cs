@@ -14,7 +14,7 @@ using Task = Telerik.WindowsPhone.Tasks.Models3.Task;
 namespace Tasks.Tests
 {
     /// <summary>
-    /// Jobs 1 and 5 at the level of the models: tasks stored in the database that
+    /// At the level of the models: tasks stored in the database that
     /// SterlingService opens, as the pages and App use them.
     /// </summary>
     public class ModelTests

@@ -15,7 +15,7 @@ using Xunit;
 namespace Tasks.Tests
 {
     /// <summary>
-    /// Jobs 4 (the projects list), 9 (feedback, about, what's new) and 12 (the voice preview popup).
+    /// The projects list, feedback, about, what's new, and the voice preview popup.
     /// </summary>
     public class OtherPagesTests
     {

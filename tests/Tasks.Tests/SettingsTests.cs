@@ -9,7 +9,7 @@ using Task = Telerik.WindowsPhone.Tasks.Models3.Task;
 namespace Tasks.Tests
 {
     /// <summary>
-    /// Job 6: the settings page shows and saves ApplicationSettings.
+    /// The settings page shows and saves ApplicationSettings.
     /// </summary>
     public class SettingsTests
     {

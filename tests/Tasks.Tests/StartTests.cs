@@ -12,7 +12,7 @@ using Task = Telerik.WindowsPhone.Tasks.Models3.Task;
 namespace Tasks.Tests
 {
     /// <summary>
-    /// Jobs 1, 10 and 11: what a start of the app does, the database update it offers, and the
+    /// What a start of the app does, the database update it offers, and the
     /// crash report it offers.
     /// </summary>
     public class StartTests

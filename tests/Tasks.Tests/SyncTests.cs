@@ -20,7 +20,7 @@ using Task = Telerik.WindowsPhone.Tasks.Models3.Task;
 namespace Tasks.Tests
 {
     /// <summary>
-    /// Jobs 7 and 8: Outlook accounts and two-way sync, against the sync service stand-in, which
+    /// Outlook accounts and two-way sync, against the sync service stand-in, which
     /// each test starts at the address that the app's ServiceReferences.ClientConfig names, over a
     /// mailbox file of its own.
     /// </summary>

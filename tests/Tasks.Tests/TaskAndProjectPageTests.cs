@@ -17,7 +17,7 @@ using Task = Telerik.WindowsPhone.Tasks.Models3.Task;
 namespace Tasks.Tests
 {
     /// <summary>
-    /// Jobs 4 and 5: the task and project pages (EditTask, ViewTask, EditProject, ViewProject),
+    /// The task and project pages (EditTask, ViewTask, EditProject, ViewProject),
     /// driven on the phone as a user drives them.
     /// </summary>
     public class TaskAndProjectPageTests
