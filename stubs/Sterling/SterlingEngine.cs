@@ -9,8 +9,9 @@
 //     database.Flush();
 //     engine.Dispose();
 //
-// Records live in the application's isolated storage, one folder per database Name. A database
-// reads what was flushed there when it is registered; Flush writes its tables back.
+// Records live in the application's isolated storage, one folder per database Name. Registering a
+// database registers its tables; each table's flushed records are read when it is first used, and
+// Flush writes the tables back.
 namespace Wintellect.Sterling
 {
     using System;
@@ -64,7 +65,8 @@ namespace Wintellect.Sterling
         }
 
         /// <summary>
-        /// Creates the database, registers its tables and reads the records flushed before.
+        /// Creates the database and registers its tables; each table's flushed records are read when
+        /// it is first used.
         /// </summary>
         public ISterlingDatabaseInstance RegisterDatabase<T>() where T : BaseDatabaseInstance, new()
         {
